@@ -1,0 +1,5 @@
+using UnityEngine.Events;
+
+public class AchievementEvent : UnityEvent<bool, bool>
+{
+}

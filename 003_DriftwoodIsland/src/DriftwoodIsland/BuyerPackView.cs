@@ -1,0 +1,193 @@
+using System;
+using System.Collections;
+using DriftwoodIsland.Data;
+using DriftwoodIsland.Logic;
+using DriftwoodIsland.UI;
+using DG.Tweening;
+using PathologicalGames;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DriftwoodIsland
+{
+    public class BuyerPackView : DialogView
+    {
+        [Header("Value Pack Name")]
+        [SerializeField] private TextMeshProUGUI packNameText;
+        
+        [Header("Buy Button")]
+        [SerializeField] private Button buyButton;
+        [SerializeField] private Sprite buttonDiscountPrice;
+        [SerializeField] private Sprite buttonFullPrice;
+        [SerializeField] private TextMeshProUGUI buyButtonText;
+        [SerializeField] private TextMeshProUGUI buyButtonOffText;
+
+        
+        [Header("Character")]
+        [SerializeField] private TextMeshProUGUI personName;
+        [SerializeField] private RectTransform characterContainer;
+        [SerializeField] private RectTransform sizeReference;
+        [SerializeField] private SkillListView skillListView;
+
+        [Header("Gems")]
+        [SerializeField] private TextMeshProUGUI gemsAmountText;
+        
+        [Header("Potion")]
+        [SerializeField] private TextMeshProUGUI potionAmountText;
+        [SerializeField] private TextMeshProUGUI potionEnergyText;
+    
+        [Header("Time")]
+        [SerializeField] private RectTransform ribbon;
+        [SerializeField] private TextMeshProUGUI timeLeft;
+
+        private CharacterView characterView;
+        private DateTime timeEnd;
+        private Person person;
+        private string valuePackName;
+
+        public ValuePackEvent onBuy = new ValuePackEvent();
+        
+        WaitForSeconds _waitMin = new WaitForSeconds(60);
+        WaitForSeconds _waitSec = new WaitForSeconds(1);
+        
+        public void SetData(
+            string name,
+            string BUNDLE_TEXT,
+            string PRICE,
+            Person PERSON,
+            int GEMS,
+            int POTIONS,
+            int POTION_VALUE,
+            DateTime TIME_END,
+            string DISCOUNT = null
+        )
+        {
+            this.valuePackName = name;
+            this.timeEnd = TIME_END;
+            this.person = PERSON;
+            this.gemsAmountText.text = GEMS.ToString();
+            this.potionAmountText.text = POTIONS.ToString();
+            this.potionEnergyText.text = string.Format("+{0}\n<i><b><sprite name=icons_energy_sys></b></i>", POTION_VALUE);
+            bool hasDiscount = !string.IsNullOrEmpty(DISCOUNT);
+            this.buyButtonText.text = PRICE;
+            this.buyButtonOffText.text = hasDiscount ? DISCOUNT : string.Empty;
+            this.buyButtonOffText.gameObject.SetActive(hasDiscount);
+            this.ribbon.gameObject.SetActive(hasDiscount);
+            this.buyButton.image.overrideSprite = hasDiscount ? this.buttonDiscountPrice : this.buttonFullPrice;
+            
+            
+            var title = $"<i><b><sprite name=popup_title_ornament_single></b></i><space=5>{BUNDLE_TEXT}<space=5><i><b><sprite name=popup_title_ornament_single></b></i>";
+            packNameText.text = title;
+        }
+        
+        IEnumerator UpdateTime()
+        {
+            TimeSpan timeLeft = TimeSpan.Zero;
+            while ((timeLeft = this.timeEnd - Hourglass.ProjectedNow) > TimeSpan.Zero)
+            {
+                if (this.person.IsSealed())
+                {
+                    int hours = Mathf.FloorToInt((float)timeLeft.TotalHours);
+                    int minutes = Mathf.FloorToInt((float)timeLeft.TotalMinutes);
+                    int seconds = Mathf.FloorToInt((float)timeLeft.TotalSeconds);
+
+                    if (hours > 0)
+                    {
+                        this.timeLeft.SetText("{0}h", hours);
+                        yield return _waitMin;
+                    }
+                    else if (minutes > 0)
+                    {
+                        this.timeLeft.SetText("{0}m", minutes);
+                        yield return _waitSec;
+                    }
+                    else if (seconds > 0)
+                    {
+                        this.timeLeft.SetText("{0}", seconds);
+                        yield return _waitSec;
+                    }
+                    else
+                    {
+                        this.timeLeft.text = string.Empty;
+                        break;
+                    }
+                }
+                else
+                {
+                    this.Hide();
+                    break;
+                }
+            }
+        }
+        
+        public void OnBuyClick()
+        {
+            this.onBuy.Invoke(valuePackName);
+            Game.Navigation.Back(this.gameObject);
+        }
+
+        public override void Show()
+        {
+            this.OnShowStart();
+            var rectTransform = (RectTransform)this.transform;
+            rectTransform.DOKill();
+            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, 0);
+            rectTransform.DOSizeDelta(new Vector2(rectTransform.sizeDelta.x, 360f), 0.5f).SetEase(Ease.OutBack).OnComplete(this.OnShowEnd);
+        }
+
+        protected override void OnShowStart()
+        {
+            base.OnShowStart();
+            if(person != null)
+            {
+                if (this.characterView == null)
+                {
+                    this.characterView = PoolManager.Pools["views"].Spawn("CharacterView").GetComponent<CharacterView>();
+                    this.characterView.transform.SetParent(this.characterContainer.transform, false);
+                    this.characterView.Init();
+                }
+                
+                this.characterView.Person = person;
+                this.skillListView.Person = person;
+                this.characterView.transform.localScale = Vector3.one;
+                //Scale Adventurer Image
+                float rightTargetHeight = (this.sizeReference.rect.height * .5f);
+                float viewHeight = ((RectTransform)this.characterView.transform).rect.height;
+                float newScale = rightTargetHeight / viewHeight;
+                
+                this.characterContainer.localScale = new Vector2(newScale, newScale);
+                   
+                personName.text = string.Format(
+                    "{0}\\n<font=\"title_10\"><size=10><color=#7C1B34FF>{1}</color></size></font>",
+                    person.DescriptionInfo.Title,
+                    person.DescriptionInfo.Description
+                );
+            }
+            else
+            {
+                Debug.Log("Person is null");
+            }
+            StartCoroutine(this.UpdateTime());
+        }
+        
+        public override void Hide()
+        {
+            this.OnHideStart();
+            var rectTransform = (RectTransform)this.transform;
+            rectTransform.DOSizeDelta(new Vector2(rectTransform.sizeDelta.x, 0), 0.5f).SetDelay(.0f).SetEase(Ease.InBack).OnComplete(this.OnHideEnd);
+        }
+                
+        protected override void OnHideEnd()
+        {
+            this.StopAllCoroutines();
+            if (this.characterView != null)
+            {
+                PathologicalGames.PoolManager.Pools["views"].Despawn(this.characterView.transform);
+                this.characterView.Clear();
+                this.characterView = null;
+            }
+            base.OnHideEnd();
+        }
+    }
+}

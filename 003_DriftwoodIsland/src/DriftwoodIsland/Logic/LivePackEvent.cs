@@ -1,0 +1,9 @@
+using UnityEngine.Events;
+
+namespace DriftwoodIsland.Logic
+{
+    public class LivePackEvent : UnityEvent
+    {
+        
+    }
+}

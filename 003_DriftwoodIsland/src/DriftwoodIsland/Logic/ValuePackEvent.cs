@@ -1,0 +1,11 @@
+using UnityEngine.Events;
+
+namespace DriftwoodIsland.Logic
+{
+    public class ValuePackEvent : UnityEvent<ValuePackData>
+    {
+        public ValuePackEvent()
+        {
+        }
+    }
+}

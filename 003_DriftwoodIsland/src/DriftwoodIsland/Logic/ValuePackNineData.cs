@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using DriftwoodIsland.Data;
+using DriftwoodIsland.Logic;
+using UnityEngine;
+
+namespace DriftwoodIsland.Logic
+{
+    [Serializable]
+    public class ValuePackNineData : ValuePackData
+    {
+        public string getCharacterId;
+        public int getGemsAmount;
+        public int getPotionAmount;
+        public int getPotionValue;
+
+        public Sprite packIcon;
+
+        [HideInInspector] public Person person;
+
+        public override string BundleTitle
+        {
+            get
+            {
+                if (person != null && person.DescriptionInfo != null && person.DescriptionInfo.Title != null)
+                {
+                    return string.Format("{0} {1}", person.DescriptionInfo.Title, Localization.Get(BUNDLE_TRANSLATION_ID));
+                }
+                return string.Format("{0}", Localization.Get(BUNDLE_TRANSLATION_ID));
+            }
+        }
+
+        public override string BundleDescription
+        {
+            get { return Localization.Get(346); }
+        }
+
+        public override Person Person
+        {
+            get { return person; }
+        }
+
+        public override void Init()
+        {
+            base.Init();
+            person = Collection.GetObject<Person>(getCharacterId);
+            if (person == null || !person.IsSealed())
+                return;
+        }
+
+        public override void OnPurchase(string sku)
+        {
+            Resource gem = Collection.GetObject<Resource>("resource_gem");
+            gem.Change(new Change { current = getGemsAmount },
+                ResourceChangeType.Buy, "ValuePack purchase");
+
+            if (person == null)
+            {
+                person = Collection.GetObject<Person>(getCharacterId);
+            }
+            person.Unlock();
+
+            BuffHelper.GenerateBuyerPackPotion(getPotionValue, getPotionAmount);
+
+            Game.PeopleView.Refresh();
+            Game.ForageView.Refresh();
+            Game.ResourcesView.Refresh();
+
+            settings.isBought = true;
+            settings.isDiscounted = false;
+            Save();
+
+            string message = string.Format(Localization.Get(185),
+                "<#E04349>" + person.DescriptionInfo.Title + "</color>",
+                getGemsAmount,
+                getPotionAmount);
+            ToastView.AddToastMessage(message);
+            AudioController.Play("reward_collect");
+        }
+
+        public override List<PackItemData> PackItems
+        {
+            get
+            {
+                return new List<PackItemData>
+                {
+                    new PackItemData
+                    {
+                        title = Localization.Get(Collection.GetObject<Resource>("resource_gem").DescriptionInfo.TitleId),
+                        description = getGemsAmount.ToString(),
+                        iconId = "gems_bucket"
+                    },
+                    new PackItemData
+                    {
+                        title = Localization.Get(154),
+                        description = getPotionAmount.ToString(),
+                        iconId = "consumables_potion_red"
+                    },
+                    new PackItemData
+                    {
+                        title = Localization.Get(person.DescriptionInfo.TitleId),
+                        description = null,
+                        iconId = packIcon != null ? packIcon.name : null
+                    }
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using UnityEngine;
+
+using System.Linq;
+using System.Collections.Generic;
+
+namespace DriftwoodIsland {
+	public class PopupManagerView : DialogView {
+		[SerializeField]
+		protected RectTransform container;
+
+		Dictionary<string, PopupView> dict = new Dictionary<string, PopupView>();
+
+		protected override void OnShadeClick() {
+			// Close all content popups
+			List<PopupView> pooVal = dict.Values.ToList();
+			foreach (var v in pooVal) {
+				Game.Navigation.Back(v.gameObject);
+			}
+		}
+
+		protected override void Awake() {
+			base.Awake();
+			this.gameObject.SetActive(true);
+		}
+
+		public override void Show() {
+			dialogCanvas.SetDialogCamera(useDialogCamera, disableUICamera);
+			base.Show();
+		}
+
+		public SteamEnginePopupView CreatePopupSteamEngine(TimeMashineView steamEngine) {
+			PopupView zView = null;
+			SteamEnginePopupView popup = null;
+
+			if (dict.TryGetValue(steamEngine.name, out zView))
+				popup = zView as SteamEnginePopupView;
+
+			if (popup == null) {
+				popup = PathologicalGames.PoolManager.Pools["views"]
+				.Spawn("SteamEnginePopupView", container)
+				.GetComponent<SteamEnginePopupView>();
+				popup.name = steamEngine.name;
+				popup.Init();
+				RectTransform rect = popup.transform as RectTransform;
+				rect.anchoredPosition = Vector2.zero;
+
+				// Update references
+				popup.SteamEngine = steamEngine;
+
+				dict.Add(popup.name, popup);
+			}
+			Show();
+			return popup;
+		}
+
+		public BottlePopupView CreatePopupBottle(RewardBottle rewardBottle) {
+			PopupView zView = null;
+			BottlePopupView popup = null;
+
+			if (dict.TryGetValue(rewardBottle.name, out zView))
+				popup = zView as BottlePopupView;
+
+			if (popup == null) {
+				popup = PathologicalGames.PoolManager.Pools["views"]
+				.Spawn("BottlePopupView", container)
+				.GetComponent<BottlePopupView>();
+				popup.name = rewardBottle.name;
+				popup.Init();
+				RectTransform rect = popup.transform as RectTransform;
+				rect.anchoredPosition = Vector2.zero;
+
+				// Update references
+				popup.Bottle = rewardBottle;
+
+				dict.Add(popup.name, popup);
+			}
+			Show();
+			return popup;
+		}
+
+		public PartPopupView CreatePartPopup(Data.Part part) {
+			PopupView zView = null;
+			PartPopupView popup = null;
+
+			if (dict.TryGetValue(part.Id, out zView))
+				popup = zView as PartPopupView;
+
+			if (popup == null) {
+				popup = PathologicalGames.PoolManager.Pools["views"]
+                .Spawn("PartPopupView", container)
+                .GetComponent<PartPopupView>();
+				popup.name = part.Id;
+				popup.Init();
+				RectTransform rect = popup.transform as RectTransform;
+				rect.anchoredPosition = Vector2.zero;
+				rect.sizeDelta = new Vector2(-100, 0);
+
+				// Update references
+				popup.Target = part;
+				
+				dict.Add(popup.name, popup);
+			}
+			Show();
+			return popup;
+		}
+
+		public void DestroyPopup(PopupView popupView) {
+			dict.Remove(popupView.name);
+			popupView.Clear();
+			PathologicalGames.PoolManager.Pools["views"].Despawn(popupView.transform);
+
+			if (dict.Count == 0)
+				Hide();
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using DriftwoodIsland.Data;
+
+namespace DriftwoodIsland 
+{
+	public class StoryBlockEvent : UnityEngine.Events.UnityEvent<StoryBlock >
+	{
+	}
+	
+	public class StoryChoiceEvent : UnityEngine.Events.UnityEvent<StoryChoice >
+	{
+	}
+	
+	public class StoryInteractionEvent : UnityEngine.Events.UnityEvent<StoryInteraction>
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace DriftwoodIsland
+{
+    public class ValuePackOneShopItem : ValuePackShopItem
+    {
+    }
+}

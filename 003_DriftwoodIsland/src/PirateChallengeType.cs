@@ -1,0 +1,7 @@
+[System.Serializable]
+public enum PirateChallengeType
+{
+    Resource,
+    Grind,
+    Fight,
+}

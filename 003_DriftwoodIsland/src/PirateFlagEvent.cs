@@ -1,0 +1,7 @@
+using UnityEngine;
+using DriftwoodIsland;
+using DriftwoodIsland.Data;
+
+public class PirateFlagEvent : UnityEngine.Events.UnityEvent<PirateFlagData>
+	{
+	}
