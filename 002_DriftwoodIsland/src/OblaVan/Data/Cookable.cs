@@ -1,3 +1,5 @@
+using DriftwoodIsland.Data;
+
 namespace OblaVan.Data
 {
     [ProtoBuf.ProtoContract(AsReferenceDefault = true)]

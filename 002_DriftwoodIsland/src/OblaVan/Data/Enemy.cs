@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+using DriftwoodIsland.Data;
+
 namespace OblaVan.Data
 {
     [ProtoBuf.ProtoContract(AsReferenceDefault=true)]
