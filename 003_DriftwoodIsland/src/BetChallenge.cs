@@ -5,7 +5,6 @@ using System.Xml;
 
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.Extras;
 using DriftwoodIsland.Logic;
 
 using UnityEngine;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Game;
+using static DriftwoodIsland.Game;
 
 using UnityEngine;
 using UnityEngine.Events;
@@ -39,12 +39,12 @@ public class ChristmasLiveEvent : LiveEventTrigger {
 			
 			Blacklist(locations ,true);
 			break;
-		case LiveEventState.Countdown:
+		case LiveEventState.Waiting:
 			
 			Blacklist(locations ,true);
 			
 			break;
-		case LiveEventState.Unlocked:
+		case LiveEventState.Active:
 			
 			Blacklist(locations ,false);
 

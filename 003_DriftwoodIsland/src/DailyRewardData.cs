@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DriftwoodIsland.Data;
+using DriftwoodIsland.Logic;
 using UnityEngine;
 
 [Serializable]

@@ -69,6 +69,11 @@ public class DailyRewardManager : MonoBehaviour {
     }
 
     public ItemModifier Gain(DailyRewardType type) {
+        // reread the shared state: the offer view's DailyReward may have claimed the day meanwhile
+        Load();
+        if (!CanCollect(dailyId)) {
+            return null;
+        }
         Collect(dailyId);
         Save();
 

@@ -36,6 +36,15 @@ public class DialogNewCharacterUnlocked : MonoBehaviour
     private Vector3 startSourceScale;
     private RectTransform sourceContainer;
 
+    // closed until Animate opens it with a person
+    private void Awake()
+    {
+        if (person == null)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+
     private void OnEnable()
     {
         characterView.Person = person;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SolroTor;
 using Facebook.Unity;
 using System.Collections.Generic;
 using System;

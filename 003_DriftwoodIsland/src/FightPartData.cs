@@ -2,7 +2,6 @@ using System;
 
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.Extras;
 
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using SolroTor;
+using DriftwoodIsland;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;

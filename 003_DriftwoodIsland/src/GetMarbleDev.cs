@@ -1,6 +1,6 @@
 using UnityEngine;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.Game;
+using static DriftwoodIsland.Game;
 using DriftwoodIsland.Logic;
 
 

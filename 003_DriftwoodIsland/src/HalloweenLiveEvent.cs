@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Game;
+using static DriftwoodIsland.Game;
 
 using UnityEngine;
 using UnityEngine.Events;
@@ -114,10 +114,10 @@ public class HalloweenLiveEvent : LiveEventTrigger {
 		case LiveEventState.Preview:
 			Blacklist(locations ,true);
 			break;
-		case LiveEventState.Countdown:
+		case LiveEventState.Waiting:
 			Blacklist(locations ,true);
 			break;
-		case LiveEventState.Unlocked:
+		case LiveEventState.Active:
 			Blacklist(locations ,false);
 			break;
 		case LiveEventState.Ended:

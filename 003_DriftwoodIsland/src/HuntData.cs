@@ -1,5 +1,4 @@
 using DriftwoodIsland.Data;
-using PublicAPI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -343,6 +343,9 @@ public class HuntSettings {
 		List<EnemySpawn> spawn = AllEnemies.FindAll(x => x.MinLevel <= level && level <= x.MaxLevel );
 		int totalChances = 0;
 		spawn.ForEach(item => { totalChances += item.Chance; });
+		// no chances set: every enemy of the level is as likely
+		bool even = totalChances == 0;
+		if (even) totalChances = spawn.Count;
 		
 		float min = 0;
 		float max = 0;
@@ -352,7 +355,7 @@ public class HuntSettings {
 		
 		foreach (EnemySpawn enemy in spawn) {
 			min = max;
-			max = min + (float)enemy.Chance / (float)totalChances;
+			max = min + (float)(even ? 1 : enemy.Chance) / (float)totalChances;
 			
 			if (min <= roll && roll <= max) {
 				selection = enemy;

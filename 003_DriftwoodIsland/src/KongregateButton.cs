@@ -1,6 +1,6 @@
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.Game;
+using static DriftwoodIsland.Game;
 using DriftwoodIsland.Logic;
 using UnityEngine;
 using UnityEngine.UI;

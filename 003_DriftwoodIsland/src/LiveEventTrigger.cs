@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.Extras;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.UI;
 
 [Serializable]
 public class LiveEventTrigger
@@ -64,7 +62,7 @@ public class LiveEventTrigger
 	public virtual bool IsActive()
 	{
 		LiveEventState state = GetState();
-		return state == LiveEventState.Active || state == LiveEventState.Extended;
+		return state == LiveEventState.Active || state == LiveEventState.Ended;
 	}
 
 	public virtual bool IsComplete()
@@ -113,7 +111,7 @@ public class LiveEventTrigger
 
 		if(Hourglass.ProjectedNow > liveEvent.End)
 		{
-			return LiveEventState.Extended;
+			return LiveEventState.Ended;
 		}
 
 		return LiveEventState.None;
@@ -163,7 +161,7 @@ public class LiveEventTrigger
 		case LiveEventState.Active:
 			OnEventActive();
 			break;
-		case LiveEventState.Extended:
+		case LiveEventState.Ended:
 			OnEventEnded();
 			break;
 		}

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using OblaVan.Data;
+using DriftwoodIsland.Data;
 using UnityEngine;
 
 [Serializable]

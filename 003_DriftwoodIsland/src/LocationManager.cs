@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Game;
 using DriftwoodIsland;
 
 public partial class LocationManager<T> : MonoBehaviour where T : Location
@@ -28,6 +27,20 @@ public partial class LocationManager<T> : MonoBehaviour where T : Location
 
     protected virtual void Start()
     {
+    }
+
+    /// <summary>
+    /// A finished job at a location of this manager's kind: before, during and after the work.
+    /// </summary>
+    protected virtual void OnAssignmentComplete(Assignment assignment)
+    {
+        T location = assignment.Location as T;
+        if (location == null || assignment.People == null || assignment.People.Count == 0)
+        {
+            return;
+        }
+
+        OnBeforeWork.Invoke(location, assignment.People.ToList());
     }
 
     public virtual void Assign(T location, Person person)
@@ -85,6 +98,9 @@ public partial class LocationManager<T> : MonoBehaviour where T : Location
                 WantManager.Instance.TriggerWants(people[i], people[i]);
             }
 
+            // Who ran out of energy goes to the rehab.
+            RehabManager.CheckDeath(people[i]);
+
             // Remove characters who were only sent to the Rehab for Blood that just died.
             if (people[i].HasCharges() && people[i].Charge.IsEmpty())
             {
@@ -101,6 +117,6 @@ public partial class LocationManager<T> : MonoBehaviour where T : Location
         yield return null;
 
         // Update the People View, both Characters and Available.
-        PeopleView.Refresh();
+        Game.PeopleView.Refresh();
     }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Game;
 using KongregateAPI;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
@@ -274,7 +273,7 @@ public class MissingManager : MonoBehaviour
         info = Calculate(info);
 
         // Free to Purchase
-        if (info.buyGems && ShopManager.instance.PurchaseQueue(info.cost).Count == 0)
+        if (!info.buyGems && ShopManager.instance.PurchaseQueue(info.cost).Count == 0)
         {
             if (info.callback != null)
             {
@@ -316,8 +315,8 @@ public class MissingManager : MonoBehaviour
 
                 _currentInfo.canBuy = false;
                 OnChange.Invoke(_currentInfo);
-                BuildView.Refresh();
-                ExploreView.Refresh();
+                Game.BuildView.Refresh();
+                Game.ExploreView.Refresh();
             }
             else
             {

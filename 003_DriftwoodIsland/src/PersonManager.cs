@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Game;
 
 public class PersonManager : MonoBehaviour
 {
@@ -60,7 +59,7 @@ public class PersonManager : MonoBehaviour
 
             fromPerson.Assignment = null;
             toPerson.Assignment = assignment;
-            LaborView.Refresh();
+            Game.LaborView.Refresh();
         }
 
         // Mech
@@ -77,8 +76,8 @@ public class PersonManager : MonoBehaviour
             {
                 if (miner == fromPerson)
                 {
-                    crew.Remove(fromPerson);
-                    crew.Add(toPerson);
+                    mech.Crew.Remove(fromPerson);
+                    mech.Crew.Add(toPerson);
 
                     mech.Calculate();
                     break;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DriftwoodIsland.Data;
 
+[System.Serializable]
 public class PirateFlagData
 {
 	public List<bool> hasFlags = new List<bool>() { true, true, true,  true,  true,  true,  true,  true,  true,  true,  

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine;
 using Facebook.Unity;
-using Facebook.Unity.Example;
-using Facebook.Unity.Mobile.Android;
 
 using PlayFab;
 using PlayFab.ClientModels;

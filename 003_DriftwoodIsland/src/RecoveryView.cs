@@ -7,6 +7,7 @@ public class RecoveryView : DialogView {
 	
 	public static RecoveryView instance = null;
 	public TextMeshProUGUI description;
+	[SerializeField] private Button acceptButton;
 	public int descriptionId = FOUND_DEVICE_GAME;
 
 	public const int FOUND_FB_GAME = 333;
@@ -25,6 +26,16 @@ public class RecoveryView : DialogView {
 		Localization.OnUpdate.RemoveListener(UpdateTexts);
 		Localization.OnUpdate.AddListener(UpdateTexts);
 		UpdateTexts();
+		acceptButton.onClick.RemoveListener(OnAccept);
+		acceptButton.onClick.AddListener(OnAccept);
+	}
+
+	// The player takes the cloud save: it is loaded in place of the game on this device.
+	public void OnAccept() {
+		Hide();
+		PlayfabConnection pfc = SocialManager.GetConnection<PlayfabConnection>();
+		if (pfc != null)
+			pfc.LoadGame();
 	}
 
 	void UpdateTexts()

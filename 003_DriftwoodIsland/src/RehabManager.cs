@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.Game;
 using DriftwoodIsland.Logic;
 
 public class RehabManager : LocationManager<Rehab>
@@ -20,7 +19,7 @@ public class RehabManager : LocationManager<Rehab>
             if (person.HasCharges() && person.Charge.IsEmpty())
             {
                 Collection.RemoveObject(person);
-                PeopleView.Refresh();
+                Game.PeopleView.Refresh();
             }
             return;
         }
@@ -51,12 +50,27 @@ public class RehabManager : LocationManager<Rehab>
         Work.Add(rehab, person);
         Work.Send(rehab);
 
-        RehabView.Refresh();
+        Game.RehabView.Refresh();
         
         AnalyticsManager.SendEvent("death", new Dictionary<string, object> {
                 { "survivor_id", person.Id },
                 { "enemy_id", "NA" },
         });
+    }
+
+    /// <summary>
+    /// Sends a person who has run out of energy to the rehab (after work, a fight or a choice);
+    /// returns whether it did.
+    /// </summary>
+    public static bool CheckDeath(Person person)
+    {
+        if (person == null || !person.IsDead() || person.IsHealing())
+        {
+            return false;
+        }
+
+        Rehabilitate(person);
+        return true;
     }
 
     public static void Heal(Person person)
@@ -84,8 +98,8 @@ public class RehabManager : LocationManager<Rehab>
         base.DuringWork(location, people);
         location.Lock();
 
-        RehabView.PlaySoundComplete();
-        AnimationSequence.Add(RehabView.RefreshDelay(0, 0));
+        Game.RehabView.PlaySoundComplete();
+        AnimationSequence.Add(Game.RehabView.RefreshDelay(0, 0));
     }
 
     protected override void AfterWork(Rehab location, List<Person> people)

@@ -30,6 +30,7 @@ public class RewardButton : UIBehaviour {
         if (!DriftwoodIsland.Game.IsReady)
         {
             gameObject.SetActive(false);
+            DriftwoodIsland.Game.OnGameChanged.AddListener(OnGameChanged);
         }
         rewardData = new RewardData();
     }
@@ -63,6 +64,13 @@ public class RewardButton : UIBehaviour {
     protected override void OnDestroy()
     {
         GlobalSettings.OnUpdate.RemoveListener(OnSettingsUpdate);
+        DriftwoodIsland.Game.OnGameChanged.RemoveListener(OnGameChanged);
+    }
+
+    // shown once the game is ready
+    private void OnGameChanged(bool isReady)
+    {
+        gameObject.SetActive(isReady);
     }
 
     private bool CheckLiveEventManagerReady()

@@ -23,6 +23,6 @@ public class ShopButton : UIBehaviour
 
     public void OnClick()
     {
-        DriftwoodIsland.Game.ShopView.Open(DriftwoodIsland.Data.ShopItemType.PEOPLE);
+        DriftwoodIsland.Game.ShopView.Open(DriftwoodIsland.Data.ShopItemType.Person);
     }
 }

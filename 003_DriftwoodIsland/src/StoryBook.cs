@@ -6,7 +6,6 @@ using System.Xml;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Game;
 
 public class StoryBook
 {
@@ -174,8 +173,8 @@ public class StoryBook
     {
         Collection.RemoveStory(reader.story.Id);
         writer.EndStory();
-        ExploreView.Refresh();
-        PeopleView.Refresh();
+        Game.ExploreView.Refresh();
+        Game.PeopleView.Refresh();
     }
 
     void OnChoice(StoryChoice choice)
@@ -186,7 +185,8 @@ public class StoryBook
         object val = null;
 
         var dict = choice.content as Dictionary<string, object>;
-        if (dict.TryGetValue("next", out val)) { nextNode = val as XmlNode; }
+        if (dict != null && dict.TryGetValue("next", out val)) { nextNode = val as XmlNode; }
+        RehabilitateEmpty();
 
         // remove story
         if (choice.HasFlag(ChoiceType.End))
@@ -210,10 +210,20 @@ public class StoryBook
             return;
         }
 
-        if (choice.HasFlag(ChoiceType.Shortcut)) { if (dict.TryGetValue("shortcut", out val)) { reader.shortcuts.TryGetValue(val as string, out nextNode); } }
+        if (choice.HasFlag(ChoiceType.Shortcut) && dict != null) { if (dict.TryGetValue("shortcut", out val)) { reader.shortcuts.TryGetValue(val as string, out nextNode); } }
         if (nextNode != null) { reader.Save(nextNode); }
         reader.telling = nextNode;
         reader.Read(reader.telling);
+    }
+
+    /// <summary> Whoever the choice's gain left without energy goes to rehab. </summary>
+    void RehabilitateEmpty()
+    {
+        if (reader.story.People == null) { return; }
+        foreach (Person person in reader.story.People)
+        {
+            if (person != null && person.IsDead() && !person.IsHealing()) { RehabManager.Rehabilitate(person); }
+        }
     }
 
     public void Destroy()

@@ -5,7 +5,6 @@ using DriftwoodIsland.Data;
 using DriftwoodIsland;
 using UnityEngine;
 
-using DriftwoodIsland.Extensions;
 [Serializable]
 public class StoryChallenge : IChallenge
 {

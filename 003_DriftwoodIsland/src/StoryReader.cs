@@ -364,3 +364,74 @@ public class ChoiceHandler
         return choice;
     }
 }
+
+public class StoryReaderEvent : UnityEngine.Events.UnityEvent<StoryReader> { }
+
+public class StoryReader
+{
+    public StoryReaderEvent onOpen = new StoryReaderEvent();
+    public StoryReaderEvent onClose = new StoryReaderEvent();
+    public StoryReaderEvent onStart = new StoryReaderEvent();
+    public StoryReaderEvent onRead = new StoryReaderEvent();
+    public StoryReaderEvent onEnd = new StoryReaderEvent();
+
+    public Story story;
+    public Dictionary<string, XmlNode> shortcuts = new Dictionary<string, XmlNode>();
+    XmlNode _telling;
+    bool _isReading;
+
+    public XmlNode telling { get { return _telling; } set { _telling = value; } }
+    public bool IsReading { get { return _isReading; } }
+
+    /// <summary> Opens the story at its saved telling, else at the root of its content. </summary>
+    public void Open(Story story)
+    {
+        this.story = story;
+        shortcuts.Clear();
+
+        XmlDocument content = Load(story.Content);
+        if (content != null)
+        {
+            foreach (XmlNode node in content.SelectNodes("//*[@id]"))
+            {
+                string id = node.Attributes["id"].Value;
+                if (!shortcuts.ContainsKey(id)) { shortcuts.Add(id, node); }
+            }
+        }
+
+        XmlDocument saved = Load(story.Telling);
+        _telling = saved != null ? saved.DocumentElement : (content != null ? content.DocumentElement : null);
+        _isReading = true;
+        onOpen.Invoke(this);
+    }
+
+    static XmlDocument Load(string xml)
+    {
+        if (string.IsNullOrEmpty(xml)) { return null; }
+        XmlDocument document = new XmlDocument();
+        document.XmlResolver = null;
+        document.LoadXml(xml);
+        return document;
+    }
+
+    public void Start() { onStart.Invoke(this); }
+
+    public void Read(XmlNode node)
+    {
+        _telling = node;
+        onRead.Invoke(this);
+    }
+
+    public void Save(XmlNode node)
+    {
+        if (story != null) { story.Telling = node != null ? node.OuterXml : null; }
+    }
+
+    public void End()
+    {
+        if (!_isReading) { return; }
+        _isReading = false;
+        onEnd.Invoke(this);
+        onClose.Invoke(this);
+    }
+}

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.Game;
 using DriftwoodIsland.Logic;
 using System.Collections.Generic;
 
@@ -30,11 +29,11 @@ public class StoryTester : MonoBehaviour
 		if(string.IsNullOrEmpty(locationId))
 			return;
 
-		if(PeopleView.Group.Count == 0)
+		if(Game.PeopleView.Group.Count == 0)
 			return;
 
 		// use first person
-		var people = new List<Person>{ PeopleView.Group.Get(0) };
+		var people = new List<Person>{ Game.PeopleView.Group.Get(0) };
 		var location = Collection.GetObject<Location>(locationId);
 		if(!string.IsNullOrEmpty(storyId))
 		{
@@ -53,8 +52,8 @@ public class StoryTester : MonoBehaviour
 			Work.SendAll();
 			Work.Rush(location);
 
-			PeopleView.Refresh();
-			ExploreView.Refresh();
+			Game.PeopleView.Refresh();
+			Game.ExploreView.Refresh();
 		}
 	}
 		

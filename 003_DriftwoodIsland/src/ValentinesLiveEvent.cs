@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Game;
+using static DriftwoodIsland.Game;
 
 using UnityEngine;
 using UnityEngine.Events;
@@ -41,12 +41,12 @@ public class ValentinesLiveEvent : LiveEventTrigger {
 			
 			Blacklist(locations ,true);
 			break;
-		case LiveEventState.Countdown:
+		case LiveEventState.Waiting:
 			
 			Blacklist(locations ,true);
 			
 			break;
-		case LiveEventState.Unlocked:
+		case LiveEventState.Active:
 			
 			Blacklist(locations ,false);
 

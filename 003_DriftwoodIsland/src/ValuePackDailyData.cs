@@ -301,12 +301,12 @@ public class ValuePackDailyData : ValuePackData
 		);
 
 		int randResourceIndex = 0;
-		randResourceIndex = rand.Next(0, resources.Count - 1);
+		randResourceIndex = rand.Next(0, resources.Count);
 
 		_currentPackData.resourceOneId = resources[randResourceIndex];
 		resources.RemoveAt(randResourceIndex);
 
-		randResourceIndex = rand.Next(0, resources.Count - 1);
+		randResourceIndex = rand.Next(0, resources.Count);
 
 		_currentPackData.resourceTwoId = resources[randResourceIndex];
 		resources.Clear();

@@ -34,7 +34,7 @@ public class ValuePackGemData : ValuePackData
         }
     };
 
-    private GemPackData _currentGemPack;
+    private GemPackData _currentGemPack = new GemPackData();
 
 	#region serialized
 

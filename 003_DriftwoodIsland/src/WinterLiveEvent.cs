@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using OblaVan;
-using OblaVan.Data;
-using OblaVan.Logic;
+using DriftwoodIsland;
+using DriftwoodIsland.Data;
 using UnityEngine;
 
 [Serializable]
@@ -153,14 +152,14 @@ public class WinterLiveEvent : LiveEventTrigger
     {
         if (yetiConditionKey == null)
             yetiConditionKey = Collection.GetObject<Key>(yetiCondition);
-        return yetiConditionKey != null && !yetiConditionKey.Amount.IsEmpty();
+        return yetiConditionKey != null && !yetiConditionKey.Amount.IsEmpty;
     }
 
     public bool HaveDragon()
     {
         if (dragonConditionKey == null)
             dragonConditionKey = Collection.GetObject<Key>(dragonCondition);
-        return dragonConditionKey != null && !dragonConditionKey.Amount.IsEmpty();
+        return dragonConditionKey != null && !dragonConditionKey.Amount.IsEmpty;
     }
 
     public override bool HasFogOfWar()

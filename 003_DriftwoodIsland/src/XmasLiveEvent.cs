@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using OblaVan.Data;
-using OblaVan.Logic;
+using DriftwoodIsland.Data;
 using UnityEngine;
 
 [Serializable]
@@ -32,8 +31,6 @@ public class XmasLiveEvent : LiveEventTrigger
     public string displayLocationId = "explore_palms";
 
     public string finalElf = "person_elf_10";
-
-    [NonSerialized] public XmasRewards rewards = new XmasRewards();
 
     protected override void UpdateState()
     {

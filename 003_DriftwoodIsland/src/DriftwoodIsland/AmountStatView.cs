@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 namespace DriftwoodIsland
 {
+	[RequireComponent(typeof(StatAnimator))]
 	public class AmountStatView : StatView
 	{
 		[SerializeField]

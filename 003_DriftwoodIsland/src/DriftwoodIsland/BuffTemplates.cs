@@ -8,7 +8,6 @@
  */
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIslandSerializer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,7 +126,7 @@ namespace DriftwoodIsland
       float skillCap = Mathf.Ceil(SkillCap() * SKILL_CAP_MULTIPLIER);
       int effectTime = MAX_SKILL_GAIN;
       List<SkillType> types = new List<SkillType>
-      { SkillType.Chop, SkillType.Mine, SkillType.Cook, SkillType.Fish };
+      { SkillType.Build, SkillType.Explore, SkillType.Fight, SkillType.Forage };
       // The skill is picked uniformly from the four types, independently of SkillCap, which always
       // reads Chop.
       Data.SkillType pearlType = types[UnityEngine.Random.Range(0, types.Count)];
@@ -201,10 +200,10 @@ namespace DriftwoodIsland
       string iconId = string.Empty;
       switch (skillModifier.Type)
       {
-        case SkillType.Chop: iconId = "consumables_buffbeadyellow"; break;
-        case SkillType.Fish: iconId = "consumables_buffbeadgreen"; break;
-        case SkillType.Mine: iconId = "consumables_buffbead_white"; break;
-        case SkillType.Cook: iconId = "consumables_buffbeadorange"; break;
+        case SkillType.Build: iconId = "consumables_buffbeadyellow"; break;
+        case SkillType.Forage: iconId = "consumables_buffbeadgreen"; break;
+        case SkillType.Explore: iconId = "consumables_buffbead_white"; break;
+        case SkillType.Fight: iconId = "consumables_buffbeadorange"; break;
 
       }
 
@@ -220,19 +219,19 @@ namespace DriftwoodIsland
       // for both.
       switch (skillModifier.Type)
       {
-        case SkillType.Chop:
+        case SkillType.Build:
           title = 142;
           description = 147;
           break;
-        case SkillType.Mine:
+        case SkillType.Explore:
           title = 143;
           description = 148;
           break;
-        case SkillType.Cook:
+        case SkillType.Fight:
           title = 144;
           description = 149;
           break;
-        case SkillType.Fish:
+        case SkillType.Forage:
           title = 145;
           description = 150;
           break;
@@ -727,7 +726,7 @@ namespace DriftwoodIsland
       {
         if (person.IsAvailable())
         {
-          max = Mathf.Max(person.MaxSkill(SkillType.Chop), max);
+          max = Mathf.Max(person.MaxSkill(SkillType.Build), max);
         }
       }
       return max;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.UI;
 using DG.Tweening;
 using PathologicalGames;
 using TMPro;
@@ -123,7 +122,7 @@ namespace DriftwoodIsland
         
         public void OnBuyClick()
         {
-            this.onBuy.Invoke(valuePackName);
+            this.onBuy.Invoke(ValuePackManager.instance.GetValuePackByName(valuePackName));
             Game.Navigation.Back(this.gameObject);
         }
 

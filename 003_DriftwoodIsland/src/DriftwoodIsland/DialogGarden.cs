@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using Game;
+using static DriftwoodIsland.Game;
 using PathologicalGames;
 using TinkerIsland.Game.Garden;
 
@@ -218,7 +218,7 @@ namespace DriftwoodIsland
 		void OnEssenceUnlock()
 		{
 			Collection.World.UseEssence = true;
-			ShopView.Refresh();
+			Game.ShopView.Refresh();
 		}
 		void OnSendEvent (string ID, Dictionary<string, object> DATA)
 		{
@@ -254,7 +254,7 @@ namespace DriftwoodIsland
 			return null;
 		}
 
-		public void OnLevelCompleted()
+		public void OnLevelCompleted(bool isLastLevel)
 		{
 			forceNextLevel = false;
 			Save();
@@ -308,7 +308,7 @@ namespace DriftwoodIsland
 
 			rewards.Clear();
 
-			PeopleView.AnimateBirds(birds, 1f);
+			Game.PeopleView.AnimateBirds(birds, 1f);
 			
 			if (essence == true)
 			{

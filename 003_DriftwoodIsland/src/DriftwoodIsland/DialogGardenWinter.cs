@@ -1,8 +1,8 @@
-using TinkerIsland.Game.GardenWinter;
+using TinkerIsland.Game.Garden;
 using DG.Tweening;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using Game;
+using static DriftwoodIsland.Game;
 using PathologicalGames;
 using System;
 using System.Collections;
@@ -235,7 +235,7 @@ namespace DriftwoodIsland
 		void OnEssenceUnlock()
 		{
 			Collection.World.UseEssence = true;
-			ShopView.Refresh();
+			Game.ShopView.Refresh();
 		}
 		void OnSendEvent (string ID, Dictionary<string, object> DATA)
 		{
@@ -347,7 +347,7 @@ namespace DriftwoodIsland
 
 			rewards.Clear();
 
-			PeopleView.AnimateBirds(birds, 1f);
+			Game.PeopleView.AnimateBirds(birds, 1f);
 			
 			if (essence == true)
 			{

@@ -1,7 +1,5 @@
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Logic.Skill;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using I2.Loc;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.UI;

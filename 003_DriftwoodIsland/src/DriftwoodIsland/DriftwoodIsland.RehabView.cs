@@ -1,6 +1,5 @@
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using I2.Loc;
 using PathologicalGames;
 using System;
 using System.Collections;
@@ -88,7 +87,7 @@ namespace DriftwoodIsland
             }
             else
             {
-                rushButton.rushType = RushType.FREE;
+                rushButton.rushType = RushType.Default;
             }
             rushButton.Rush = OnRush;
             rushButton.Calculate = OnCalculateRush;
@@ -126,7 +125,7 @@ namespace DriftwoodIsland
             var rehabs = modelGroup.VisibleModels;
             foreach (var rehab in rehabs)
             {
-                if (rehab != null && rehab.Assignment != null && rehab.Assignment.State == AssignmentState.USING)
+                if (rehab != null && rehab.Assignment != null && rehab.Assignment.State == AssignmentState.Working)
                 {
                     TimeSpan time = TimeSpan.FromSeconds(GlobalSettings.GetValue(GlobalSettings.Category.AD_HEAL_TIME));
                     rehab.Assignment.Start = rehab.Assignment.Start.Subtract(time);
@@ -279,17 +278,17 @@ namespace DriftwoodIsland
 
                     switch (Collection.CookBook.VersionOverride.RushType)
                     {
-                        case RushType.FREE:
+                        case RushType.Default:
                             {
                                 gemsCostModifier = ShopManager.instance.CalculateHealCost(model);
                             }
                             break;
-                        case RushType.FIXED:
+                        case RushType.Fixed:
                             {
                                 gemsCostModifier = ShopManager.instance.CalculateHealCost(model);
                             }
                             break;
-                        case RushType.HALF:
+                        case RushType.Half:
                             {
                                 gemsCostModifier = ShopManager.instance.CalculateHalfCost(model);
                             }

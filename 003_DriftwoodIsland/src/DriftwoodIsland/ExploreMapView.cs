@@ -278,16 +278,16 @@ namespace DriftwoodIsland
 			AchievementManager.TriggerEvent(EventTrigger.HAVE_FRIEND, null, friendList.Count, false);
 
 			foreach(FriendConnection friend in friendList) {
-				string exploreId = ExploreHelper.GenerateId(friend);
+				string exploreId = ExploreTemplates.GenerateId(friend);
 				FriendExplore fi = Collection.GetObject<FriendExplore>(exploreId);
 
 				if(friend.connection == ConnectionType.FACEBOOK)
 				{
 					if(fi == null) {
-						ExploreHelper.GenerateFriendExplore(friend);
+						ExploreTemplates.GenerateFriendExplore(friend);
 					}
 					else {
-						ExploreHelper.UpdateFriendExplore(fi);
+						ExploreTemplates.UpdateFriendExplore(fi);
 					}
 				}
 				else {
@@ -348,7 +348,7 @@ namespace DriftwoodIsland
 				if(connection.locations == null || connection.locations.Length == 0)
 					continue;
 
-				string id = ExploreHelper.GenerateId(connection);
+				string id = ExploreTemplates.GenerateId(connection);
 				FriendExplore friend = Collection.GetObject<FriendExplore>(id);
 				ExploreView view = null;
 
@@ -451,7 +451,7 @@ namespace DriftwoodIsland
 
 				if (friendList != null) {
 					friendConnection = friendList.Find(delegate(FriendConnection friend) {
-						return (ExploreHelper.GenerateId(friend) == model.Id);
+						return (ExploreTemplates.GenerateId(friend) == model.Id);
 					});
 				}
 

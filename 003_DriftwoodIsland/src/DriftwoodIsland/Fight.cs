@@ -21,6 +21,39 @@ namespace DriftwoodIsland
 		public string uid;
 		private float totalHealth;
 		private float totalAttack;
+
+		public static FightEvent onFightStart = new FightEvent();
+
+		/// <summary>
+		/// Reads a fight node: its enemy, the win and lose stories, and the attack and escape choices.
+		/// The story is saved at the fight, so it goes on from there.
+		/// </summary>
+		public static void Interpret(StoryReader reader, StoryWriter writer, ChoiceHandler handler)
+		{
+			Fight fight = new Fight();
+			fight.storyReader = reader;
+			fight.telling = reader.telling;
+			fight.win = fight.telling.SelectSingleNode("win/story");
+			fight.lose = fight.telling.SelectSingleNode("lose/story");
+			fight.location = reader.story.Location;
+			fight.people = reader.story.People != null ? reader.story.People.FindAll(x => x != null) : new List<Person>();
+			fight.uid = reader.story.Id;
+			fight.enemy = Enemy.Create(fight.telling);
+			fight.attack = handler.Create(Title(fight.telling, "attack", "Attack"), ChoiceType.Fight);
+			fight.escape = handler.Create(Title(fight.telling, "escape", "Escape"), ChoiceType.Escape);
+
+			reader.Save(fight.telling);
+			writer.PageQueue.Enqueue(() => { onFightStart.Invoke(fight); });
+		}
+
+		static string Title(XmlNode telling, string name, string fallback)
+		{
+			XmlNode node = telling.SelectSingleNode(name);
+			if (node == null) return fallback;
+			int i = 0;
+			if (node.Attributes["i18n"] != null) int.TryParse(node.Attributes["i18n"].Value, out i);
+			return i > 0 ? Localization.Get(i) : (string.IsNullOrEmpty(node.InnerText) ? fallback : node.InnerText);
+		}
 		
 		public FightState Start ()
 		{
@@ -36,7 +69,7 @@ namespace DriftwoodIsland
 			totalAttack = 0;
 			foreach (Person person in this.people)
 			{
-				totalAttack += person.FindSkill(SkillType.Attack).Current;
+				totalAttack += person.FindSkill(SkillType.Fight).Current;
 				totalHealth += person.Energy.Current;
 			}
 			
@@ -151,7 +184,7 @@ namespace DriftwoodIsland
 				Person person = people[i];
 				if(person.Energy.IsEmpty() == false)
 				{
-					currentValue += person.FindSkill(SkillType.Attack).Current;
+					currentValue += person.FindSkill(SkillType.Fight).Current;
 				}
 			}
 			return currentValue;

@@ -159,6 +159,9 @@ namespace DriftwoodIsland
         private static bool _isLoaded = false;
         public static bool IsLoaded { get { return _isLoaded; } }
 
+        // where each person last worked (location group), by person id
+        public static Dictionary<string, string> peopleLocations = new Dictionary<string, string>();
+
 		public static GameChangedEvent OnGameChanged = new GameChangedEvent();
         
 		[SerializeField]

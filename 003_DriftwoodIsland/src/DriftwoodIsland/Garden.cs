@@ -11,6 +11,17 @@ namespace DriftwoodIsland
 		public XmlNode telling;
 		public StoryReader storyReader;
 		private string data;
+
+		public static GardenEvent onGardenStart = new GardenEvent();
+
+		/// <summary> Reads a garden node and starts its minigame; the story is saved at the garden, so it goes on from there. </summary>
+		public static void Interpret(StoryReader reader, StoryWriter writer, ChoiceHandler handler)
+		{
+			Garden garden = new Garden(reader.telling);
+			garden.storyReader = reader;
+			reader.Save(garden.telling);
+			writer.PageQueue.Enqueue(() => { onGardenStart.Invoke(garden); });
+		}
 		
 		public Garden ( System.Xml.XPath.XPathNavigator navigator )
 		{

@@ -1,9 +1,7 @@
 using System;
 using TMPro;
 using UnityEngine;
-using UIBoxBitch;
 using UnityEngine.UI;
-using Localization;
 
 namespace DriftwoodIsland {
 	public class GemShopItemView : ShopItemView<Data.ShopItem> {
@@ -34,56 +32,56 @@ namespace DriftwoodIsland {
 			switch (model.Id) {
 				case "gem_shop_item_1":
 				icon.sprite = Data.Collection.GetIcon("gems_handful", Data.Collection.IconType.Id);
-				titleText.text = Localization.Localization.Get(190);
+				titleText.text = Localization.Get(190);
 					if (bestValue.gameObject.activeSelf) {
 						bestValue.gameObject.SetActive(false);
 					}
 				break;
 				case "gem_shop_item_2":
 				icon.sprite = Data.Collection.GetIcon("gems_bag", Data.Collection.IconType.Id);
-				titleText.text = Localization.Localization.Get(191);
+				titleText.text = Localization.Get(191);
 					if (bestValue.gameObject.activeSelf) {
 						bestValue.gameObject.SetActive(false);
 					}
 				break;
 				case "gem_shop_item_3":
 				icon.sprite = Data.Collection.GetIcon("gems_sack", Data.Collection.IconType.Id);
-				titleText.text = Localization.Localization.Get(192);
+				titleText.text = Localization.Get(192);
 					if (bestValue.gameObject.activeSelf) {
 						bestValue.gameObject.SetActive(false);
 					}
 				break;
 				case "gem_shop_item_4":
 				icon.sprite = Data.Collection.GetIcon("gems_bucket", Data.Collection.IconType.Id);
-				titleText.text = Localization.Localization.Get(193);
+				titleText.text = Localization.Get(193);
 					if (bestValue.gameObject.activeSelf) {
 						bestValue.gameObject.SetActive(false);
 					}
 				break;
 				case "gem_shop_item_5":
 				icon.sprite = Data.Collection.GetIcon("gems_box", Data.Collection.IconType.Id);
-				titleText.text = Localization.Localization.Get(194);
+				titleText.text = Localization.Get(194);
 					if (!bestValue.gameObject.activeSelf) {
 						bestValue.gameObject.SetActive(true);
 					}
 				break;
 				case "gem_shop_item_6":
 				icon.sprite = Data.Collection.GetIcon("gems_chest", Data.Collection.IconType.Id);
-				titleText.text = Localization.Localization.Get(195);
+				titleText.text = Localization.Get(195);
 					if (bestValue.gameObject.activeSelf) {
 						bestValue.gameObject.SetActive(false);
 					}
 				break;
 				case "gem_shop_item_7":
 				icon.sprite = Data.Collection.GetIcon("gems_safe", Data.Collection.IconType.Id);
-				titleText.text = Localization.Localization.Get(196);
+				titleText.text = Localization.Get(196);
 					if (bestValue.gameObject.activeSelf) {
 						bestValue.gameObject.SetActive(false);
 					}
 				break;
                 default:
                 icon.sprite = Data.Collection.GetIcon("gems_handful", Data.Collection.IconType.Id);
-                titleText.text = Localization.Localization.Get(190);
+                titleText.text = Localization.Get(190);
                     if (bestValue.gameObject.activeSelf) {
                         bestValue.gameObject.SetActive(false);
                     }
@@ -150,7 +148,7 @@ namespace DriftwoodIsland {
             }
 
             if( !isPriceTextSet )
-                priceText.text = Localization.Localization.Get(206);
+                priceText.text = Localization.Get(206);
         }
 
 		public override void Clear() {

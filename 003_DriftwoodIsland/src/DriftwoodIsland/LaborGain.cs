@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using GameData.IO;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIslandSerializer;
-using DriftwoodIsland.Persistence;
 
 namespace DriftwoodIsland
 {

@@ -3,11 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GameData.IO;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
-using DriftwoodIslandSerializer;
-using DriftwoodIsland.Persistence;
 
 namespace DriftwoodIsland
 {
@@ -34,6 +31,7 @@ namespace DriftwoodIsland
 			}
 			
 			lastLaborTick = Hourglass.ProjectedNow;
+			Save();
 		}
 		
 		public LaborTracking Save(){
@@ -45,6 +43,10 @@ namespace DriftwoodIsland
 				tracking.Start = gain.Start;
 			}else{
 				tracking.Start = lastLaborTick;
+			}
+			
+			if(Collection.World != null){
+				Collection.World.LaborTracking = tracking;
 			}
 			
 			return tracking;
@@ -92,6 +94,7 @@ namespace DriftwoodIsland
 			}
 			
 			tracking.Start = Hourglass.ProjectedNow;
+			lastLaborTick = tracking.Start;
 			
 			if(gain.Duration <= TimeSpan.Zero){
 				tracking.Production = null;
@@ -204,6 +207,8 @@ namespace DriftwoodIsland
 		
 		public override void Assign(Labor location, Person person)
 		{
+			// a labor unlocked since InitLabor gets its permanent job here
+			Work.AddPermanent(location);
 			Work.Add(location, person);
 			
 			Game.LaborView.Refresh();
@@ -222,19 +227,19 @@ namespace DriftwoodIsland
 			}
 			
 			if(location.Id != ForageManager.ADAMS_MEDICINE && person.Id == "person_weak_adam"){
-				Game.ForageView.HandleView.BounceBack();
+				Game.LaborView.HandleView.BounceBack();
 				Game.BubbleView.AddBubble(Localization.Get(722), Game.PeopleView.CurrentView.transform);
 				return false;
 			}
 			
-			Labor labor = Game.LaborView.CurrentModel;
+			Labor labor = location;
 			
 			if(!person.CanLabor(location))
 			{
-				if(person is Bird && labor.Type != LaborType.Aerial){
+				if(person is Bird && labor.Type != LaborType.Bird){
 					Game.BubbleView.AddBubble(Localization.Get(575), Game.PeopleView.CurrentView.transform);
 				}
-				else if(!(person is Bird) && labor.Type == LaborType.Aerial){
+				else if(!(person is Bird) && labor.Type == LaborType.Bird){
 					Game.BubbleView.AddBubble(Localization.Get(576), Game.PeopleView.CurrentView.transform);
 				}
 				Game.LaborView.HandleView.BounceBack();
@@ -278,6 +283,7 @@ namespace DriftwoodIsland
 			}
 			
 			Game.ResourcesView.Refresh(location.ItemModifier.Item as Resource);
+			Tick();
 			
 			base.DuringWork(location, people);
 		}

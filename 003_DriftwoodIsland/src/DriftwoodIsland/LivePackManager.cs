@@ -9,9 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DriftwoodIsland.Logic;
-using DriftwoodIsland.Serialization;
 using LivePackEvents;
-using Stores;
 
 namespace DriftwoodIsland
 {
@@ -390,9 +388,9 @@ namespace DriftwoodIsland
         bool TimeHasEnded(DateTime startTime)
         {
             TimeSpan deltaT = startTime - Hourglass.ProjectedNow;
-            if (timeLeft != deltaT.Seconds)
-                timeLeft = deltaT.Seconds;
-            if (deltaT.Seconds <= 0)
+            if (timeLeft != (int)deltaT.TotalSeconds)
+                timeLeft = (int)deltaT.TotalSeconds;
+            if (deltaT.TotalSeconds <= 0)
             {
                 ShowButton();
                 return true;
@@ -508,7 +506,7 @@ namespace DriftwoodIsland
                 if (!int.TryParse(member.priority, out tmpPriority))
                     tmpPriority = 0;
 
-                priorities.Add(member.id, tmpPriority);
+                priorities[member.id] = tmpPriority;
 
             }
 
@@ -533,7 +531,7 @@ namespace DriftwoodIsland
                 if (!int.TryParse(member.priority, out tmpPriority))
                     tmpPriority = 0;
 
-                priorities.Add(member.id, tmpPriority);
+                priorities[member.id] = tmpPriority;
 
             }
             lp.button = GetButton(FilterMembers(priorities));

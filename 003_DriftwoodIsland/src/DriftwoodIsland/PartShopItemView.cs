@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using Localization;
 using UnityEngine.UI;
 namespace DriftwoodIsland {
 	public class PartShopItemView : ShopItemView<Data.ShopItem> {

@@ -2,20 +2,10 @@ using System.Collections.Generic;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
 using UnityEngine;
+using PriceTag = DriftwoodIsland.Logic.ShopManager.PriceTag;
 
 namespace DriftwoodIsland
 {
-    [System.Serializable]
-    public struct PriceTag
-    {
-        public float value;
-
-        // fallback to display
-        public string text;
-
-        public Sprite icon;
-    }
-
     public static class PayUtil
     {
         // lazy lookup table for resources to gems conversion value
@@ -67,6 +57,7 @@ namespace DriftwoodIsland
             foreach (var modifier in modifiers)
             {
                 var rewardPrice = new PriceTag();
+                rewardPrice.mod = modifier;
 
                 var itemModifier = modifier as ItemModifier;
                 if (itemModifier is ItemModifier && itemModifier.Item is Key)
@@ -90,22 +81,22 @@ namespace DriftwoodIsland
                 {
                     switch (skillModifier.Type)
                     {
-                        case SkillType.Concentration:
+                        case SkillType.Explore:
                         {
                             rewardPrice.icon = Collection.GetIcon("exT");
                             break;
                         }
-                        case SkillType.Strength:
+                        case SkillType.Forage:
                         {
                             rewardPrice.icon = Collection.GetIcon("frT");
                             break;
                         }
-                        case SkillType.Perception:
+                        case SkillType.Build:
                         {
                             rewardPrice.icon = Collection.GetIcon("buT");
                             break;
                         }
-                        case SkillType.Resources:
+                        case SkillType.Fight:
                         {
                             rewardPrice.icon = Collection.GetIcon("fiT");
                             break;
@@ -235,7 +226,7 @@ namespace DriftwoodIsland
             var part = modifier.Item as Part;
             if (part is Part)
             {
-                var costGain = Game.ShopView.GetCostGainForObject(part);
+                var costGain = ShopManager.instance.GetCostGainForObject(part);
                 return costGain?.CostItemModifier;
             }
 
@@ -244,7 +235,7 @@ namespace DriftwoodIsland
 
         public static bool CanBuy(ItemModifier itemModifier)
         {
-            return Game.ShopView.CanBuy(itemModifier);
+            return ShopManager.instance.CanBuy(itemModifier);
         }
 
         public static Queue<ItemModifier> PurchaseQueue(ItemModifier input)
@@ -256,7 +247,7 @@ namespace DriftwoodIsland
         public static Queue<ItemModifier> PurchaseQueue(List<ItemModifier> input)
         {
             var inputs = new List<List<ItemModifier>>();
-            inputs.Add(input);
+            inputs.Add(new List<ItemModifier>(input));
 
             for (int i = 0; i < inputs.Count; i++)
             {
@@ -267,7 +258,7 @@ namespace DriftwoodIsland
                 {
                     if (!CanPay(item))
                     {
-                        var requiredModifier = RequiresToBuy(item);
+                        var requiredModifier = RequiresToBuy(item.Missing());
                         if (requiredModifier != null)
                         {
                             if (require == null)
@@ -377,6 +368,25 @@ namespace DriftwoodIsland
             costModifier.Current = -output;
 
             return costModifier;
+        }
+
+        // The resource amount that gems buy: CalculateCost's curve read backwards
+        public static float CalculateGain(int gems, string id)
+        {
+            var y = gems * ResourceFactor(id);
+            var i = 1;
+            while (i < gemRange.Count - 1 && y > gemRange[i])
+            {
+                i++;
+            }
+
+            return Mathf.Floor((y - gemRange[i - 1]) * (resourceRange[i] - resourceRange[i - 1]) / (gemRange[i] - gemRange[i - 1]) + resourceRange[i - 1]);
+        }
+
+        public static float ResourceFactor(string id)
+        {
+            float factor;
+            return resourceFactors.TryGetValue(id, out factor) ? factor : 1f;
         }
 
         public static ItemModifier CalculateRefill(ItemModifier modifier)

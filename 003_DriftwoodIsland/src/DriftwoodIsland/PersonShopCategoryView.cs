@@ -11,5 +11,9 @@ namespace DriftwoodIsland {
 		public RectTransform essenceContainer;
 		public RectTransform peopleContainer;
 		public RectTransform toyContainer;
+
+		public override RectTransform GetContainer(Data.ShopItemType type) {
+			return type == Data.ShopItemType.Essence ? essenceContainer : peopleContainer;
+		}
 	}
 }

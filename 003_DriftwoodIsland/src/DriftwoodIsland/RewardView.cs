@@ -81,13 +81,6 @@ namespace DriftwoodIsland{
             claimReward = null;
         }
         
-        private void ClaimXmas() {
-            claimReward.Item.Change(new Change {current = claimReward.Current}, ResourceChangeType.Gain, "Rewarded wideo");
-            AnimationSequence.AnimateIcon(claimReward.Item, Game.PeopleView.transform as RectTransform, XmasButton.instance.AnimationTarget, Mathf.Min(Mathf.Max((int) claimReward.Current, 1), 5), 1, 0, true);
-            AudioController.Play("reward_collect");
-            claimReward = null;
-        }
-
         public void OnClaimClick() {
             base.OnBackButtonClick();
         }

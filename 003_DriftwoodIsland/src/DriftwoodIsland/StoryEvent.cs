@@ -2,10 +2,6 @@ using DriftwoodIsland.Data;
 
 namespace DriftwoodIsland 
 {
-	public class StoryBlockEvent : UnityEngine.Events.UnityEvent<StoryBlock >
-	{
-	}
-	
 	public class StoryChoiceEvent : UnityEngine.Events.UnityEvent<StoryChoice >
 	{
 	}

@@ -21,6 +21,10 @@ namespace DriftwoodIsland
 		, Garden = 2048
 		, HuntEnd = 4096
 		, GrindEnd = 8192
+		, Ad = 16384
+		, NoIcon = 32768
+		, Disabled = 65536
+		, Default = 131072
 	}
 
 	[System.Flags]
@@ -31,20 +35,6 @@ namespace DriftwoodIsland
 		, PartShop = 2
 	}
 
-	[System.Serializable]
-	public struct StoryChoice
-	{
-		public XmlNode content;
-		public XmlNode next;
-		public ChoiceType type;
-		public string shortcut;
-		public string text;
-		public CostGain costGain;
-		public string uid;
-		public System.Action<StoryChoice> callback;
-		public object payload;
-	}
-	
 	[System.Serializable]
 	public struct StoryInteraction
 	{

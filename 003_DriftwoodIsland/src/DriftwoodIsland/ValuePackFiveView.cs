@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using DriftwoodIsland.Data;
-using DriftwoodIsland.UI;
 using DG.Tweening;
 using DriftwoodIsland.Logic;
 using PathologicalGames;
@@ -124,7 +123,7 @@ namespace DriftwoodIsland
         
         public void OnBuyClick()
         {
-            this.onBuy.Invoke(valuePackName);
+            this.onBuy.Invoke(ValuePackManager.instance.GetValuePackByName(valuePackName));
             Game.Navigation.Back(this.gameObject);
         }
 

@@ -117,7 +117,7 @@ namespace DriftwoodIsland
 
         public void OnBuyClick()
         {
-            this.onBuy.Invoke(this.valuePackName);
+            this.onBuy.Invoke(ValuePackManager.instance.GetValuePackByName(this.valuePackName));
             Game.Navigation.Back(this.gameObject);
         }
 

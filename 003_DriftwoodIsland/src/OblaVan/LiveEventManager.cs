@@ -1,11 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using OblaVan.Data;
+using DriftwoodIsland.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-namespace OblaVan
+namespace DriftwoodIsland
 {
     [Serializable]
     public class LiveEventManager : UIBehaviour
@@ -261,6 +261,12 @@ namespace OblaVan
 
                     /// Last give the player an updates source to work with
                     pc.UpdateTitleData();
+                }
+                else
+                {
+                    // no server: look again in a minute
+                    _isReady = true;
+                    yield return new WaitForSeconds(60f);
                 }
             }
         }

@@ -38,7 +38,8 @@ namespace DriftwoodIsland.Data {
         Item = 3,
         SpecialItem = 4,
         Collection = 5,
-        FlagCollection = 6
+        FlagCollection = 6,
+        Custom = 7
     }
 
     [ProtoContract(AsReferenceDefault=true)]
@@ -59,7 +60,9 @@ namespace DriftwoodIsland.Data {
         Collection = 13,
         PirateBig = 14,
         PirateSmall = 15,
-        FlagCollection = 16
+        FlagCollection = 16,
+        Blueprints = 17,
+        Parts = 18
     }
 
     [ProtoContract(AsReferenceDefault=true)]
@@ -109,14 +112,16 @@ namespace DriftwoodIsland.Data {
         Forage = 2,
         Build = 3,
         Consume = 4,
-        Fight = 5
+        Fight = 5,
+        count = 6
     }
 
     [ProtoContract(AsReferenceDefault=true)]
     public enum RushType {
         Default = 0,
         Half = 1,
-        All = 2
+        All = 2,
+        Fixed = 3
     }
 
     [ProtoContract(AsReferenceDefault=true)]
@@ -140,7 +145,8 @@ namespace DriftwoodIsland.Data {
         None = 0,
         Waiting = 1,
         Active = 2,
-        Ended = 3
+        Ended = 3,
+        Preview = 4
     }
 
     /// <summary>
@@ -217,7 +223,7 @@ namespace DriftwoodIsland.Data {
     }
 
     [ProtoContract(AsReferenceDefault=true)]
-    public class LaborTracking {
+    public partial class LaborTracking {
         [ProtoMember(1)] public DateTime Start { get; set; }
         [ProtoMember(2)] public DateTime End { get; set; }
 		/// <summary>
@@ -406,7 +412,7 @@ namespace DriftwoodIsland.Data {
 	/// Slot until code binds it again; SlotId is the member IBindable requires.
 	/// </summary>
 	[ProtoContract(AsReferenceDefault=true)]
-	public class Slot : Base, IBindable
+	public partial class Slot : Base, IBindable
 	{
         [ProtoMember(1)] public float PosX { get; set; }
         [ProtoMember(2)] public float PosY { get; set; }

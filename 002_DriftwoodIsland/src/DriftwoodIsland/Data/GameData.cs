@@ -19,7 +19,7 @@ namespace DriftwoodIsland.Data {
     /// entries.
     /// </summary>
     [ProtoContract(AsReferenceDefault = true)]
-    public class Base {
+    public partial class Base {
         [ProtoMember(1)]
         public string Id { get; set; }
 
@@ -94,7 +94,7 @@ namespace DriftwoodIsland.Data {
     // Modifiers
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Modifier {
+    public partial class Modifier {
         /// <summary>
         /// Every bound and percent starts at 0 and both target names start as null, so a new
         /// modifier is the empty range 0..0 with no target until its fields are set.
@@ -147,7 +147,7 @@ namespace DriftwoodIsland.Data {
     /// back as that subclass and not as a plain Item.
     /// </summary>
     [ProtoContract(AsReferenceDefault = true)]
-    public class ItemModifier : Modifier {
+    public partial class ItemModifier : Modifier {
         [ProtoMember(1, DynamicType = true)]
         public Item Item { get; set; }
     }
@@ -204,7 +204,7 @@ namespace DriftwoodIsland.Data {
     }
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Amount {
+    public partial class Amount {
         /// <summary>
         /// These are protected so that Health, Energy, ItemAmount and Skill share the same backing
         /// values. Min and Max write straight to them without any checks.
@@ -276,7 +276,7 @@ namespace DriftwoodIsland.Data {
     public class Energy : Amount {}
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class ItemAmount : Amount {
+    public partial class ItemAmount : Amount {
         /// <summary>
         /// The constructor also runs on read. A new or loaded ItemAmount therefore starts with
         /// Chance 1.0 until it is set or a stored value replaces it.
@@ -299,7 +299,7 @@ namespace DriftwoodIsland.Data {
     // Locations
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Location : Base {
+    public partial class Location : Base {
         /// <summary>
         /// Cost and Stories start empty, but DynamicCost has no initializer and is null unless it
         /// is assigned or read with entries.
@@ -388,7 +388,7 @@ namespace DriftwoodIsland.Data {
     /// shared by several Explore records and still be shared after loading.
     /// </summary>
     [ProtoContract(AsReferenceDefault = true)]
-    public class Explore : Location, IBindable {
+    public partial class Explore : Location, IBindable {
         [ProtoMember(1)]
         public Discover Discover { get; set; }
 
@@ -416,7 +416,7 @@ namespace DriftwoodIsland.Data {
     public class PirateExplore : Explore, IBindable {}
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Forage : Location {
+    public partial class Forage : Location {
         [ProtoMember(1)]
         public ItemAmount ItemAmount { get; set; }
     }
@@ -426,7 +426,7 @@ namespace DriftwoodIsland.Data {
     /// null.
     /// </summary>
     [ProtoContract(AsReferenceDefault = true)]
-    public class Build : Location, IBindable {
+    public partial class Build : Location, IBindable {
         [ProtoMember(2)]
         public Tier Tier { get; set; }
 
@@ -452,7 +452,7 @@ namespace DriftwoodIsland.Data {
     }
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Labor : Location {
+    public partial class Labor : Location {
         [ProtoMember(1)]
         public ItemModifier ItemModifier { get; set; }
 
@@ -479,7 +479,7 @@ namespace DriftwoodIsland.Data {
     }
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Rehab : Location {
+    public partial class Rehab : Location {
         [ProtoMember(1)]
         public int DeathCounter { get; set; }
     }
@@ -508,7 +508,7 @@ namespace DriftwoodIsland.Data {
     /// and reference tracking keeps that link after loading.
     /// </summary>
     [ProtoContract(AsReferenceDefault = true)]
-    public class Person : Base {
+    public partial class Person : Base {
         [ProtoMember(1)]
         public DescriptionInfo DescriptionInfo { get; set; }
 
@@ -593,7 +593,7 @@ namespace DriftwoodIsland.Data {
     }
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Want : Recipe {
+    public partial class Want : Recipe {
         [ProtoMember(1)]
         public Amount Amount { get; set; }
 
@@ -637,7 +637,7 @@ namespace DriftwoodIsland.Data {
     // Items
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Item : Base {
+    public partial class Item : Base {
         [ProtoMember(1)]
         public Amount Amount { get; set; }
 
@@ -805,7 +805,7 @@ namespace DriftwoodIsland.Data {
     // Properties
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Duration {
+    public partial class Duration {
         // TimeSpan
         [ProtoMember(1)]
         public int Days { get; set; }
@@ -825,7 +825,7 @@ namespace DriftwoodIsland.Data {
     }
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Skill : Amount {
+    public partial class Skill : Amount {
         /// <summary>
         /// IsRequired makes Type always written, even when it holds the enum's zero value, so every
         /// loaded Skill has an explicit type.
@@ -874,7 +874,7 @@ namespace DriftwoodIsland.Data {
     }
 
     [ProtoContract(AsReferenceDefault = true)]
-    public class Map : Base {
+    public partial class Map : Base {
         // Contains Slot Locations
         public Map() {
             // The dictionaries are created here, before stored entries are read in. On load they

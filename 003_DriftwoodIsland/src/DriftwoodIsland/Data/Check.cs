@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Purchasing;
 using System.Xml;
 using System.Collections.Generic;
 using System;
@@ -9,23 +8,33 @@ using DriftwoodIsland.Logic;
 
 namespace DriftwoodIsland.Data
 {
-	public class Check
+	/// <summary>
+	/// A want's check: every condition in its check element must hold, tested on the objects its
+	/// filter picks (Filter) from the origin (Commands.Origin while it runs).
+	/// </summary>
+	public static class Check
 	{
-		bool check = true;
+		// lowest location progress a locationProgress condition read in this parse
+		static float progress = 1;
 
-		public Check ()
+		public static CheckInfo Parse(string xml, Base origin)
 		{
+			Base temp = Commands.Origin;
+			if (origin != null)
+			{
+				Commands.Origin = origin;
+			}
+			progress = 1;
 
+			bool result = Parse(DriftwoodIsland.Data.Collection.Factory.CreateXMLReader(xml));
+
+			Commands.Origin = temp;
+			return new CheckInfo { canTrigger = result, progress = progress };
 		}
 
-		public bool Parse(string xml)
+		static bool Parse(XmlReader reader)
 		{
-			return Parse(DriftwoodIsland.Data.Collection.Factory.CreateXMLReader(xml));
-		}
-
-		public bool Parse(XmlReader reader)
-		{
-			check = true;
+			bool check = true;
 			while (reader.Read()) 
 			{
 				if (reader.NodeType == XmlNodeType.Element && reader.Name == "check") 
@@ -58,13 +67,13 @@ namespace DriftwoodIsland.Data
 							check = check && CheckLocationFull(readerStr);
 							break;
 						case "locationForaged":
-							check = check && CheckLocationFull(readerStr);
+							check = check && CheckLocationEmpty(readerStr);
 							break;
 						case "locationBuilt":
 							check = check && CheckLocationFull(readerStr);
 							break;
 						case "locationConsumed":
-							check = check && CheckLocationFull(readerStr);
+							check = check && CheckLocationEmpty(readerStr);
 							break;
 						case "locationBusy":
 							check = check && CheckLocationBusy(readerStr);
@@ -136,7 +145,7 @@ namespace DriftwoodIsland.Data
 			return check;
 		}
 
-		bool CheckMemory(string xml, bool test)
+		static bool CheckMemory(string xml, bool test)
 		{
 			XmlReader reader = Collection.Factory.CreateXMLReader(xml);
 			reader.Read();
@@ -158,7 +167,7 @@ namespace DriftwoodIsland.Data
 		}
 
 
-		bool CheckSocial(string xml)
+		static bool CheckSocial(string xml)
 		{
 			// Check if the user is logged in to a social network
 			bool test = false;
@@ -185,7 +194,7 @@ namespace DriftwoodIsland.Data
 			return test;
 		}
 
-		bool CheckYounger(string xml)
+		static bool CheckYounger(string xml)
 		{
 			XmlReader reader = Collection.Factory.CreateXMLReader(xml);
 			Duration duration = Collection.Factory.CreateDuration(reader);
@@ -207,7 +216,7 @@ namespace DriftwoodIsland.Data
 			return true;	
 		}
 
-		bool CheckOlder(string xml)
+		static bool CheckOlder(string xml)
 		{
 			XmlReader reader = Collection.Factory.CreateXMLReader(xml);
 			Duration duration = Collection.Factory.CreateDuration(reader);
@@ -227,7 +236,7 @@ namespace DriftwoodIsland.Data
 			return true;			
 		}
 
-		bool CheckNumOfUse(string xml)
+		static bool CheckNumOfUse(string xml)
 		{
 
 			List<Base> bases = Collection.Filter.Parse(xml, Commands.Origin);
@@ -264,7 +273,7 @@ namespace DriftwoodIsland.Data
 			return test;
 		}
 
-		bool CheckItemAmount(string xml)
+		static bool CheckItemAmount(string xml)
 		{
 			XmlReader reader = Collection.Factory.CreateXMLReader(xml);
 			reader.Read();
@@ -284,12 +293,12 @@ namespace DriftwoodIsland.Data
 			return (item.Amount.Current >= max);
 		}
 
-		bool Exists(string xml)
+		static bool Exists(string xml)
 		{
 			return true;
 		}
 
-		bool CheckChance(string xml)
+		static bool CheckChance(string xml)
 		{
 			bool test = true;
 			float chanceRoll = UnityEngine.Random.value;
@@ -299,7 +308,7 @@ namespace DriftwoodIsland.Data
 
 
 
-		bool CheckLME(float target, string xml)
+		static bool CheckLME(float target, string xml)
 		{
 
 			XmlReader reader = Collection.Factory.CreateXMLReader(xml);
@@ -311,7 +320,7 @@ namespace DriftwoodIsland.Data
 
 		}
 
-		bool CheckLME(float target, XmlReader reader)
+		static bool CheckLME(float target, XmlReader reader)
 		{
 			float less = -1;
 			float more = -1;
@@ -341,7 +350,7 @@ namespace DriftwoodIsland.Data
 		}
 
 
-		bool CheckUnlocked(string xml)
+		static bool CheckUnlocked(string xml)
 		{
 			List<Base> bases = Collection.Filter.Parse(xml, Commands.Origin);
 
@@ -356,7 +365,7 @@ namespace DriftwoodIsland.Data
 			return true;
 		}
 
-		bool CheckLocked(string xml)
+		static bool CheckLocked(string xml)
 		{
 
 
@@ -373,7 +382,7 @@ namespace DriftwoodIsland.Data
 			return true;
 		}
 
-		bool CheckLocationProgress(string xml)
+		static bool CheckLocationProgress(string xml)
 		{
 			
 
@@ -390,6 +399,7 @@ namespace DriftwoodIsland.Data
 				{
 					Location l = bases[i] as Location;
 					float prog = l.Amount.Progress();
+					progress = Mathf.Min(progress, prog);
 
 
 					bool test = CheckLME(prog, xml);
@@ -403,7 +413,7 @@ namespace DriftwoodIsland.Data
 			return true;
 		}
 
-		bool CheckLocationComplete(string xml)
+		static bool CheckLocationComplete(string xml)
 		{
 
 
@@ -429,7 +439,7 @@ namespace DriftwoodIsland.Data
 
 		}
 
-		bool CheckLocationFull(string xml)
+		static bool CheckLocationFull(string xml)
 		{
 			List<Base> bases = Collection.Filter.Parse(xml, Commands.Origin);
 
@@ -450,7 +460,7 @@ namespace DriftwoodIsland.Data
 
 		}
 
-		bool CheckLocationEmpty(string xml)
+		static bool CheckLocationEmpty(string xml)
 		{
 			List<Base> bases = Collection.Filter.Parse(xml, Commands.Origin);
 
@@ -471,7 +481,7 @@ namespace DriftwoodIsland.Data
 
 		}
 
-		bool CheckLocationBusy(string xml)
+		static bool CheckLocationBusy(string xml)
 		{
 			
 
@@ -499,7 +509,7 @@ namespace DriftwoodIsland.Data
 
 
 
-		bool CheckPersonEnergy(string xml)
+		static bool CheckPersonEnergy(string xml)
 		{
 
 
@@ -549,7 +559,7 @@ namespace DriftwoodIsland.Data
 		}
 
 
-		bool CheckPersonHealth(string xml)
+		static bool CheckPersonHealth(string xml)
 		{
 
 
@@ -598,7 +608,7 @@ namespace DriftwoodIsland.Data
 			return true;
 		}
 
-		bool CheckPersonDead(string xml)
+		static bool CheckPersonDead(string xml)
 		{
 
 
@@ -625,7 +635,7 @@ namespace DriftwoodIsland.Data
 			return true;
 		}
 
-		bool CheckPersonAlive(string xml)
+		static bool CheckPersonAlive(string xml)
 		{
 
 
@@ -652,7 +662,7 @@ namespace DriftwoodIsland.Data
 			return true;
 		}
 
-		bool CheckPersonTogether(string xml)
+		static bool CheckPersonTogether(string xml)
 		{
 			XmlReader reader = Collection.Factory.CreateXMLReader(xml);
 			reader.Read();
@@ -702,7 +712,7 @@ namespace DriftwoodIsland.Data
 			return test;
 		}
 
-		bool CheckPersonApart(string xml)
+		static bool CheckPersonApart(string xml)
 		{
 			XmlReader reader = Collection.Factory.CreateXMLReader(xml);
 			reader.Read();
@@ -752,26 +762,26 @@ namespace DriftwoodIsland.Data
 			return test;
 		}
 
-		bool CheckPersonExplored(string xml)
+		static bool CheckPersonExplored(string xml)
 		{
 
 
 			return true;
 		}
 
-		bool CheckPersonBuilt(string xml)
+		static bool CheckPersonBuilt(string xml)
 		{
 
 			return true;
 		}
 
-		bool CheckPersonForaged(string xml)
+		static bool CheckPersonForaged(string xml)
 		{
 
 			return true;
 		}
 
-		bool CheckPersonConsumed(string xml)
+		static bool CheckPersonConsumed(string xml)
 		{
 
 

@@ -36,6 +36,7 @@ namespace DriftwoodIsland.Data
         /// </summary>
         private SaveLoad _saveLoad;
         private Factory _factory;
+        private Filter _filter;
         private GameData _gameData;
         private CookBook _cookBook;
         private Dictionary<string, Sprite> _sprites;
@@ -44,6 +45,7 @@ namespace DriftwoodIsland.Data
         public Collection ()
         {
             _factory = new Factory ();
+            _filter = new Filter ();
             _gameData = new GameData ();
             _cookBook = new CookBook ();
             _saveLoad = new SaveLoad ();
@@ -115,6 +117,12 @@ namespace DriftwoodIsland.Data
             }
         }
 
+        public static bool IsLoaded{
+            get {
+                return IsGameDataLoaded;
+            }
+        }
+
         public static bool IsCookBookLoaded{
             get {
                 return Instance.isCookBookLoaded;
@@ -147,6 +155,12 @@ namespace DriftwoodIsland.Data
         public static Factory Factory {
             get{
                 return Instance._factory;
+            }
+        }
+
+        public static Filter Filter {
+            get{
+                return Instance._filter;
             }
         }
         #endregion
@@ -251,7 +265,6 @@ namespace DriftwoodIsland.Data
                 if(Instance.CompletedTriggers != null)
                     Instance.CompletedTriggers.Clear();
                 Instance._cookBook = value;
-                var temp = SaveLoad.DeepClone<Dictionary<int, Want>>(Instance._cookBook.Wants);
                 Instance._originalWantsAmounts = new Dictionary<string, Amount>();
                 foreach(var wantItem in Instance._cookBook.Wants) {
                     Instance._originalWantsAmounts.Add(wantItem.Value.Id, SaveLoad.DeepClone<Amount>(wantItem.Value.Amount));
@@ -565,6 +578,32 @@ namespace DriftwoodIsland.Data
             return obj;
         }
 
+        public static T GetObject<T> (string id) where T : Base {
+            return GetObject (id) as T;
+        }
+
+        /// <summary>
+        /// The group's objects of type T (an empty list when there is no such group).
+        /// </summary>
+        public static List<T> GetGroup<T> (string id) where T : Base {
+            return GetGroup<T> (id, true);
+        }
+
+        /// <summary>
+        /// With filter, the group's objects of type T (empty when there is no group); without, the
+        /// group itself (the stored list as Base, else each entry as T), or null when missing.
+        /// </summary>
+        public static List<T> GetGroup<T> (string id, bool filter) where T : Base {
+            var group = GetGroup (id);
+            if (filter) {
+                return group == null ? new List<T> () : group.OfType<T> ().ToList ();
+            }
+            if (group == null) {
+                return null;
+            }
+            return group as List<T> ?? group.ConvertAll (x => x as T);
+        }
+
         public static List<Base> GetGroup (string id){
             List<Base> group = null;
 
@@ -597,8 +636,7 @@ namespace DriftwoodIsland.Data
 
         private static void RemoveFromGroup<T> (string groupId, T obj) where T : Base  {
             var group = GetGroup<T>(groupId, false);
-            group.Remove (obj);
-            if (group != null && group.Count == 0) {
+            if (group != null && group.Remove (obj) && group.Count == 0) {
                 RemoveGroup<T> (groupId);
             }
         }
@@ -696,6 +734,10 @@ namespace DriftwoodIsland.Data
                 }
             }
             return result;
+        }
+
+        public static List<Want> GetWants (string trigger) {
+            return GetWantsFromTrigger (trigger);
         }
 
         public static List<Want> GetWantsFromCompletedTrigger (string trigger) {

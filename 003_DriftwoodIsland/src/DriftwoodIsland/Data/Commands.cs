@@ -50,8 +50,8 @@ namespace DriftwoodIsland.Data
 
 			rehab.Duration.Countdown(TimeSpan.FromMilliseconds(milliseconds));
 
-			Collection.Work.Add(rehab, person);
-			Collection.Work.Send(rehab);
+			DriftwoodIsland.Data.Work.Add(rehab, person);
+			DriftwoodIsland.Data.Work.Send(rehab);
 			
 			Game.RehabView.Refresh();
 			AnalyticsManager.SendEvent("death", new Dictionary<string, object>()
@@ -105,11 +105,11 @@ namespace DriftwoodIsland.Data
 				return ;
 			}
 			
-			bool condition = Collection.Check.Parse(want.Content);
+			bool condition = Check.Parse(want.Content, Origin).canTrigger;
 				
 			if(condition)
 			{
-				Collection.Gain.Parse(want.Content);
+				Gain.Parse(want.Content);
 				
 				Change valueChange = new Change();
 				valueChange.current = -1;
@@ -267,7 +267,7 @@ namespace DriftwoodIsland.Data
 			// create and apply progress change to search bar
 			for(int i = 0; i < people.Count; i++)
 			{
-				Change newProgress = people[i].FindSkill( SkillType.EXPLORE ).Work();
+				Change newProgress = people[i].FindSkill( SkillType.Explore ).Work();
 
 				// apply change to explore/search progress bar
 				location.Amount.Change ( newProgress );
@@ -320,7 +320,7 @@ namespace DriftwoodIsland.Data
 			// create and apply progress change to forage progress bar
 			for(int i = 0; i < people.Count; i++)
 			{
-				Change newProgress = people[i].FindSkill( SkillType.FORAGE ).Work();
+				Change newProgress = people[i].FindSkill( SkillType.Forage ).Work();
 
 				// apply change to location progress bar
 				location.Amount.Change ( newProgress );
@@ -449,7 +449,7 @@ namespace DriftwoodIsland.Data
 		{
 			for(int i = 0; i < people.Count; i++)
 			{
-				Change newProgress = people[i].FindSkill( SkillType.BUILD ).Work();
+				Change newProgress = people[i].FindSkill( SkillType.Build ).Work();
 
 				// apply change to build progress bar
 				location.Amount.Change ( newProgress );
@@ -462,7 +462,7 @@ namespace DriftwoodIsland.Data
 				                                location.Id : location.Generated), "build", "build complete");
 				AchievementManager.TriggerEvent(EventTrigger.COMPLETE_BUILD, location.Group);
 
-				if(location.Tier.Category == BuildCategory.TOOLS)
+				if(location.Tier.Category == BuildCategory.Tool)
 				{
 					AchievementManager.TriggerEvent(EventTrigger.BUILD_TOOL);
 				}
@@ -499,13 +499,13 @@ namespace DriftwoodIsland.Data
 			if(location.Amount.IsFull())
 			{
 				// remove blueprints that can not be upgraded
-				if(location.Tier.Category == BuildCategory.BLUEPRINTS)
+				if(location.Tier.Category == BuildCategory.Blueprints)
 				{
 					Collection.RemoveObject(location);
 				}
 
 				// remove parts that have been used on other locations
-				if(location.Tier.Category == BuildCategory.PARTS)
+				if(location.Tier.Category == BuildCategory.Parts)
 				{
 					Collection.RemoveObject(location);
 				}
@@ -568,11 +568,11 @@ namespace DriftwoodIsland.Data
 				{
 					for(int i = 0; i < assigned.Count; i++)
 					{
-						Collection.Work.Remove(fromLabor, assigned[i]);
+						DriftwoodIsland.Data.Work.Remove(fromLabor, assigned[i]);
 					}
 				}
 				
-				Collection.Work.RemovePermanent(fromLabor);
+				DriftwoodIsland.Data.Work.RemovePermanent(fromLabor);
 
 				fromLabor.Lock();	// lock current labor
 				toLabor.Unlock();	// unlock upgraded labor
@@ -583,14 +583,14 @@ namespace DriftwoodIsland.Data
 					toLabor.CreationTime = fromLabor.CreationTime;
 				}
 				
-				Collection.Work.AddPermanent(toLabor);
+				DriftwoodIsland.Data.Work.AddPermanent(toLabor);
 				
 				// reassign back to upgraded labor
 				if(assigned != null)
 				{
 					for(int i = 0; i < assigned.Count; i++)
 					{
-						Collection.Work.Add(toLabor, assigned[i]);
+						DriftwoodIsland.Data.Work.Add(toLabor, assigned[i]);
 					}
 				}
 

@@ -7,9 +7,13 @@ using UnityEngine.SocialPlatforms;
 
 namespace DriftwoodIsland.Data
 {
-    public class Gain
+    /// <summary>
+    /// A want's or a choice's gain: runs each command in the xml on the objects its filter picks
+    /// from the origin (Commands.Origin).
+    /// </summary>
+    public static class Gain
     {
-        List<string> commands = new List<string>(new string[] 
+        static List<string> commands = new List<string>(new string[] 
         {
             "unlock",
             "lock",
@@ -31,13 +35,30 @@ namespace DriftwoodIsland.Data
             "removeMemory"
         });
 
-        public bool IsNew = true;
+        public static bool IsNew = true;
 
-        public Gain()
+        // the progress a want was checked at, given to the stories it starts
+        static float progress = 1;
+
+        /// <summary>
+        /// Gains a want whose check passed, from the origin it was checked with.
+        /// </summary>
+        public static void Parse(TriggeredWant triggered)
         {
+            Base temp = Commands.Origin;
+            if (triggered.origin != null)
+            {
+                Commands.Origin = triggered.origin;
+            }
+            progress = triggered.checkInfo.progress;
+
+            Parse(triggered.want.Content);
+
+            progress = 1;
+            Commands.Origin = temp;
         }
 
-        public void Parse(string xml)
+        public static void Parse(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
 
@@ -72,7 +93,34 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainAddMemory(string xml)
+        /// <summary>
+        /// The energy modifiers a gain gives (its energyModifier elements).
+        /// </summary>
+        public static List<EnergyModifier> FindEnergyModifiers(string xml)
+        {
+            List<EnergyModifier> result = new List<EnergyModifier>();
+            XmlReader reader = Collection.Factory.CreateXMLReader(xml);
+            while (reader.ReadToFollowing("energyModifier"))
+            {
+                result.Add(Collection.Factory.CreateEnergyModifier(reader.ReadSubtree()));
+            }
+            reader.Close();
+            return result;
+        }
+
+        public static List<SkillModifier> FindSkillModifiers(string xml)
+        {
+            List<SkillModifier> result = new List<SkillModifier>();
+            XmlReader reader = Collection.Factory.CreateXMLReader(xml);
+            while (reader.ReadToFollowing("skillModifier"))
+            {
+                result.Add(Collection.Factory.CreateSkillModifier(reader.ReadSubtree()));
+            }
+            reader.Close();
+            return result;
+        }
+
+        private static void GainAddMemory(string xml)
         {
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
@@ -87,7 +135,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainRemoveMemory(string xml)
+        private static void GainRemoveMemory(string xml)
         {
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
@@ -100,17 +148,17 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainSupport(string xml)
+        private static void GainSupport(string xml)
         {
             Application.OpenURL("mailto:support@islandstudio.example?subject=Feedback%20Tinker%20Island");
         }
 
-        private void GainInviteFriends(string xml)
+        private static void GainInviteFriends(string xml)
         {
             SocialManager.GetConnection<FacebookConnection>().InviteFriends();
         }
 
-        private void GainLikePage(string xml)
+        private static void GainLikePage(string xml)
 		{
             //GA stats
             AnalyticsManager.SendEvent("social_event", new Dictionary<string,object>() { { "context", "FB like page"} });
@@ -118,7 +166,7 @@ namespace DriftwoodIsland.Data
             Application.OpenURL(string.Format("fb://page/{0}", "YOUR_FACEBOOK_PAGE_ID"));
         }
 
-        private void GainRateApp(string xml)
+        private static void GainRateApp(string xml)
         {
             //GA stats
             AnalyticsManager.SendEvent("social_event", new Dictionary<string,object>() { { "context", "Rate App"} });
@@ -126,7 +174,7 @@ namespace DriftwoodIsland.Data
             Application.OpenURL(string.Format("market://details?id={0}", Application.bundleIdentifier));
         }
 
-        private void GainLogin(string xml)
+        private static void GainLogin(string xml)
         {
             XmlNode node = Collection.Factory.CreateXmlDocument(xml);
             node = node.FirstChild; // skip main node
@@ -151,7 +199,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainWorld(string xml)
+        private static void GainWorld(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
@@ -204,7 +252,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainUpgrade(string xml)
+        private static void GainUpgrade(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
@@ -228,7 +276,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainUnlock(string xml)
+        private static void GainUnlock(string xml)
         {
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
 
@@ -319,7 +367,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainLock(string xml)
+        private static void GainLock(string xml)
         {
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
 
@@ -337,7 +385,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainStory(string xml)
+        private static void GainStory(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
@@ -352,6 +400,7 @@ namespace DriftwoodIsland.Data
             }
 
             Story story = b as Story;
+            story.Progress = Mathf.Min(story.Progress, progress);
             if (Commands.Origin is Location)
             {
                 Location loc = Commands.Origin as Location;
@@ -367,14 +416,14 @@ namespace DriftwoodIsland.Data
 
             if (Collection.AddStory(story.Id, story))
             {
-                story.Location.AddStory(story);
+                LocationExtension.AddStory(story.Location, story);
             }
 
             //GA stats
             AnalyticsManager.SendEvent("story_start", new Dictionary<string, object>() { { "story_id", story.Id } });
         }
 
-        private void GainItemModifier(string xml)
+        private static void GainItemModifier(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
@@ -415,7 +464,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainSkillModifier(string xml)
+        private static void GainSkillModifier(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
@@ -439,7 +488,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainEnergyModifier(string xml)
+        private static void GainEnergyModifier(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
@@ -465,7 +514,7 @@ namespace DriftwoodIsland.Data
             AnimationSequence.Add(Game.PeopleView.RefreshDelay());
         }
 
-        private void GainItemAmountModifier(string xml)
+        private static void GainItemAmountModifier(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
@@ -495,7 +544,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void GainDurationModifier(string xml)
+        private static void GainDurationModifier(string xml)
         {
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();

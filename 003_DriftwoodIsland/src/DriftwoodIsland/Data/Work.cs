@@ -1,16 +1,20 @@
 using System;
 using System.Collections.Generic;
 using DriftwoodIsland.Logic;
+using UnityEngine.Events;
 
 namespace DriftwoodIsland.Data
 {
-    public class Work
+    /// <summary>
+    /// The jobs: a Duration assignment runs from Send to its end and completes once; a Permanent
+    /// one (labor) completes and starts again every tick. A completed job goes to
+    /// OnAssignmentComplete, where the location managers do its work.
+    /// </summary>
+    public static class Work
     {
-        public Work()
-        {
-        }
+        public static UnityEvent<Assignment> OnAssignmentComplete = new UnityEvent<Assignment>();
 
-        public void Tick()
+        public static void Tick()
         {
             if (Collection.GameData.Assignments == null || Collection.GameData.Assignments.Count == 0) return;
 
@@ -21,17 +25,17 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void TickAssignment(Assignment assignment)
+        private static void TickAssignment(Assignment assignment)
         {
             switch (assignment.Type)
             {
-                case AssignmentType.Action:
+                case AssignmentType.Duration:
                     {
                         switch (assignment.State)
                         {
-                            case AssignmentState.NoWorker: break;
-                            case AssignmentState.WaitingForWorker: break;
-                            case AssignmentState.Progress:
+                            case AssignmentState.None: break;
+                            case AssignmentState.Queue: break;
+                            case AssignmentState.Working:
 
                                 double progress = BaseExtension.Progress(assignment);
                                 BaseExtension.Progress(assignment, progress);
@@ -41,7 +45,7 @@ namespace DriftwoodIsland.Data
                         }
                         break;
                     }
-                case AssignmentType.Fixed:
+                case AssignmentType.Permanent:
                     {
                         assignment.End = Hourglass.ProjectedNow;
                         End(assignment);
@@ -50,7 +54,7 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private Assignment FindAssignment(Location location)
+        public static Assignment Find(Location location)
         {
             for (int i = 0; i < Collection.GameData.Assignments.Count; i++)
             {
@@ -59,7 +63,7 @@ namespace DriftwoodIsland.Data
             return null;
         }
 
-        private Assignment FindAssignment(Person person)
+        public static Assignment Find(Person person)
         {
             for (int i = 0; i < Collection.GameData.Assignments.Count; i++)
             {
@@ -71,13 +75,13 @@ namespace DriftwoodIsland.Data
             return null;
         }
 
-        private void Begin(Assignment assignment)
+        private static void Begin(Assignment assignment)
         {
             switch (assignment.Type)
             {
-                case AssignmentType.Action:
+                case AssignmentType.Duration:
 
-                    if (assignment.State != AssignmentState.WaitingForWorker) return;
+                    if (assignment.State != AssignmentState.Queue) return;
                     assignment.Start = Hourglass.ProjectedNow;
 
                     Forage f = assignment.Location as Forage;
@@ -93,11 +97,11 @@ namespace DriftwoodIsland.Data
 
                     assignment.End = assignment.Start.Add(duration);
                     assignment.Progress = 0;
-                    assignment.State = AssignmentState.Progress;
+                    assignment.State = AssignmentState.Working;
 
                     break;
 
-                case AssignmentType.Fixed:
+                case AssignmentType.Permanent:
 
                     assignment.Start = Hourglass.ProjectedNow;
 
@@ -105,39 +109,39 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        private void End(Assignment assignment)
+        private static void End(Assignment assignment)
         {
             if (assignment == null) return;
 
             switch (assignment.Type)
             {
-                case AssignmentType.Action:
+                case AssignmentType.Duration:
                     {
-                        Commands.Work(assignment);
+                        OnAssignmentComplete.Invoke(assignment);
                         Remove(assignment);
                         break;
                     }
-                case AssignmentType.Fixed:
+                case AssignmentType.Permanent:
                     {
-                        Commands.Work(assignment);
+                        OnAssignmentComplete.Invoke(assignment);
                         Begin(assignment);
                         break;
                     }
             }
         }
 
-        public void AddPermanent(Location location)
+        public static void AddPermanent(Location location)
         {
-            Assignment assignment = FindAssignment(location);
+            Assignment assignment = Find(location);
 
             if (assignment == null)
             {
                 assignment = new Assignment();
-                assignment.Type = AssignmentType.Fixed;
+                assignment.Type = AssignmentType.Permanent;
                 Collection.GameData.Assignments.Add(assignment);
 
 
-                assignment.State = AssignmentState.NoWorker;
+                assignment.State = AssignmentState.None;
                 location.Assignment = assignment;
                 assignment.Location = location;
                 assignment.Start = Hourglass.ProjectedNow;
@@ -145,9 +149,9 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        public void RemovePermanent(Location location)
+        public static void RemovePermanent(Location location)
         {
-            Assignment assignment = FindAssignment(location);
+            Assignment assignment = Find(location);
             if (assignment != null)
             {
                 // remove reverences
@@ -159,22 +163,28 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        public void Add(Location location, Person person)
+        public static void Add(Location location, Person person)
         {
-            Assignment assignment = FindAssignment(location);
+            Assignment assignment = Find(location);
             if (assignment == null)
             {
                 assignment = new Assignment();
-                assignment.Type = AssignmentType.Action;
+                assignment.Type = AssignmentType.Duration;
                 Collection.GameData.Assignments.Add(assignment);
 
                 
-                assignment.State = AssignmentState.WaitingForWorker;
+                assignment.State = AssignmentState.Queue;
                 location.Assignment = assignment;
                 assignment.Location = location;
                 assignment.People = null;
             }
-            assignment.State = AssignmentState.WaitingForWorker;
+            assignment.State = AssignmentState.Queue;
+
+            // a person works at one place: leave the one before
+            if (person.Assignment != null && person.Assignment != assignment && person.Assignment.Location != null)
+            {
+                Remove(person.Assignment.Location, person);
+            }
             person.Assignment = assignment;
 
             if (assignment.People == null) assignment.People = new List<Person>();
@@ -190,9 +200,9 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        public void Remove(Location location, Person person)
+        public static void Remove(Location location, Person person)
         {
-            Assignment assignment = FindAssignment(location);
+            Assignment assignment = Find(location);
             if (assignment != null)
             {
                 if (assignment.People.Contains(person))
@@ -203,12 +213,12 @@ namespace DriftwoodIsland.Data
 
                 if (assignment.People.Count == 0)
                 {
-                    assignment.State = AssignmentState.NoWorker;
+                    assignment.State = AssignmentState.None;
                 }
             }
         }
 
-        public void Remove(Assignment assignment)
+        public static void Remove(Assignment assignment)
         {
             if (assignment == null) return;
 
@@ -228,17 +238,17 @@ namespace DriftwoodIsland.Data
                 assignment.People.Clear();
             }
 
-            assignment.State = AssignmentState.NoWorker;
+            assignment.State = AssignmentState.None;
 
             // begin remove
             Collection.GameData.Assignments.Remove(assignment);
         }
 
-        public bool Waiting()
+        public static bool Waiting()
         {
             foreach (Assignment current in Collection.GameData.Assignments)
             {
-                if (current.State == AssignmentState.WaitingForWorker && !(current.Location is Labor))
+                if (current.State == AssignmentState.Queue && !(current.Location is Labor))
                 {
                     return true;
                 }
@@ -246,7 +256,7 @@ namespace DriftwoodIsland.Data
             return false;
         }
 
-        public void SendAll()
+        public static void SendAll()
         {
             for (int i = 0; i < Collection.GameData.Assignments.Count; i++)
             {
@@ -254,17 +264,17 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        public void Send(Assignment assignment)
+        public static void Send(Assignment assignment)
         {
-            if (assignment.Type == AssignmentType.Action)
+            if (assignment.Type == AssignmentType.Duration)
             {
                 Begin(assignment);
             }
         }
 
-        public void Send(Location location)
+        public static void Send(Location location)
         {
-            Assignment assignment = FindAssignment(location);
+            Assignment assignment = Find(location);
 
             if (assignment != null)
             {
@@ -272,22 +282,86 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        public void Rush(Location location)
+        public static void Rush(Location location)
         {
-            Assignment assignment = FindAssignment(location);
+            Assignment assignment = Find(location);
             End(assignment);
         }
 
-        public void Rush(Assignment assignment)
+        public static void Rush(Assignment assignment)
         {
             End(assignment);
         }
 
-        public void RushAll()
+        public static void RushAll()
         {
             for (int i = Collection.GameData.Assignments.Count - 1; i >= 0; i--)
             {
                 Rush(Collection.GameData.Assignments[i]);
+            }
+        }
+
+        /// <summary>
+        /// Ends a job without its work.
+        /// </summary>
+        public static void Cancel(Assignment assignment)
+        {
+            if (assignment == null) return;
+
+            if (assignment.Location == null)
+            {
+                Collection.GameData.Assignments.Remove(assignment);
+                return;
+            }
+            Remove(assignment);
+        }
+
+        public static void Cancel(Location location)
+        {
+            Cancel(Find(location));
+        }
+
+        /// <summary>
+        /// Whether the location's assignment is a listed job whose people are all at it.
+        /// </summary>
+        public static bool Verify(Location location)
+        {
+            Assignment assignment = location.Assignment;
+            return assignment != null && Find(location) == assignment && assignment.People != null
+                && assignment.People.TrueForAll(x => x != null && x.Assignment == assignment);
+        }
+
+        /// <summary>
+        /// Gives every open labor its permanent job and starts the labor timers now; the time away
+        /// is LaborManager's offline production.
+        /// </summary>
+        public static void InitLabor()
+        {
+            List<Labor> labors = Collection.GetGroup<Labor>("labor");
+            for (int i = 0; i < labors.Count; i++)
+            {
+                if (!labors[i].IsLocked()) AddPermanent(labors[i]);
+            }
+            ResetAllTimers(true);
+        }
+
+        /// <summary>
+        /// Starts the timers anew from now: the permanent (labor) jobs', else the running ones'.
+        /// </summary>
+        public static void ResetAllTimers(bool permanent)
+        {
+            foreach (Assignment assignment in Collection.GameData.Assignments)
+            {
+                if (permanent && assignment.Type == AssignmentType.Permanent)
+                {
+                    assignment.Start = Hourglass.ProjectedNow;
+                }
+                else if (!permanent && assignment.Type == AssignmentType.Duration && assignment.State == AssignmentState.Working)
+                {
+                    TimeSpan length = assignment.End - assignment.Start;
+                    assignment.Start = Hourglass.ProjectedNow;
+                    assignment.End = assignment.Start.Add(length);
+                }
             }
         }
     }

@@ -1,9 +1,7 @@
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine;
-using DriftwoodIsland.Game;
 using DriftwoodIsland.Data;
-using UnityEngine.Playables;
 
 namespace DriftwoodIsland.Logic
 {

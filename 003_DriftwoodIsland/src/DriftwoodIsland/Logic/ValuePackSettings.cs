@@ -24,7 +24,7 @@ namespace DriftwoodIsland.Logic
 
             string keyIsBought = string.Format("{0}IsBought", name);
             string keyStartTime = string.Format("{0}StartTime", name);
-            string keyIsOld = string.Format("{0}IsOldStr", name);
+            string keyIsOld = string.Format("{0}IsOld", name);
 
             int storeIsBought = 0;
             if (Collection.TryGetInt(keyIsBought, out storeIsBought))

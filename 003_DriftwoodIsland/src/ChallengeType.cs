@@ -1,0 +1,6 @@
+/// <summary> The pirates' challenges, taken in turn. </summary>
+public enum ChallengeType
+{
+    CAPTAIN,
+    BET
+}

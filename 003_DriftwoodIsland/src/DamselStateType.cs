@@ -1,0 +1,6 @@
+public enum DamselStateType
+{
+    None,
+    Waiting,
+    Active
+}

@@ -1,0 +1,9 @@
+using DriftwoodIsland.Data;
+
+namespace DriftwoodIsland
+{
+    public class BuildHandleView : HandleView
+    {
+        protected override SkillType Skill { get { return SkillType.Build; } }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DriftwoodIsland
+{
+    public enum ChangeType
+    {
+        Gain,
+        Cost
+    }
+}

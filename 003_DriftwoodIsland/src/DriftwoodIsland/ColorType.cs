@@ -1,0 +1,13 @@
+namespace DriftwoodIsland
+{
+	public enum ColorType
+	{
+		None,
+		White,
+		Black,
+		Green,
+		Purple,
+		Red,
+		Yellow
+	}
+}

@@ -1,0 +1,9 @@
+namespace DriftwoodIsland
+{
+	public enum DialogState
+	{
+		CLOSED,
+		OPEN,
+		CLOSING
+	}
+}

@@ -1,0 +1,10 @@
+namespace DriftwoodIsland
+{
+    public enum GroupOrientation
+    {
+        Top,
+        Bottom,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,6 @@
+namespace DriftwoodIsland
+{
+    public class HuntItemView : ExploreView
+    {
+    }
+}

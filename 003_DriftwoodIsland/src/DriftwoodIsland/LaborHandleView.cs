@@ -1,0 +1,6 @@
+namespace DriftwoodIsland
+{
+    public class LaborHandleView : HandleView
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using DriftwoodIsland.Data;
+
+namespace DriftwoodIsland
+{
+    public class LaborItemView : LocationView<Labor>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DriftwoodIsland
+{
+    public class PirateItemView : ExploreView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DriftwoodIsland
+{
+    public enum TagType
+    {
+        Normal,
+        Hunt,
+        Pirates
+    }
+}

@@ -1,0 +1,8 @@
+namespace DriftwoodIsland
+{
+    public enum TargetFPS
+    {
+        LOW,
+        HIGH
+    }
+}

@@ -1,0 +1,2 @@
+/// <summary> Marks a pirate challenge's saved state. </summary>
+public interface IChallenge { }

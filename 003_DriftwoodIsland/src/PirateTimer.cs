@@ -1,0 +1,6 @@
+/*
+ * The pirate island's timer on the map.
+ */
+public class PirateTimer : GeneralTimer
+{
+}

@@ -1,0 +1,1 @@
+public class StoryInteruptEvent : UnityEngine.Events.UnityEvent<bool> { }

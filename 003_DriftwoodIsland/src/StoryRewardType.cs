@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public enum StoryRewardType
+{
+    Resource,
+    Essence,
+    Potion,
+    Pearl,
+    Part,
+    Gem
+}

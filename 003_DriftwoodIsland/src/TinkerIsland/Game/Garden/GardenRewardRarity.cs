@@ -1,0 +1,9 @@
+namespace TinkerIsland.Game.Garden
+{
+    public enum GardenRewardRarity
+    {
+        Common,
+        Rare,
+        Epic
+    }
+}

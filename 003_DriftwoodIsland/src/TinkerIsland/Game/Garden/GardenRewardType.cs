@@ -1,0 +1,8 @@
+namespace TinkerIsland.Game.Garden
+{
+    public enum GardenRewardType
+    {
+        Bird,
+        Essence
+    }
+}

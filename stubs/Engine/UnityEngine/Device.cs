@@ -1,0 +1,54 @@
+// Stand-ins for UnityEngine.Screen, Input (no keys, no touches) and SystemInfo: plain values of a
+// phone-sized player. SystemInfo.deviceUniqueIdentifier is made once and kept in a file under the
+// app's data folder.
+using System;
+using System.IO;
+
+namespace UnityEngine {
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum KeyCode { None = 0, Escape = 27 }
+
+    public static class SleepTimeout {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public static class Screen {
+        public static int width { get; set; } = 1080;
+        public static int height { get; set; } = 1920;
+        public static bool fullScreen { get; set; } = true;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+    }
+
+    public struct Touch {
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input {
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static int touchCount { get { return 0; } }
+        public static Touch[] touches { get { return new Touch[0]; } }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+    }
+
+    public static class SystemInfo {
+        private static string deviceId;
+
+        public static string deviceUniqueIdentifier {
+            get {
+                if (deviceId != null) return deviceId;
+                string path = Path.Combine(Application.persistentDataPath, "device-id");
+                if (File.Exists(path)) deviceId = File.ReadAllText(path).Trim();
+                if (string.IsNullOrEmpty(deviceId)) {
+                    deviceId = Guid.NewGuid().ToString("N");
+                    File.WriteAllText(path, deviceId);
+                }
+                return deviceId;
+            }
+        }
+        public static string deviceModel { get { return "DotNet Player"; } }
+        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+        internal static void Forget() { deviceId = null; }
+    }
+}
