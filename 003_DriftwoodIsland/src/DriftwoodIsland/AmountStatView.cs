@@ -94,6 +94,7 @@ namespace DriftwoodIsland
 				return;
 			}
 
+			statAnimator = statAnimator ?? GetComponent<StatAnimator>();
 			if (!amount.Unlimited)
 			{
 				statAnimator.Change = amount.ToParticle();
@@ -124,6 +125,7 @@ namespace DriftwoodIsland
 			statAnimator.onUpdate += UpdateProgress;
 
 			FontSwap();
+			Refresh();
 		}
 
 		protected override void OnDisable()

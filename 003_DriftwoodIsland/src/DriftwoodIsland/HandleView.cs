@@ -32,6 +32,7 @@ namespace DriftwoodIsland
         public Action<PointerEventData> onDown;
 
         protected Location model;
+        private float nextTick;
 
         public Location Model
         {
@@ -54,10 +55,7 @@ namespace DriftwoodIsland
         public override void Refresh()
         {
             title.text = model != null ? Title(model.DescriptionInfo) : string.Empty;
-            if (amountView.isActiveAndEnabled)
-            {
-                amountView.Amount = model != null ? model.Amount : null;
-            }
+            amountView.Amount = model != null ? model.Amount : null;
 
             if (IsWorking())
             {
@@ -66,6 +64,16 @@ namespace DriftwoodIsland
             else if (rushButton.shown)
             {
                 rushButton.Hide();
+            }
+        }
+
+        // Once a second: the rush button and its price follow the work.
+        private void Update()
+        {
+            if (model != null && Time.time >= nextTick)
+            {
+                nextTick = Time.time + 1f;
+                Refresh();
             }
         }
 

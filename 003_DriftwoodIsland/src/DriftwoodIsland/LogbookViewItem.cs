@@ -10,7 +10,6 @@ namespace DriftwoodIsland
 		protected LogbookView view;
 		protected LogbookData data;
 		protected Tween showTween;
-		private bool isShown;
 
 		public LogbookViewItem() {}
 
@@ -20,7 +19,6 @@ namespace DriftwoodIsland
 		{
 			view = VIEW;
 			data = DATA;
-			isShown = false;
 		}
 
 		public void Show(float DELAY)
@@ -41,10 +39,7 @@ namespace DriftwoodIsland
 		protected void OnShow()
 		{
 			showTween = null;
-			isShown = true;
 		}
-
-		public bool IsShown { get { return isShown; } }
 
 		public virtual bool HasChoices { get { return false; } }
 

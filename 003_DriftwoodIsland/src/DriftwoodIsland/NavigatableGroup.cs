@@ -28,7 +28,8 @@ namespace DriftwoodIsland
             AfterUpdate = KeepSelection;
         }
 
-        public List<T> VisibleModels { get { return visibleModels; } }
+        // A copy: work done on the models may reload the group.
+        public List<T> VisibleModels { get { return new List<T>(visibleModels); } }
 
         public int Count { get { return visibleModels.Count; } }
 

@@ -52,6 +52,7 @@ namespace DriftwoodIsland
             {
                 showBottomCard = value;
                 bottomView.gameObject.SetActive(showBottomCard && group.Count > 1);
+                bottomView.Refresh();
             }
         }
 

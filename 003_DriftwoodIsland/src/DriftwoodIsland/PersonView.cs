@@ -49,7 +49,7 @@ namespace DriftwoodIsland
         {
             Person person = characterView.Person;
             personName.text = person != null ? Title(person.DescriptionInfo) : string.Empty;
-            if (person != null && energyView.isActiveAndEnabled)
+            if (person != null)
             {
                 energyView.SetEnergy(person.Energy);
             }

@@ -397,12 +397,12 @@ namespace DriftwoodIsland
             }
         }
 
-        // Once a second: the handle's countdown and rush price.
+        // Once a second: the current location's view follows its work.
         protected virtual void Tick()
         {
-            if (Collection.GameData != null)
+            if (CurrentView != null && CurrentView.isActiveAndEnabled)
             {
-                viewHandle.Refresh();
+                CurrentView.Refresh();
             }
         }
 

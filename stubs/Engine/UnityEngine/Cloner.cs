@@ -13,7 +13,7 @@ namespace UnityEngine {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original is Component ? ((Component)original).gameObject : original as GameObject;
             if (source == null) return original.CloneAsset();
-            Dictionary<object, object> map = new Dictionary<object, object>();
+            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             List<Component> pairs = new List<Component>();
             GameObject copy;
             EngineLoop.BeginBatch();
@@ -52,19 +52,17 @@ namespace UnityEngine {
 
         // Game classes: their serialized fields. Engine classes (UI widgets...): all their fields.
         private static void CopyFields(object from, object to, Dictionary<object, object> map, int depth) {
-            bool engine = from.GetType().Assembly == typeof(Object).Assembly;
             for (Type t = from.GetType(); t != null && t != typeof(object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType) {
                 bool engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                    if (f.IsLiteral || f.IsInitOnly && !engineType) continue;
-                    if (!engineType && !Filler.IsSerialized(f)) continue;
-                    object value = Copy(f.GetValue(from), f.FieldType, map, depth, engineType);
-                    if (value != Skip && !f.IsInitOnly) f.SetValue(to, value);
+                    if (f.IsLiteral || f.IsInitOnly || !engineType && !Filler.IsSerialized(f)) continue;
+                    object value = Copy(f.GetValue(from), map, depth);
+                    if (value != Skip) f.SetValue(to, value);
                 }
             }
         }
 
-        private static object Copy(object value, Type declared, Dictionary<object, object> map, int depth, bool engine) {
+        private static object Copy(object value, Dictionary<object, object> map, int depth) {
             if (value == null) return null;
             object mapped;
             if (value is Object) return map.TryGetValue(value, out mapped) ? mapped : value;
@@ -76,7 +74,7 @@ namespace UnityEngine {
                 Array src = (Array)value;
                 Array dst = Array.CreateInstance(t.GetElementType(), src.Length);
                 for (int i = 0; i < src.Length; i++) {
-                    object item = Copy(src.GetValue(i), t.GetElementType(), map, depth + 1, engine);
+                    object item = Copy(src.GetValue(i), map, depth + 1);
                     if (item != Skip) dst.SetValue(item, i);
                 }
                 return dst;
@@ -84,7 +82,7 @@ namespace UnityEngine {
             if (Filler.IsList(t)) {
                 IList dst = (IList)Activator.CreateInstance(t);
                 foreach (object item in (IList)value) {
-                    object c = Copy(item, t.GetGenericArguments()[0], map, depth + 1, engine);
+                    object c = Copy(item, map, depth + 1);
                     dst.Add(c == Skip ? null : c);
                 }
                 return dst;

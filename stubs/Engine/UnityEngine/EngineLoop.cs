@@ -25,7 +25,7 @@ namespace UnityEngine {
         // True once the game called Application.Quit: Run returns.
         public static bool QuitRequested { get; internal set; }
 
-        public static bool IsLoopThread { get { return loopThread == -1 || loopThread == Thread.CurrentThread.ManagedThreadId; } }
+        internal static bool IsLoopThread { get { return loopThread == -1 || loopThread == Thread.CurrentThread.ManagedThreadId; } }
 
         internal static float Now { get { return (float)(clock.Elapsed.TotalSeconds + timeShift); } }
 

@@ -1,4 +1,5 @@
-// Stand-in for the game's prefabs: a prefab is named after the component type it carries, so
+// Stand-in for the game's prefabs: a prefab is named after the component type it carries (or
+// inspector.json's "Prefabs" maps its name to that type), so
 // Prefabs.Create(name) makes a new object carrying that component, filled as a loaded prefab is.
 // Resources.Load<GameObject> and PathologicalGames' PoolManager spawn through it.
 using System;
@@ -16,7 +17,7 @@ namespace UnityEngine {
         // As a prefab asset (template): Resources.Load gives these, and the game instantiates them.
         internal static GameObject Create(string name, Transform parent, bool template) {
             string last = name.Substring(name.LastIndexOf('/') + 1);
-            Type type = FindType(last);
+            Type type = FindType(Inspector.PrefabType(last));
             if (type == null) Debug.LogWarning("Prefab " + name + ": no component type of that name; a blank object stands in.");
             GameObject go;
             EngineLoop.BeginBatch();

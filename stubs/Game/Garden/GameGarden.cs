@@ -47,6 +47,8 @@ namespace TinkerIsland.Game.Garden
             model.level.level = save != null ? Mathf.Max(save.levelId, 1) : 1;
             model.level.reward = new GardenReward();
             LoadSpecials(save);
+            // the popup's prefab carries a CanvasGroup beside it
+            if (popup.GetComponent<CanvasGroup>() == null) popup.gameObject.AddComponent<CanvasGroup>();
             popup.Init(this);
         }
 
