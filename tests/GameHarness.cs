@@ -1,0 +1,79 @@
+using System;
+using DriftwoodIsland;
+using DriftwoodIsland.Data;
+using UnityEngine;
+
+namespace DriftwoodIsland.Tests
+{
+    /// <summary>
+    /// Runs the game as the start program does: the Player's scene on a fresh data root, frames
+    /// stepped by hand.
+    /// </summary>
+    public static class GameHarness
+    {
+        public static string DataRoot { get; private set; }
+
+        /// <summary>
+        /// A new game on an empty data root, stepped until it is ready.
+        /// </summary>
+        public static void StartNew ()
+        {
+            EngineLoop.Reset ();
+            DataRoot = TestData.UseTemporaryDataRoot ();
+            Load ();
+        }
+
+        /// <summary>
+        /// Pauses and quits the running game (it saves), then loads the scene again on the same data.
+        /// </summary>
+        public static void Restart ()
+        {
+            Quit ();
+            Load ();
+        }
+
+        public static void Quit ()
+        {
+            EngineLoop.Pause (true);
+            EngineLoop.Quit ();
+            EngineLoop.Reset ();
+        }
+
+        private static void Load ()
+        {
+            EngineLoop.LoadScene (Player.Scene.Roots ());
+            StepUntil (() => Game.IsReady, 600);
+        }
+
+        public static void StepUntil (Func<bool> condition, int maxFrames = 300)
+        {
+            for (int i = 0; i < maxFrames && !condition (); i++) {
+                EngineLoop.Step ();
+            }
+            if (!condition ()) {
+                throw new TimeoutException ("condition not met within " + maxFrames + " frames");
+            }
+        }
+
+        /// <summary>
+        /// Moves the game's clock on, as the TimeSkip tool does, and lets a few seconds of frames run.
+        /// </summary>
+        public static void Skip (TimeSpan time)
+        {
+            Hourglass.AddOffset (time);
+            Seconds (2);
+        }
+
+        /// <summary>
+        /// Steps frames while the given number of game seconds pass.
+        /// </summary>
+        public static void Seconds (float seconds)
+        {
+            float end = Time.time + seconds;
+            while (Time.time < end) {
+                EngineLoop.AdvanceTime (0.1f);
+                EngineLoop.Step ();
+            }
+        }
+    }
+}
