@@ -32,6 +32,17 @@ namespace DriftwoodIsland.Tests
             Load ();
         }
 
+        /// <summary>
+        /// Taps the tutorial's skip button four times, as a player who skips it does.
+        /// </summary>
+        public static void SkipTutorial ()
+        {
+            for (int i = 0; i < 4; i++) {
+                Game.Tutorial.Cancel ();
+            }
+            Seconds (1);
+        }
+
         public static void Quit ()
         {
             EngineLoop.Pause (true);
