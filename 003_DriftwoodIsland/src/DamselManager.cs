@@ -61,6 +61,11 @@ public class DamselManager : MonoBehaviour
         Game.OnGameChanged.AddListener(OnGameChanged);
     }
 
+    void OnDestroy()
+    {
+        onStateChange.RemoveAllListeners();
+    }
+
     void OnGameChanged(bool changed)
     {
         data = null;

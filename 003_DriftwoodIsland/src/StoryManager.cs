@@ -24,6 +24,11 @@ public class StoryManager : MonoBehaviour
         instance = this;
     }
 
+    void OnDestroy()
+    {
+        onChoice.RemoveAllListeners();
+    }
+
     void Update()
     {
         if (!Game.IsReady || Collection.GameData == null) { return; }

@@ -112,6 +112,7 @@ namespace DriftwoodIsland.Data
             modifier.Current = Number(node, "current");
             modifier.Max = Number(node, "max");
             modifier.Min = Number(node, "min");
+            if (modifier.Item != null && modifier.Item.Amount != null) modifier.Current += Number(node, "percentMax") * modifier.Item.Amount.Max;
             return modifier;
         }
 
