@@ -325,6 +325,7 @@ namespace DriftwoodIsland
             peopleView.onPersonChange.AddListener(OnPeopleChange);
             peopleView.OnPeopleCleared.AddListener(OnPeopleCleared);
             Navigation.onBack.AddListener(OnNavigation);
+            tutorialView.skipButton.onClick.AddListener(() => tutorialView.Cancel());
         }
 
         [HeaderAttribute("People Assignment Settings")]
