@@ -45,6 +45,13 @@ namespace DriftwoodIsland.Tests
 
         public static void Quit ()
         {
+            // An autosave on a worker thread ends first: the quit's save waits for none, and a
+            // save cut off by the reset would stay IsSaving into the next game.
+            DateTime until = DateTime.UtcNow.AddSeconds (10);
+            while (Game.IsSaving && DateTime.UtcNow < until) {
+                EngineLoop.Step ();
+                System.Threading.Thread.Sleep (1);
+            }
             EngineLoop.Pause (true);
             EngineLoop.Quit ();
             EngineLoop.Reset ();
