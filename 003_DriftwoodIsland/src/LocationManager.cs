@@ -29,6 +29,16 @@ public partial class LocationManager<T> : MonoBehaviour where T : Location
     {
     }
 
+    // The events are static: a manager destroyed with its scene stops listening.
+    protected virtual void OnDestroy()
+    {
+        Work.OnAssignmentComplete.RemoveListener(OnAssignmentComplete);
+
+        OnBeforeWork.RemoveListener(BeforeWork);
+        OnDuringWork.RemoveListener(DuringWork);
+        OnAfterWork.RemoveListener(AfterWork);
+    }
+
     /// <summary>
     /// A finished job at a location of this manager's kind: before, during and after the work.
     /// </summary>

@@ -1,0 +1,164 @@
+using System;
+using System.Linq;
+using DriftwoodIsland.Data;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Spot = DriftwoodIsland.Data.Explore;
+
+namespace DriftwoodIsland.Tests.Explore
+{
+    public class ExploreTests : IDisposable
+    {
+        public void Dispose ()
+        {
+            GameHarness.Quit ();
+        }
+
+        private static PointerEventData At (Vector3 world)
+        {
+            return new PointerEventData (null) { position = RectTransformUtility.WorldToScreenPoint (Camera.allCameras [0], world) };
+        }
+
+        // Drags the top person card upwards (onto the explore dial) and lets go.
+        internal static void DragUp ()
+        {
+            PersonView card = Game.PeopleView.CurrentView;
+            Vector3 from = card.transform.position;
+            card.OnPointerDown (At (from));
+            card.OnDrag (At (from + new Vector3 (0, 200, 0)));
+            card.OnPointerUp (At (from + new Vector3 (0, 200, 0)));
+            GameHarness.Seconds (1);
+            Settle ();
+        }
+
+        // Lets a save on the worker thread finish: the game doesn't tick work while it saves.
+        internal static void Settle ()
+        {
+            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
+                System.Threading.Thread.Sleep (5);
+                EngineLoop.Step ();
+            }
+        }
+
+        private static void PressHandle ()
+        {
+            Game.ExploreView.HandleView.OnPointerDown (new PointerEventData (null));
+            GameHarness.Seconds (2);
+        }
+
+        [Fact]
+        public void TheHandleOpensTheMapOfUnlockedLocationsWherePickingOneSelectsItAndBackClosesIt ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Collection.GetObject<Spot> ("explore_cliffs").Unlock ();
+            Game.ExploreView.Refresh ();
+
+            PressHandle ();
+
+            Assert.True (Game.ExploreView.IsOpen);
+            var items = Game.ExploreView.GetComponentsInChildren<ExploreView> (true).Where (x => x.gameObject.activeSelf).ToList ();
+            Assert.Equal (new [] { "explore_cliffs", "explore_shore" }, items.Select (x => x.Model.Id).OrderBy (x => x));
+            items.First (x => x.Model.Id == "explore_cliffs").GetComponent<UnityEngine.UI.Button> ().onClick.Invoke ();
+            Assert.Equal ("explore_cliffs", Game.ExploreView.CurrentModel.Id);
+
+            Game.Navigation.Back ();
+            GameHarness.Seconds (2);
+            Assert.False (Game.ExploreView.IsOpen);
+        }
+
+        [Fact]
+        public void APersonDraggedUpExploresTheShoreUntilItIsDiscoveredAndBecomesASearch ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            var shore = Collection.GetObject<Spot> ("explore_shore");
+            Assert.Same (shore, Game.ExploreView.CurrentModel);
+
+            for (int i = 0; i < 6 && !shore.IsSearch (); i++) {
+                Person person = Game.PeopleView.CurrentModel;
+                DragUp ();
+                Assert.Same (shore.Assignment, person.Assignment);
+                GameHarness.Skip (TimeSpan.FromSeconds (31));
+                Settle ();
+            }
+
+            Assert.True (shore.Discover.Amount.IsFull ());
+            Assert.True (shore.IsSearch ());
+        }
+    
+
+        [Fact]
+        public void AFinishedSearchQueuesAStoryNamingTheFindWhoseChoiceAddsItToTheCollection ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            var shore = Collection.GetObject<Spot> ("explore_shore");
+            shore.Discover.Amount.RawCurrent = shore.Discover.Amount.Max;
+            shore.ChangeFromDiscoverToSearch ();
+            var items = Collection.GetGroup<Item> ("resource").Concat (Collection.GetGroup<Item> ("part")).ToList ();
+            while (Game.PeopleView.CurrentModel != null) {
+                DragUp ();
+            }
+            var before = items.ToDictionary (x => x, x => x.Amount.Current);
+            GameHarness.Skip (TimeSpan.FromSeconds (31));
+            Settle ();
+
+            Story story = Collection.GetStories ().Single (x => x.Location == shore);
+            Assert.Equal ("search", story.Generated);
+            GameHarness.StepUntil (() => LogbookView.instance.GetComponentsInChildren<LogbookButton> (false).Any ());
+            LogbookView.instance.GetComponentsInChildren<LogbookButton> (false).First ().Click ();
+            GameHarness.Seconds (2);
+
+            var found = items.Where (x => x.Amount.Current > before [x]).ToList ();
+            Assert.NotEmpty (found);
+            Assert.All (found, x => Assert.Contains ("id=\"" + x.Id + "\"", story.Content));
+            Assert.Empty (Collection.GetStories ());
+        }
+    
+
+        private static void Pick (string id)
+        {
+            Game.ExploreView.Select (Collection.GetObject<Spot> (id));
+        }
+
+        private static string[] Bubbles ()
+        {
+            return Game.BubbleView.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).Select (x => x.text).ToArray ();
+        }
+
+        [Fact]
+        public void DropsOnABusyAnUnaffordableOrAUsedUpLocationBounceBackWithTheirBubble ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            while (Game.PeopleView.CurrentModel != null) {
+                DragUp ();
+            }
+            Person cora = Collection.GetObject<Person> ("person_cora");
+            cora.Unlock ();
+            Game.PeopleView.Refresh ();
+
+            DragUp ();
+            Assert.Null (cora.Assignment);
+            Assert.Contains ("Someone is already working here.", Bubbles ());
+            GameHarness.Seconds (2);
+            Assert.True (Game.PeopleView.CurrentView.transform.localPosition.magnitude < 1f);
+
+            Collection.GetObject<Spot> ("explore_cliffs").Unlock ();
+            Collection.GetObject<Resource> ("resource_food").Amount.RawCurrent = 0;
+            Pick ("explore_cliffs");
+            DragUp ();
+            Assert.Null (cora.Assignment);
+            Assert.Contains ("Not enough resources.", Bubbles ());
+
+            var woods = Collection.GetObject<Spot> ("explore_woods");
+            woods.Unlock ();
+            woods.Amount.RawCurrent = woods.Amount.Max;
+            Pick ("explore_woods");
+            DragUp ();
+            Assert.Null (cora.Assignment);
+        }
+    }
+}
