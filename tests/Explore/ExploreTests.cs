@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using Xunit;
 using Spot = DriftwoodIsland.Data.Explore;
 
-namespace DriftwoodIsland.Tests.Explore
+namespace DriftwoodIsland.Tests.Exploring
 {
     public class ExploreTests : IDisposable
     {

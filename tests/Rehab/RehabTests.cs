@@ -5,9 +5,9 @@ using TMPro;
 using UnityEngine.UI;
 using DriftwoodIsland.Logic;
 using Xunit;
-using DriftwoodIsland.Tests.Explore;
+using DriftwoodIsland.Tests.Exploring;
 
-namespace DriftwoodIsland.Tests.Rehab
+namespace DriftwoodIsland.Tests.Healing
 {
     public class RehabTests : IDisposable
     {
