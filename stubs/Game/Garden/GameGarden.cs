@@ -79,6 +79,15 @@ namespace TinkerIsland.Game.Garden
             model.level.level = Mathf.Min(model.level.level + count, settings.levels);
         }
 
+        /// <summary> What the board does when a level's goals are met: hands out the level's reward, moves on to the next level, and reports whether it was the last. </summary>
+        public void CompleteLevel()
+        {
+            OnReward.Invoke(model.level.reward.type, model.level.reward.rarity, null);
+            bool last = model.level.level >= settings.levels;
+            if (!last) NextLevel(1);
+            OnLevelCompleted.Invoke(last);
+        }
+
         /// <summary> The board keeps nothing of its own: its save is GetSaveGame's. </summary>
         public void SaveLocal()
         {

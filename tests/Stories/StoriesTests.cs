@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DriftwoodIsland.Data;
+using DriftwoodIsland.Logic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace DriftwoodIsland.Tests.Stories
+{
+    public class StoriesTests : IDisposable
+    {
+        public void Dispose ()
+        {
+            GameHarness.Quit ();
+        }
+
+        internal static LogbookButton[] Buttons ()
+        {
+            return UnityEngine.Object.FindObjectsOfType<LogbookButton> ().Where (b => b.Data != null).ToArray ();
+        }
+
+        internal static string Log ()
+        {
+            return string.Join ("\n", LogbookView.instance.GetComponentsInChildren<TextMeshProUGUI> (false).Select (t => t.text));
+        }
+
+        // Taps the logbook's choice with the given title.
+        internal static void Choose (string title)
+        {
+            Buttons ().Single (b => b.Data.look.Text == title).Click ();
+            GameHarness.Seconds (1);
+        }
+
+        // Queues a story as the story tester does and lets the runner open it.
+        internal static Story Open (string id, Location location, params Person[] people)
+        {
+            StoryManager.CreateStory (id, location, people.ToList ());
+            GameHarness.StepUntil (() => Buttons ().Length > 0 || FightOpen);
+            return Collection.GameData.Stories[id];
+        }
+
+        static bool FightOpen { get { return FightView.instance.gameObject.activeSelf; } }
+
+        static Person Anna { get { return Collection.GetObject<Person> ("person_anna"); } }
+        static Forage Driftwood { get { return Collection.GetObject<Forage> ("forage_driftwood"); } }
+        static float Amount (string id) { return Collection.GetObject<Resource> (id).Amount.Current; }
+
+        // Drags every free card onto the forage dial (the work starts once none is left) and waits for the work.
+        internal static void ForageAll ()
+        {
+            for (int i = 0; i < 4 && Game.PeopleView.CurrentModel != null && Game.PeopleView.CurrentModel.Assignment == null; i++) {
+                PersonView card = Game.PeopleView.CurrentView;
+                Camera cam = Camera.allCameras[0];
+                Vector2 from = cam.WorldToScreenPoint (card.transform.position);
+                Vector2 to = cam.WorldToScreenPoint (card.transform.position + new Vector3 (-300, 0, 0));
+                card.OnPointerDown (new PointerEventData (null) { position = from });
+                card.OnDrag (new PointerEventData (null) { position = to });
+                card.OnPointerUp (new PointerEventData (null) { position = to });
+                GameHarness.Seconds (1);
+            }
+            GameHarness.Skip (DurationExtension.Duration (Driftwood) + TimeSpan.FromSeconds (1));
+            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
+                System.Threading.Thread.Sleep (5);
+                EngineLoop.Step ();
+            }
+            GameHarness.Seconds (1);
+        }
+
+        [Fact]
+        public void FinishingWorkAtTheDriftwoodOpensItsStoryInTheLogbook ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Assert.Same (Driftwood, Game.ForageView.CurrentModel);
+
+            for (int i = 0; i < 4 && Buttons ().Length == 0; i++) {
+                ForageAll ();
+            }
+
+            Assert.True (LogbookView.instance.gameObject.activeSelf);
+            Assert.Contains ("A stranger in a small boat offers wood for some food.", Log ());
+            Assert.Equal (new[] { "Trade 10 food for 25 wood", "Decline" }, Buttons ().Select (b => b.Data.look.Text));
+        }
+
+        [Fact]
+        public void APaidChoiceTakesItsCostGivesItsGainAndGoesOnWhileAnUnpaidOneOpensTheMissingDialog ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Collection.GetObject<Resource> ("resource_food").Amount.RawCurrent = 5;
+            Story story = Open ("story_stranger", Driftwood, Anna);
+
+            Choose ("Trade 10 food for 25 wood");
+            Assert.True (MissingView.instance.gameObject.activeSelf);
+            Assert.Same (story, Collection.GameData.Stories["story_stranger"]);
+            Assert.Equal (2, Buttons ().Length);
+
+            Game.Navigation.Back ();
+            GameHarness.Seconds (1);
+            Collection.GetObject<Resource> ("resource_food").Amount.RawCurrent = 15;
+            float wood = Amount ("resource_wood");
+            Choose ("Trade 10 food for 25 wood");
+
+            Assert.Equal (5, Amount ("resource_food"));
+            Assert.Equal (wood + 25, Amount ("resource_wood"));
+            Assert.Contains ("The stranger rows away", Log ());
+            Assert.Equal ("Okay", Buttons ().Single ().Data.look.Text);
+        }
+
+        [Fact]
+        public void AnEndChoiceClosesTheStoryWhileAnEscapeKeepsItAtItsLocationAtTheSameNode ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Story story = Open ("story_stranger", Driftwood, Anna);
+            Choose ("Decline");
+            Assert.Empty (Collection.GameData.Stories);
+            Assert.DoesNotContain (story, Driftwood.Stories);
+            Assert.False (LogbookView.instance.gameObject.activeSelf);
+
+            story = Open ("story_crab", Driftwood, Anna);
+            Choose ("Fight it");
+            Assert.True (FightOpen);
+            FightView.instance.OnEscape ();
+            GameHarness.Seconds (1);
+            Assert.False (FightOpen);
+            Assert.Empty (Collection.GameData.Stories);
+            Assert.Contains (story, Driftwood.Stories);
+
+            ForageAll ();
+            Assert.True (FightOpen);
+        }
+
+        [Fact]
+        public void AFightIsWonByAttackingUntilTheEnemyIsDeadAndGoesOnAtTheWinNode ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Anna.FindSkill (SkillType.Fight).RawCurrent = 30;
+            Open ("story_crab", Driftwood, Anna);
+            Choose ("Fight it");
+
+            for (int i = 0; i < 30 && FightOpen; i++) {
+                FightView.instance.OnAttack ();
+                GameHarness.Seconds (0.5f);
+            }
+
+            GameHarness.StepUntil (() => Buttons ().Length > 0);
+            Assert.Contains ("The crab scuttles off", Log ());
+            Assert.True (Anna.Energy.Current > 0);
+        }
+
+        [Fact]
+        public void ALostFightEmptiesTheFightersEnergyAndGoesOnAtTheLoseNode ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Anna.FindSkill (SkillType.Fight).RawCurrent = 0;
+            Anna.Energy.RawCurrent = 6;
+            Open ("story_crab", Driftwood, Anna);
+            Choose ("Fight it");
+
+            for (int i = 0; i < 200 && FightOpen; i++) {
+                FightView.instance.OnAttack ();
+                GameHarness.Seconds (0.2f);
+            }
+
+            GameHarness.StepUntil (() => Buttons ().Length > 0);
+            Assert.Contains ("The crab is too strong", Log ());
+            Assert.Equal (0, Anna.Energy.Current);
+        }
+    }
+}
