@@ -45,9 +45,22 @@ namespace DriftwoodIsland.Tests
 
         public static void Quit ()
         {
+            Settle ();
             EngineLoop.Pause (true);
             EngineLoop.Quit ();
             EngineLoop.Reset ();
+        }
+
+        /// <summary>
+        /// Lets a save under way on its worker thread end: meanwhile the game skips its quit save and
+        /// doesn't tick work, and the save would land in the next game's data root.
+        /// </summary>
+        public static void Settle ()
+        {
+            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
+                System.Threading.Thread.Sleep (5);
+                EngineLoop.Step ();
+            }
         }
 
         private static void Load ()

@@ -84,7 +84,6 @@ namespace DriftwoodIsland.Tests.Garden
             board.OnClose.Invoke ();
             GameHarness.Seconds (2);
             PlantTheSeeds ().CompleteLevel ();
-
             GameHarness.Restart ();
 
             Assert.Equal (2, Board ().model.level.level);

@@ -61,11 +61,10 @@ namespace DriftwoodIsland.Tests.Stories
                 card.OnPointerUp (new PointerEventData (null) { position = to });
                 GameHarness.Seconds (1);
             }
+            GameHarness.Settle ();
+            GameHarness.StepUntil (() => Driftwood.IsBusyWorking ());
             GameHarness.Skip (DurationExtension.Duration (Driftwood) + TimeSpan.FromSeconds (1));
-            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
-                System.Threading.Thread.Sleep (5);
-                EngineLoop.Step ();
-            }
+            GameHarness.Settle ();
             GameHarness.Seconds (1);
         }
 
