@@ -41,6 +41,8 @@ namespace Player
                 new SceneObject ("SettingsView", typeof(SettingsView)),
                 new SceneObject ("SettingsButton", typeof(SettingsButton)),
                 new SceneObject ("PeopleButton", typeof(PeopleButton)),
+                new SceneObject ("ShopButton", typeof(ShopButton)),
+                new SceneObject ("RewardButton", typeof(RewardButton)),
                 new SceneObject ("GardenButton", typeof(GardenButton)),
                 new SceneObject ("LaborTrackerView", typeof(LaborTrackerView)),
             };

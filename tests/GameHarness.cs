@@ -45,6 +45,12 @@ namespace DriftwoodIsland.Tests
 
         public static void Quit ()
         {
+            // an autosave under way ends first (the game skips its quit save meanwhile), as it
+            // would before a player leaves
+            for (int i = 0; i < 300 && Game.Instance && Game.IsSaving; i++) {
+                EngineLoop.Step ();
+                System.Threading.Thread.Sleep (10);
+            }
             EngineLoop.Pause (true);
             EngineLoop.Quit ();
             EngineLoop.Reset ();

@@ -45,7 +45,7 @@ namespace DriftwoodIsland
         {
             base.Refresh();
 
-            shopCostGain = new ShopCostGain(model, null);
+            costGain = shopCostGain = new ShopCostGain(model, null);
 
             if (shopCostGain == null)
             {

@@ -425,7 +425,7 @@ namespace DriftwoodIsland.Data {
     [ProtoContract(AsReferenceDefault=true)]
     public class Tutorial {
         [ProtoMember(1)] public int Index { get; set; }
-        [ProtoMember(2)] public bool Enabled { get; set; }
+        [ProtoMember(2, IsRequired = true)] public bool Enabled { get; set; }
 
         /// <summary>
         /// A new Tutorial is enabled and starts at index 0.

@@ -311,6 +311,7 @@ namespace DriftwoodIsland.Logic
                 }
             }
             costGain.ApplyGain();
+            Game.ResourcesView.Refresh();
             onCostGain.Invoke(costGain);
             return true;
         }
@@ -386,6 +387,7 @@ namespace DriftwoodIsland.Logic
                 }
                 var costGain = Get(shopItem);
                 costGain.ApplyGain();
+                Game.ResourcesView.Refresh();
                 AnalyticsManager.EconomyTransaction("Buy Gems", string.Format("{0} {1}", costGain.gainValue, costGain.gainId), (int)costGain.gainValue, sku);
                 onCostGain.Invoke(costGain);
             }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Events: UnityAction and UnityEvent with 0 to 4 arguments. A listener
-// that throws is logged and the others still run.
+// that throws is logged and the others still run; a destroyed object's listener is skipped.
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +20,8 @@ namespace UnityEngine.Events {
 
         protected void Fire(Action<Delegate> call) {
             foreach (Delegate d in listeners.ToArray()) {
+                // as Unity does, a destroyed object's listener is not called
+                if (d.Target is Object o && !Object.Alive(o)) continue;
                 try { call(d); } catch (Exception e) { Debug.LogException(e); }
             }
         }
