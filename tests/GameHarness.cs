@@ -45,15 +45,19 @@ namespace DriftwoodIsland.Tests
 
         public static void Quit ()
         {
-            Settle ();
+            // an autosave under way ends first (the game skips its quit save meanwhile), as it
+            // would before a player leaves
+            for (int i = 0; i < 300 && Game.Instance && Game.IsSaving; i++) {
+                EngineLoop.Step ();
+                System.Threading.Thread.Sleep (10);
+            }
             EngineLoop.Pause (true);
             EngineLoop.Quit ();
             EngineLoop.Reset ();
         }
 
         /// <summary>
-        /// Lets a save under way on its worker thread end: meanwhile the game skips its quit save and
-        /// doesn't tick work, and the save would land in the next game's data root.
+        /// Lets a save under way on its worker thread end: meanwhile the game doesn't tick work.
         /// </summary>
         public static void Settle ()
         {
