@@ -19,8 +19,8 @@ namespace DriftwoodIsland
             instance.Add("achievement_consumer", EventTrigger.CONSUME_PEARL, 5, 25, 100);
             instance.Add("achievement_healer", EventTrigger.HEAL, 5, 25, 100);
             instance.Add("achievement_chum", EventTrigger.HAVE_FRIEND, 1, 5, 10);
-            instance.Add("achievement_adventurer", EventTrigger.COMPLETE_EXPLORE, 5, 25, 100);
-            instance.Add("achievement_architect", EventTrigger.COMPLETE_BUILD, 5, 25, 100);
+            instance.Add("achievement_adventurer", EventTrigger.COMPLETE_EXPLORE, 1, 25, 100);
+            instance.Add("achievement_architect", EventTrigger.COMPLETE_BUILD, 1, 25, 100);
             instance.Add("achievement_toolsmith", EventTrigger.BUILD_TOOL, 3, 10, 30);
             instance.Add("achievement_developer", EventTrigger.UPGRADE, 3, 10, 30);
         }

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using DriftwoodIsland.Data;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace DriftwoodIsland.Tests.Live
+{
+    public class LiveTests : IDisposable
+    {
+        public void Dispose ()
+        {
+            GameHarness.Quit ();
+        }
+
+        // Drags the top card by offset (up: explore, down: build) and lets go.
+        internal static void Drag (Vector3 offset)
+        {
+            PersonView card = Game.PeopleView.CurrentView;
+            Camera cam = Camera.allCameras [0];
+            Vector3 from = card.transform.position;
+            card.OnPointerDown (new PointerEventData (null) { position = cam.WorldToScreenPoint (from) });
+            card.OnDrag (new PointerEventData (null) { position = cam.WorldToScreenPoint (from + offset) });
+            card.OnPointerUp (new PointerEventData (null) { position = cam.WorldToScreenPoint (from + offset) });
+            Wait (1);
+        }
+
+        // Sends people by offset until done holds, letting each trip's time pass.
+        internal static void WorkUntil (Vector3 offset, Func<bool> done)
+        {
+            for (int i = 0; i < 12 && !done (); i++) {
+                Wait (0);
+                Drag (offset);
+                GameHarness.Skip (TimeSpan.FromMinutes (1));
+                Wait (0);
+            }
+            Assert.True (done ());
+        }
+
+        internal static bool Discovered (string id)
+        {
+            return Collection.GetObject<DriftwoodIsland.Data.Explore> (id).Discover.Amount.IsFull ();
+        }
+
+        // Puts title data beside the PlayFab stand-in's store: the shipped one with key set to json.
+        internal static void TitleData (string key, string json)
+        {
+            string shipped = Path.Combine (AppContext.BaseDirectory, "PlayFab", "TitleData.json");
+            JsonObject data = JsonNode.Parse (File.ReadAllText (shipped)).AsObject ();
+            data [key] = JsonNode.Parse (json);
+            Directory.CreateDirectory (Path.Combine (GameHarness.DataRoot, "playfab"));
+            File.WriteAllText (Path.Combine (GameHarness.DataRoot, "playfab", "TitleData.json"), data.ToJsonString ());
+        }
+
+        internal static string Event (string name, TimeSpan fromNow, TimeSpan length)
+        {
+            string format = "dd/MM/yyyy HH:mm:ss";
+            DateTime start = DateTime.UtcNow + fromNow;
+            return "{\"events\":[{\"name\":\"" + name + "\",\"start\":\"" + start.ToString (format) + "\",\"end\":\"" + (start + length).ToString (format) + "\",\"state\":\"\",\"reset\":\"\"}]}";
+        }
+
+        // Lets game time pass, and a save on the worker thread finish (the live events wait for it).
+        internal static void Wait (float seconds)
+        {
+            GameHarness.Seconds (seconds);
+            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
+                System.Threading.Thread.Sleep (5);
+                EngineLoop.Step ();
+            }
+            GameHarness.Seconds (1);
+        }
+
+        // The player leaves the game and comes back.
+        internal static void LeaveAndReturn ()
+        {
+            EngineLoop.Pause (true);
+            EngineLoop.Pause (false);
+            Wait (61);
+        }
+
+        [Fact]
+        public void AWinterEventInItsDatesOpensItsPlaceOnTheMapWithItsIntroAndTellsItsEndOnceOver ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            var place = Collection.GetObject<DriftwoodIsland.Data.Explore> ("explore_snowfield");
+            Assert.True (place.IsBlacklisted ());
+            WorkUntil (new Vector3 (0, 200, 0), () => Discovered ("explore_shore"));
+            TitleData ("liveEvents", Event ("winter", TimeSpan.FromDays (-1), TimeSpan.FromDays (2)));
+            GameHarness.Restart ();
+            Wait (61); // the events are looked at again a minute later
+
+            place = Collection.GetObject<DriftwoodIsland.Data.Explore> ("explore_snowfield");
+            Assert.False (place.IsBlacklisted () || place.IsLocked ());
+            Assert.True (Game.ExploreView.Get (place).gameObject.activeSelf);
+            Assert.True (Collection.GameData.Stories.ContainsKey ("story_winter_intro"));
+
+            GameHarness.Skip (TimeSpan.FromDays (2));
+            LeaveAndReturn ();
+            Assert.Equal (LiveEventState.Ended, LiveEventManager.instance.GetLiveEventTriggerByName ("winter").LiveEvent.State);
+            Assert.True (Collection.GameData.Stories.ContainsKey ("story_winter_fail"));
+        }
+
+        [Fact]
+        public void AnEventIsWaitingBeforeItsStartActiveUntilItsEndAndEndedAfterOnlyOnceTheTimeIsEnforced ()
+        {
+            GameHarness.StartNew ();
+            var trigger = new LiveEventTrigger ();
+            DateTime now = Hourglass.ProjectedNow;
+            trigger.Load (new LiveEvent { Start = now.AddHours (1), End = now.AddHours (2) });
+            Assert.Equal (LiveEventState.Waiting, trigger.GetState ());
+            Hourglass.AddOffset (TimeSpan.FromHours (1));
+            Assert.Equal (LiveEventState.Active, trigger.GetState ());
+            Hourglass.AddOffset (TimeSpan.FromHours (1.01));
+            Assert.Equal (LiveEventState.Ended, trigger.GetState ());
+            Hourglass.EnforceServerTime (false, DateTime.UtcNow);
+            Assert.Equal (LiveEventState.None, trigger.GetState ());
+        }
+
+        [Fact]
+        public void CompletingABuildAndAnExploreCountsAndTheSettingsButtonShowsTheCompletedAchievements ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            WorkUntil (new Vector3 (0, -200, 0), () => Collection.GetObject<Build> ("build_campfire").Amount.IsFull ());
+            WorkUntil (new Vector3 (0, 200, 0), () => Discovered ("explore_shore"));
+            GameHarness.Seconds (2);
+
+            var done = AchievementManager.instance.achievements.Where (a => a.IsCompleted).Select (a => a.id);
+            Assert.Equal (new [] { "achievement_adventurer_1", "achievement_architect_1" }, done.OrderBy (x => x));
+            var counters = (CounterView[]) typeof (SettingsButton).GetField ("counters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (SettingsButton.instance);
+            Assert.Equal (2, counters [0].Total);
+            Assert.True (counters [0].gameObject.activeSelf);
+        }
+    }
+}
