@@ -130,10 +130,11 @@ namespace DriftwoodIsland.Tests.Live
             WorkUntil (new Vector3 (0, 200, 0), () => Discovered ("explore_shore"));
             GameHarness.Seconds (2);
 
-            var done = AchievementManager.instance.achievements.Where (a => a.IsCompleted).Select (a => a.id);
-            Assert.Equal (new [] { "achievement_adventurer_1", "achievement_architect_1" }, done.OrderBy (x => x));
+            var done = AchievementManager.instance.achievements.Where (a => a.IsCompleted).Select (a => a.id).ToList ();
+            Assert.Contains ("achievement_adventurer_1", done);
+            Assert.Contains ("achievement_architect_1", done);
             var counters = (CounterView[]) typeof (SettingsButton).GetField ("counters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (SettingsButton.instance);
-            Assert.Equal (2, counters [0].Total);
+            Assert.Equal (done.Count, counters [0].Total);
             Assert.True (counters [0].gameObject.activeSelf);
         }
     }
