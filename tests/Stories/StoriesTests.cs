@@ -129,6 +129,8 @@ namespace DriftwoodIsland.Tests.Stories
             Assert.Empty (Collection.GameData.Stories);
             Assert.Contains (story, Driftwood.Stories);
 
+            GameHarness.Restart ();
+            Assert.Contains ("<fight", Driftwood.Stories.Single ().Telling);
             ForageAll ();
             Assert.True (FightOpen);
         }
@@ -170,6 +172,23 @@ namespace DriftwoodIsland.Tests.Stories
             GameHarness.StepUntil (() => Buttons ().Length > 0);
             Assert.Contains ("The crab is too strong", Log ());
             Assert.Equal (0, Anna.Energy.Current);
+            Assert.True (Anna.IsHealing ());
+        }
+
+        [Fact]
+        public void AStoryQueuedWhileAnotherIsOpenWaitsUntilThatOneEnds ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Open ("story_stranger", Driftwood, Anna);
+            StoryManager.CreateStory ("story_shore", Driftwood);
+            GameHarness.Seconds (1);
+            Assert.DoesNotContain ("Among the wreckage", Log ());
+
+            Choose ("Decline");
+
+            Assert.Contains ("Among the wreckage", Log ());
+            Assert.Equal ("Okay", Buttons ().Single ().Data.look.Text);
         }
     }
 }
