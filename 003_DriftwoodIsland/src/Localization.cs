@@ -25,6 +25,7 @@ public static class Localization
     public static Dictionary<string, string> languages = new Dictionary<string, string>()
     {
         { "en", "English" },
+        { "ja", "日本語" },
     };
 
     /// <summary>

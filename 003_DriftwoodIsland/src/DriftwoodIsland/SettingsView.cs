@@ -41,6 +41,8 @@ namespace DriftwoodIsland{
         }
         
         protected override void Start() {
+            soundToggle.onValueChanged.AddListener(OnSoundToggle);
+            notificationToggle.onValueChanged.AddListener(OnNotificationToggle);
             Localization.OnUpdate.RemoveListener(OnLanguageUpdate);
             Localization.OnUpdate.AddListener(OnLanguageUpdate);
             OnLanguageUpdate();
