@@ -45,6 +45,10 @@ namespace DriftwoodIsland.Tests
 
         public static void Quit ()
         {
+            // A save running on its worker thread finishes first, as it does on the device.
+            for (int i = 0; i < 300 && Game.IsSaving; i++) {
+                EngineLoop.Step ();
+            }
             EngineLoop.Pause (true);
             EngineLoop.Quit ();
             EngineLoop.Reset ();
