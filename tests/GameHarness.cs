@@ -46,7 +46,8 @@ namespace DriftwoodIsland.Tests
         public static void Quit ()
         {
             // A save running on its worker thread finishes first, as it does on the device.
-            for (int i = 0; i < 300 && Game.IsSaving; i++) {
+            for (int i = 0; i < 500 && Game.IsSaving; i++) {
+                System.Threading.Thread.Sleep (10);
                 EngineLoop.Step ();
             }
             EngineLoop.Pause (true);
