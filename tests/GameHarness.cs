@@ -45,10 +45,11 @@ namespace DriftwoodIsland.Tests
 
         public static void Quit ()
         {
-            // A save running on its worker thread finishes first, as it does on the device.
-            for (int i = 0; i < 500 && Game.IsSaving; i++) {
-                System.Threading.Thread.Sleep (10);
+            // an autosave under way ends first (the game skips its quit save meanwhile), as it
+            // would before a player leaves
+            for (int i = 0; i < 300 && Game.Instance && Game.IsSaving; i++) {
                 EngineLoop.Step ();
+                System.Threading.Thread.Sleep (10);
             }
             EngineLoop.Pause (true);
             EngineLoop.Quit ();
