@@ -4,13 +4,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-namespace DriftwoodIsland.Tests.Localization
+namespace DriftwoodIsland.Tests.LocalizationArea
 {
     public class LocalizationTests : IDisposable
     {
         public void Dispose ()
         {
-            global::Localization.SetLanguage ("en", false);
+            Localization.SetLanguage ("en", false);
             GameHarness.Quit ();
         }
 
@@ -36,7 +36,7 @@ namespace DriftwoodIsland.Tests.Localization
 
             Assert.Equal ("Sound on", Text (toggles[0]));
             Assert.Equal ("Notifications on", Text (toggles[1]));
-            Assert.Equal ("99999", global::Localization.Get (99999));
+            Assert.Equal ("99999", Localization.Get (99999));
         }
 
         [Fact]
@@ -48,12 +48,12 @@ namespace DriftwoodIsland.Tests.Localization
             TextMeshProUGUI title = Game.ForageView.HandleView.GetComponentInChildren<FontReplace> (true).GetComponent<TextMeshProUGUI> ();
             Assert.Equal ("TitleFont", title.font.name);
 
-            global::Localization.SetLanguage ("ja", false);
+            Localization.SetLanguage ("ja", false);
             GameHarness.Seconds (0.5f);
             Assert.Equal ("サウンド オン", Text (sound));
             Assert.Equal ("NotoSansJP", title.font.name);
 
-            global::Localization.SetLanguage ("en", false);
+            Localization.SetLanguage ("en", false);
             Assert.Equal ("Sound on", Text (sound));
             Assert.Equal ("TitleFont", title.font.name);
         }
