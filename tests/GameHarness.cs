@@ -45,16 +45,26 @@ namespace DriftwoodIsland.Tests
 
         public static void Quit ()
         {
-            // An autosave on a worker thread ends first: the quit's save waits for none, and a
-            // save cut off by the reset would stay IsSaving into the next game.
-            DateTime until = DateTime.UtcNow.AddSeconds (10);
-            while (Game.IsSaving && DateTime.UtcNow < until) {
+            // an autosave under way ends first (the game skips its quit save meanwhile), as it
+            // would before a player leaves
+            for (int i = 0; i < 300 && Game.Instance && Game.IsSaving; i++) {
                 EngineLoop.Step ();
-                System.Threading.Thread.Sleep (1);
+                System.Threading.Thread.Sleep (10);
             }
             EngineLoop.Pause (true);
             EngineLoop.Quit ();
             EngineLoop.Reset ();
+        }
+
+        /// <summary>
+        /// Lets a save under way on its worker thread end: meanwhile the game doesn't tick work.
+        /// </summary>
+        public static void Settle ()
+        {
+            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
+                System.Threading.Thread.Sleep (5);
+                EngineLoop.Step ();
+            }
         }
 
         private static void Load ()

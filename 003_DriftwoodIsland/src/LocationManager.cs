@@ -29,10 +29,11 @@ public partial class LocationManager<T> : MonoBehaviour where T : Location
     {
     }
 
-    // The events are static: a manager gone (the scene unloaded) stops listening.
+    // The events are static: a manager destroyed with its scene stops listening.
     protected virtual void OnDestroy()
     {
         Work.OnAssignmentComplete.RemoveListener(OnAssignmentComplete);
+
         OnBeforeWork.RemoveListener(BeforeWork);
         OnDuringWork.RemoveListener(DuringWork);
         OnAfterWork.RemoveListener(AfterWork);
