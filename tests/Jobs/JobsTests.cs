@@ -10,13 +10,15 @@ namespace DriftwoodIsland.Tests.Jobs
 {
     public class JobsTests : IDisposable
     {
+        private static readonly Vector3 Left = new Vector3 (-300, 0, 0), Right = new Vector3 (300, 0, 0), Down = new Vector3 (0, -300, 0);
+
         public void Dispose ()
         {
             GameHarness.Quit ();
         }
 
         // Presses the top card, drags it by the given world offset and lets go.
-        private static PersonView Drag (Vector3 offset)
+        private static void Drag (Vector3 offset)
         {
             PersonView card = Game.PeopleView.CurrentView;
             Camera cam = Camera.allCameras[0];
@@ -27,7 +29,6 @@ namespace DriftwoodIsland.Tests.Jobs
             card.OnDrag (new PointerEventData (null) { position = to });
             GameHarness.Seconds (0.2f);
             card.OnPointerUp (new PointerEventData (null) { position = to });
-            return card;
         }
 
         // Lets the game run until the condition holds: work goes on once a second, but not while
@@ -51,16 +52,29 @@ namespace DriftwoodIsland.Tests.Jobs
             Assert.Same (model, dial.CurrentModel);
         }
 
-        // Drags the top card by the offset and lets the job run out; returns who worked.
-        private static Person WorkOnce (Vector3 offset, Location location)
+        // Drags every free card the same way (the work starts once the stack is empty).
+        private static Person[] SendAll (Vector3 offset, Location location)
         {
-            Person person = Game.PeopleView.CurrentModel;
-            Drag (offset);
-            Assert.Same (location, person.Assignment?.Location);
-            WaitFor (() => person.Assignment?.State != AssignmentState.Queue);
+            Person[] people = Game.PeopleView.Group.VisibleModels.ToArray ();
+            foreach (Person person in people) {
+                Drag (offset);
+                Assert.Same (location, person.Assignment?.Location);
+            }
+            return people;
+        }
+
+        // Sends everyone to the location and lets its job run out.
+        private static void WorkOnce (Vector3 offset, Location location)
+        {
+            Person[] people = SendAll (offset, location);
+            WaitFor (() => people[0].Assignment?.State != AssignmentState.Queue);
             GameHarness.Skip (DurationExtension.Duration (location) + TimeSpan.FromSeconds (1));
-            WaitFor (() => person.Assignment == null);
-            return person;
+            WaitFor (() => people.All (x => x.Assignment == null));
+        }
+
+        private static string[] Bubbles ()
+        {
+            return Game.BubbleView.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).Select (x => x.text).ToArray ();
         }
 
         [Fact]
@@ -74,13 +88,12 @@ namespace DriftwoodIsland.Tests.Jobs
             Want want = Collection.CookBook.Wants.Values.First (w => w.Id == "want_driftwood_collected");
             float before = wood.Amount.Current;
 
-            WorkOnce (new Vector3 (-300, 0, 0), forage);
+            WorkOnce (Left, forage);
             Assert.Equal (before, wood.Amount.Current);
             Assert.True (berries.IsLocked ()); // the want's check (driftwood complete) fails yet
             Assert.Equal (1, want.Amount.Current);
 
-            WorkOnce (new Vector3 (-300, 0, 0), forage);
-            WorkOnce (new Vector3 (-300, 0, 0), forage);
+            WorkOnce (Left, forage);
             Assert.Equal (before + 30, wood.Amount.Current);
             Assert.False (berries.IsLocked ());
             Assert.Equal (0, want.Amount.Current);
@@ -97,10 +110,89 @@ namespace DriftwoodIsland.Tests.Jobs
             Person person = Game.PeopleView.CurrentModel;
             float skill = person.FindSkill (SkillType.Forage).Current;
 
-            WorkOnce (new Vector3 (-300, 0, 0), wreck);
+            Drag (Left);
+            WaitFor (() => person.Assignment == null);
 
             Assert.Same (Collection.GetObject<Tool> ("tool_knife"), person.Equipment.Tool);
             Assert.Equal (skill + 2, person.FindSkill (SkillType.Forage).Current);
+        }
+
+        [Fact]
+        public void ABuildFromTheDownwardDragIsPaidOnceAndOnceBuiltUnlocksTheNextBuild ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Build campfire = Game.BuildView.CurrentModel;
+            Resource wood = Collection.GetObject<Resource> ("resource_wood");
+            float before = wood.Amount.Current;
+
+            WorkOnce (Down, campfire);
+            Assert.Equal (before - 10, wood.Amount.Current);
+            Assert.True (Collection.GetObject<Build> ("build_shelter").IsLocked ());
+            WorkOnce (Down, campfire);
+
+            Assert.True (campfire.Amount.IsFull ());
+            Assert.Equal (before - 10, wood.Amount.Current);
+            Assert.False (Collection.GetObject<Build> ("build_shelter").IsLocked ());
+        }
+
+        [Fact]
+        public void ALaborGivesItsResourceHourlyWhileStaffedAndTheOfflineHourInADialogOnTheNextStart ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Resource food = Collection.GetObject<Resource> ("resource_food");
+            SendAll (Right, Game.LaborView.CurrentModel);
+            GameHarness.Seconds (2);
+            float before = food.Amount.Current;
+
+            GameHarness.Skip (TimeSpan.FromHours (1));
+            float hourly = food.Amount.Current - before; // 30 food × (1 + 0.5 × best skill 4) × 2 people
+            Assert.InRange (hourly, 180, 182);
+
+            Hourglass.AddOffset (TimeSpan.FromHours (1));
+            GameHarness.Restart ();
+            food = Collection.GetObject<Resource> ("resource_food");
+            before = food.Amount.Current;
+            GameHarness.Seconds (1);
+            LaborTrackerView dialog = LaborTrackerView.instance;
+            Assert.True (dialog.gameObject.activeSelf);
+            ItemModifierStatView gain = dialog.GetComponentsInChildren<ItemModifierStatView> (false).Single ();
+            Assert.Same (food, gain.ItemModifier.Item);
+            Assert.InRange (gain.ItemModifier.Current, 180, 182);
+
+            dialog.okButton.onClick.Invoke ();
+            GameHarness.Seconds (1);
+            Assert.Equal (before + gain.ItemModifier.Current, food.Amount.Current, 0);
+        }
+
+        [Fact]
+        public void RefusedDropsSendTheCardBackBounceTheHandleAndSayWhy ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Drag (Left);
+            Drag (Down);
+            Person cora = Collection.GetObject<Person> ("person_cora");
+            cora.Unlock ();
+            Game.PeopleView.Refresh ();
+            WaitFor (() => Game.BuildView.CurrentModel.IsBusyWorking ());
+
+            Drag (Down);
+            GameHarness.Seconds (0.1f);
+            Assert.Null (cora.Assignment);
+            Assert.Contains ("Someone is already working here.", Bubbles ());
+            Assert.True (Game.BuildView.HandleView.transform.localScale.x > 1f);
+            GameHarness.Seconds (2);
+            Assert.True (Game.PeopleView.CurrentView.transform.localPosition.magnitude < 1f);
+
+            Collection.GetObject<Resource> ("resource_wood").Amount.RawCurrent = 0;
+            Build shelter = Collection.GetObject<Build> ("build_shelter");
+            shelter.Unlock ();
+            Pick (Game.BuildView, shelter);
+            Drag (Down);
+            Assert.Null (cora.Assignment);
+            Assert.Contains ("Not enough resources.", Bubbles ());
         }
     }
 }

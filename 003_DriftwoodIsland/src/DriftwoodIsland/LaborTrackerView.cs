@@ -34,6 +34,8 @@ namespace DriftwoodIsland {
 			instance = this;
 			
 			gains = new Stats (itemsContainter);
+			okButton.onClick.AddListener (Hide);
+			watchAdButton.onClick.AddListener (WatchAd);
 			
 			AdsManager.OnAdAvailable.AddListener(OnVideoAvailable);
 

@@ -1,7 +1,7 @@
 /*
  * The stack of people free to work. The top card shows the current person of Group (people
  * available and not busy) and is dragged onto a dial; the bottom card shows who comes next. Once the
- * stack runs empty OnPeopleCleared fires. ShouldSend says queued work may start.
+ * stack runs empty OnPeopleCleared fires and ShouldSend says the queued work may start.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -123,10 +123,10 @@ namespace DriftwoodIsland
             onPersonChange.Invoke(null, topView);
         }
 
-        // The queued work may start: a card was dropped on a dial, or the stack ran empty.
+        // The queued work may start: the stack ran empty since the last send.
         public bool ShouldSend()
         {
-            return send || Work.Waiting();
+            return send;
         }
 
         public void ResetSend()
