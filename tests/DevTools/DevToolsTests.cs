@@ -1,0 +1,78 @@
+using System;
+using DriftwoodIsland.Data;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DriftwoodIsland.Tests.DevTools
+{
+    public class DevToolsTests : IDisposable
+    {
+        public void Dispose ()
+        {
+            GameHarness.Quit ();
+        }
+
+        // A new game past the tutorial with the settings screen open and the dev tools shown.
+        private static void ShowDevTools ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            SettingsButton.instance.OnClick ();
+            SettingsView.ShowDevTools (true);
+            GameHarness.Seconds (1);
+        }
+
+        private static T Tool<T> () where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T> ();
+        }
+
+        [Fact]
+        public void SkipHourWithTheSliderAtOneSkipsAnHourAndShowsIt ()
+        {
+            ShowDevTools ();
+            TimeSkip skip = Tool<TimeSkip> ();
+            skip.GetComponentInChildren<Slider> (true).value = 1;
+            DateTime before = Hourglass.ProjectedNow;
+
+            skip.SkipHour ();
+            GameHarness.Seconds (0.5f);
+
+            Assert.InRange ((Hourglass.ProjectedNow - before).TotalMinutes, 60, 61);
+            Assert.Contains ("hours:1\n", skip.GetComponentInChildren<TextMeshProUGUI> (true).text);
+        }
+
+        [Fact]
+        public void TheStoryTesterStartsTheStoryItNamesInTheLogbook ()
+        {
+            ShowDevTools ();
+            InputField[] fields = Tool<StoryTester> ().GetComponentsInChildren<InputField> (true);
+            fields[0].text = "forage_driftwood";
+            fields[1].text = "story_stranger";
+
+            Tool<StoryTester> ().GetComponentInChildren<Button> (true).onClick.Invoke ();
+            GameHarness.Seconds (2);
+
+            Assert.True (LogbookView.instance.gameObject.activeSelf);
+            Assert.Contains (LogbookView.instance.GetComponentsInChildren<TextMeshProUGUI> (false), t => t.text.Contains ("A stranger in a small boat"));
+        }
+
+        [Fact]
+        public void ResourceAndMarbleToolsAddTheirResourcesAndTheDebuggerShowsTheNotificationsScheduled ()
+        {
+            ShowDevTools ();
+            Debugger debugger = Tool<Debugger> ();
+            debugger.IsVisible = true;
+
+            Tool<ResourceTester> ().Fill ("resource_stone");
+            Tool<GetMarbleDev> ().GainMarble ();
+            Tool<TestNotifications> ().Schedule ();
+
+            Assert.Equal (300, Collection.GetObject<Resource> ("resource_stone").Amount.Current);
+            Assert.Equal (1000, Collection.GetObject<Item> ("part_damsel_marble").Amount.Current);
+            Assert.Contains ("[Notifications] scheduled at", debugger.GetComponentInChildren<TextMeshProUGUI> (true).text);
+        }
+    }
+}
