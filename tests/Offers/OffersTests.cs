@@ -70,6 +70,19 @@ namespace DriftwoodIsland.Tests.Offers
         }
 
         [Fact]
+        public void PacksWaitADayBetweenWindowsAndTheCycleStartsOverAfterItsRepeatDelay ()
+        {
+            StartWithOffers ();
+            GameHarness.Skip (TimeSpan.FromHours (25));
+            GameHarness.Seconds (61);
+            Assert.False (OpenOffers ().transform.Find ("standardSection").gameObject.activeSelf);
+            // eight packs of a day each a day apart, then six days' rest
+            GameHarness.Skip (TimeSpan.FromDays (8 * 2 + 6));
+            GameHarness.Seconds (61);
+            Assert.StartsWith ("Cora", Text (OpenOffers (), "standardTitle"));
+        }
+
+        [Fact]
         public void BuyingAPackAsksBillingWhichAnswersUnpaidAndNothingIsGranted ()
         {
             StartWithOffers ();

@@ -127,7 +127,7 @@ namespace DriftwoodIsland.Tests.Shop
             Game.ShopView.GetComponentInChildren<GemShopCategoryView> (true).Tab.onClick.Invoke ();
             GameHarness.Seconds (1);
             var pack = View<GemShopItemView> ("shop_gems_small");
-            Assert.Equal (Localization.Get (206), pack.GetComponentsInChildren<TMPro.TextMeshProUGUI> (true).First ().text);
+            Assert.Equal (Localization.Get (206), pack.transform.Find ("priceText").GetComponent<TMPro.TextMeshProUGUI> ().text);
             System.Threading.Thread.Sleep (1100);
             pack.OnBuyClick ();
             GameHarness.Seconds (1);

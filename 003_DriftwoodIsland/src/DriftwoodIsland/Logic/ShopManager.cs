@@ -280,6 +280,7 @@ namespace DriftwoodIsland.Logic
                 return false;
             }
             modifier.Item.Change(modifier.Add(), ResourceChangeType.Cost, reason, context);
+            Game.ResourcesView.Refresh(modifier.Item as Resource);
             return true;
         }
 
