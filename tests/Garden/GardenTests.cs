@@ -90,5 +90,23 @@ namespace DriftwoodIsland.Tests.Garden
             Assert.True (DialogGardenWinter.instance.gameObject.activeSelf);
             Assert.Equal (2, GardenSaveGame.FromJson (Collection.LoadGardenData ("garden")).levelId);
         }
+    
+        [Fact]
+        public void TheGardensGemSpendsArePaidOrOpenTheMissingDialog ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            GameGarden board = PlantTheSeeds ();
+            Amount gems = Collection.GetObject<Resource> ("resource_gem").Amount;
+            gems.RawCurrent = 25;
+
+            board.SpecialBuyMovesEnd ();
+            Assert.Equal (15, gems.Current);
+
+            gems.RawCurrent = 5;
+            board.SpecialBuyMovesEnd ();
+            Assert.Equal (5, gems.Current);
+            Assert.True (MissingView.instance.gameObject.activeSelf);
+        }
     }
 }
