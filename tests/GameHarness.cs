@@ -56,6 +56,17 @@ namespace DriftwoodIsland.Tests
             EngineLoop.Reset ();
         }
 
+        /// <summary>
+        /// Lets a save under way on its worker thread end: meanwhile the game doesn't tick work.
+        /// </summary>
+        public static void Settle ()
+        {
+            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
+                System.Threading.Thread.Sleep (5);
+                EngineLoop.Step ();
+            }
+        }
+
         private static void Load ()
         {
             EngineLoop.LoadScene (Player.Scene.Roots ());
