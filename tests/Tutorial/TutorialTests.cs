@@ -1,5 +1,6 @@
 using System;
 using DriftwoodIsland.Data;
+using DriftwoodIsland.Logic;
 using DriftwoodIsland.Tutorial;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -61,6 +62,22 @@ namespace DriftwoodIsland.Tests.Tutorial
             Assert.True (Game.ForageView.IsOpen);
         }
 
+        // Drags every free card the given way and lets the work at the location run, round after
+        // round, until the step changes.
+        private static void WorkUntilTheStepChanges (Vector3 way, Location location)
+        {
+            Type step = Game.Tutorial.Current.GetType ();
+            for (int round = 0; round < 4 && Game.Tutorial.Current?.GetType () == step; round++) {
+                for (int i = 0; i < 4 && Game.PeopleView.CurrentModel?.Assignment == null; i++) {
+                    Drag (way);
+                }
+                GameHarness.Settle ();
+                GameHarness.Skip (DurationExtension.Duration (location) + TimeSpan.FromSeconds (1));
+                GameHarness.Settle ();
+                GameHarness.Seconds (1);
+            }
+        }
+
         [Fact]
         public void EachStepsActionEndsItAndShowsTheNextAndTheStepSurvivesARestart ()
         {
@@ -72,7 +89,31 @@ namespace DriftwoodIsland.Tests.Tutorial
             GameHarness.Seconds (1);
             Assert.IsType<ForageTutorialPart> (Game.Tutorial.Current);
             Assert.Null (Drag (Down).Assignment);
-            Assert.Same (Game.ForageView.CurrentModel, Drag (Left).Assignment?.Location);
+            WorkUntilTheStepChanges (Left, Game.ForageView.CurrentModel);
+            Assert.IsType<BuildTutorialPart> (Game.Tutorial.Current);
+            WorkUntilTheStepChanges (Down, Game.BuildView.CurrentModel);
+            Assert.IsType<OpenExploreTutorialPart> (Game.Tutorial.Current);
+            Tap (Game.ExploreView.HandleView);
+            Assert.IsType<ExploreTutorialPart> (Game.Tutorial.Current);
+            Drag (Up);
+            Drag (Up);
+            GameHarness.Seconds (2);
+            Assert.IsType<BuyPersonPart> (Game.Tutorial.Current);
+
+            // the content's 50 gems don't pay the survivor's 100
+            Collection.GetObject<Resource> ("resource_gem").Amount.RawCurrent = 500;
+            PeopleButton.instance.OnClick ();
+            GameHarness.Seconds (1);
+            ((PersonShopItemView)Game.ShopView.Get (ShopManager.instance.Get ("shop_person_cora"))).OnBuyClick ();
+            GameHarness.Seconds (1);
+            Assert.IsType<OpenRehabTutorialPart> (Game.Tutorial.Current);
+            Game.ShopView.closeButton.onClick.Invoke ();
+            GameHarness.Seconds (2);
+            Assert.IsType<RushTutorialPart> (Game.Tutorial.Current);
+            Assert.True (Game.ExploreView.HandleView.rushButton.shown);
+            Game.ExploreView.HandleView.rushButton.OnClick ();
+            GameHarness.Seconds (2);
+            Assert.False (Collection.Tutorial.Enabled);
         }
 
         [Fact]
