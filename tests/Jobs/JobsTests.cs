@@ -126,8 +126,11 @@ namespace DriftwoodIsland.Tests.Jobs
             Resource wood = Collection.GetObject<Resource> ("resource_wood");
             float before = wood.Amount.Current;
 
-            WorkOnce (Down, campfire);
+            SendAll (Down, campfire);
             Assert.Equal (before - 10, wood.Amount.Current);
+            Assert.Contains ((before - 10).ToString (), Game.ResourcesView.GetView (wood).GetComponentsInChildren<TMPro.TextMeshProUGUI> (true).Select (x => x.text));
+            GameHarness.Skip (DurationExtension.Duration (campfire) + TimeSpan.FromSeconds (1));
+            WaitFor (() => !campfire.IsOccupied ());
             Assert.True (Collection.GetObject<Build> ("build_shelter").IsLocked ());
             WorkOnce (Down, campfire);
 

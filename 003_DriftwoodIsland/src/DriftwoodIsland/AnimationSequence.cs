@@ -18,6 +18,7 @@ namespace DriftwoodIsland
     {
         private static readonly Queue<IEnumerator> queue = new Queue<IEnumerator>();
         private static bool running;
+        private static Game owner;
 
         public static void Add(IEnumerator step)
         {
@@ -26,10 +27,18 @@ namespace DriftwoodIsland
                 return;
             }
 
+            // the game that ran the sequence is gone (the scene unloaded): start afresh
+            if (running && !owner)
+            {
+                queue.Clear();
+                running = false;
+            }
+
             queue.Enqueue(step);
             if (!running && Game.Instance != null)
             {
                 running = true;
+                owner = Game.Instance;
                 Game.Instance.StartCoroutine(Run());
             }
         }

@@ -6,12 +6,16 @@ namespace DriftwoodIsland.Data
     public partial class Item
     {
         /// <summary>
-        /// Changes the item's amount as Amount.Change does; a change with a reason is reported to
+        /// Changes the item's amount as Amount.Change does (a resource's bar shows it); a change with a reason is reported to
         /// analytics by its type.
         /// </summary>
         public Change Change(Change change, ResourceChangeType type, string reason = null, string context = null)
         {
             Change moved = Amount.Change(change);
+            if (this is Resource && Game.Instance != null)
+            {
+                Game.ResourcesView.Refresh((Resource)this);
+            }
 
             if (reason != null)
             {
