@@ -150,6 +150,7 @@ namespace DriftwoodIsland.Tests.Jobs
             float before = food.Amount.Current;
 
             GameHarness.Skip (TimeSpan.FromHours (1));
+            WaitFor (() => food.Amount.Current > before + 100);
             float hourly = food.Amount.Current - before; // 30 food × (1 + 0.5 × best skill 4) × 2 people
             Assert.InRange (hourly, 180, 182);
 
@@ -157,9 +158,8 @@ namespace DriftwoodIsland.Tests.Jobs
             GameHarness.Restart ();
             food = Collection.GetObject<Resource> ("resource_food");
             before = food.Amount.Current;
-            GameHarness.Seconds (1);
+            WaitFor (() => LaborTrackerView.instance.gameObject.activeSelf);
             LaborTrackerView dialog = LaborTrackerView.instance;
-            Assert.True (dialog.gameObject.activeSelf);
             ItemModifierStatView gain = dialog.GetComponentsInChildren<ItemModifierStatView> (false).Single ();
             Assert.Same (food, gain.ItemModifier.Item);
             Assert.InRange (gain.ItemModifier.Current, 180, 182);
