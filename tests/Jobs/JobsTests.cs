@@ -129,6 +129,7 @@ namespace DriftwoodIsland.Tests.Jobs
             SendAll (Down, campfire);
             Assert.Equal (before - 10, wood.Amount.Current);
             Assert.Contains ((before - 10).ToString (), Game.ResourcesView.GetView (wood).GetComponentsInChildren<TMPro.TextMeshProUGUI> (true).Select (x => x.text));
+            WaitFor (() => campfire.IsBusyWorking ());
             GameHarness.Skip (DurationExtension.Duration (campfire) + TimeSpan.FromSeconds (1));
             WaitFor (() => !campfire.IsOccupied ());
             Assert.True (Collection.GetObject<Build> ("build_shelter").IsLocked ());
