@@ -147,6 +147,12 @@ namespace DriftwoodIsland.Tests.Jobs
             GameHarness.SkipTutorial ();
             Resource food = Collection.GetObject<Resource> ("resource_food");
             SendAll (Right, Game.LaborView.CurrentModel);
+            Person cora = Collection.GetObject<Person> ("person_cora");
+            cora.Unlock ();
+            Game.PeopleView.Refresh ();
+            Drag (Right); // its two places are taken
+            Assert.Null (cora.Assignment);
+            Assert.Contains ("No room for more workers.", Bubbles ());
             GameHarness.Seconds (2);
             float before = food.Amount.Current;
 
