@@ -48,10 +48,10 @@ namespace DriftwoodIsland.Tests.Shop
             var before = Gems.Amount.Current;
             View<PersonShopItemView> ("shop_person_cora").OnBuyClick ();
             GameHarness.Seconds (1);
-            Assert.Equal (before - 100, Gems.Amount.Current);
+            Assert.Equal (before - 40, Gems.Amount.Current);
             Assert.Contains (Game.PeopleView.models, p => p.Id == "person_cora");
             Assert.True (Game.DialogNewCharacterUnlocked.gameObject.activeSelf);
-            Assert.Equal ("286", Game.ResourcesView.GetView (Gems).GetComponentInChildren<TMPro.TextMeshProUGUI> (true).text);
+            Assert.Equal ("346", Game.ResourcesView.GetView (Gems).GetComponentInChildren<TMPro.TextMeshProUGUI> (true).text);
         }
 
         [Fact]
@@ -83,18 +83,19 @@ namespace DriftwoodIsland.Tests.Shop
         {
             GameHarness.StartNew ();
             var shop = ShopManager.instance;
+            Gems.Amount.RawCurrent = 30;
             Assert.False (shop.TryToPay (shop.Get (shop.Get ("shop_person_cora"))));
             Assert.True (Collection.GetObject<Person> ("person_cora").IsLocked ());
             Assert.False (shop.TryToPay (shop.Get (shop.Get ("shop_gems_small"))));
             GameHarness.Seconds (1);
-            Assert.Equal (50, Gems.Amount.Current);
+            Assert.Equal (30, Gems.Amount.Current);
 
             // 100 wood with 40 in store: 60 are bought for 17 gems, the cost itself stays to pay
             var wood = Collection.GetObject<Resource> ("resource_wood");
             var queue = shop.PurchaseQueue (new ItemModifier { Item = wood, Current = -100 });
             Assert.Equal (-17, queue.Peek ().Current);
             Assert.True (shop.TryToPay (queue));
-            Assert.Equal (33, Gems.Amount.Current);
+            Assert.Equal (13, Gems.Amount.Current);
             Assert.Equal (100, wood.Amount.Current);
         }
 
@@ -102,13 +103,14 @@ namespace DriftwoodIsland.Tests.Shop
         public void AShortPurchaseIsRefusedAndTheMissingDialogBuysTheDifference ()
         {
             OpenShop ();
+            Gems.Amount.RawCurrent = 0;
             var cora = View<PersonShopItemView> ("shop_person_cora");
             cora.OnBuyClick ();
             GameHarness.Seconds (1);
             Assert.True (Collection.GetObject<Person> ("person_cora").IsLocked ());
-            Assert.Equal (50, Gems.Amount.Current);
+            Assert.Equal (0, Gems.Amount.Current);
             Assert.True (MissingView.instance.gameObject.activeSelf);
-            Assert.Equal (-50, MissingView.instance.GetComponentsInChildren<MissingItem> (false).Single ().priceModifier.Current);
+            Assert.Equal (-40, MissingView.instance.GetComponentsInChildren<MissingItem> (false).Single ().priceModifier.Current);
 
             MissingView.instance.Purchase ();
             // the store answers paid (the stand-in never does)
@@ -117,7 +119,7 @@ namespace DriftwoodIsland.Tests.Shop
             ConfirmationView.instance.OnConfirm ();
             GameHarness.Seconds (1);
             Assert.False (Collection.GetObject<Person> ("person_cora").IsLocked ());
-            Assert.Equal (50, Gems.Amount.Current);
+            Assert.Equal (60, Gems.Amount.Current);
         }
 
         [Fact]

@@ -100,8 +100,6 @@ namespace DriftwoodIsland.Tests.Tutorial
             GameHarness.Seconds (2);
             Assert.IsType<BuyPersonPart> (Game.Tutorial.Current);
 
-            // the content's 50 gems don't pay the survivor's 100
-            Collection.GetObject<Resource> ("resource_gem").Amount.RawCurrent = 500;
             PeopleButton.instance.OnClick ();
             GameHarness.Seconds (1);
             ((PersonShopItemView)Game.ShopView.Get (ShopManager.instance.Get ("shop_person_cora"))).OnBuyClick ();
