@@ -16,7 +16,8 @@ namespace DriftwoodIsland.Tests.Cloud
         // The player's store that the PlayFab stand-in keeps under the data root.
         private static string Store ()
         {
-            return File.ReadAllText (Directory.GetFiles (Path.Combine (GameHarness.DataRoot, "playfab", "players")).Single ());
+            string players = Path.Combine (GameHarness.DataRoot, "playfab", "players");
+            return Directory.Exists (players) ? string.Concat (Directory.GetFiles (players).Select (File.ReadAllText)) : "";
         }
 
         [Fact]
