@@ -137,5 +137,18 @@ namespace DriftwoodIsland.Tests.Live
             Assert.Equal (done.Count, counters [0].Total);
             Assert.True (counters [0].gameObject.activeSelf);
         }
+
+        [Fact]
+        public void TheLivePackButtonShowsWithItsTimeLeftOnceItsImagesAreServedFromThisMachine ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            WorkUntil (new Vector3 (0, -200, 0), () => Collection.GetObject<Build> ("build_campfire").Amount.IsFull ());
+            var manager = UnityEngine.Object.FindObjectOfType<LivePackManager> ();
+            var button = manager.GetComponentInChildren<LivePackButton> (true);
+            for (int i = 0; i < 10 && !button.gameObject.activeSelf; i++) { System.Threading.Thread.Sleep (200); GameHarness.Skip (TimeSpan.FromSeconds (6)); Wait (0); }
+            Assert.True (button.gameObject.activeSelf);
+            Assert.StartsWith ("1", button.GetComponentsInChildren<TMPro.TextMeshProUGUI> (true).First (t => t.name == "timeText").text);
+        }
     }
 }

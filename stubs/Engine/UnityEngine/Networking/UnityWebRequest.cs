@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Networking.UnityWebRequest: real HTTP through HttpClient. The request
 // runs on a worker; its result is handed over on the frame loop, where the operation completes.
+// A GET to this machine (localhost) of a file in the folder "localhost" beside the stand-in is
+// answered with that file, as the game's web server would.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -73,7 +75,11 @@ namespace UnityEngine.Networking {
             string failure = null;
             byte[] received = new byte[0];
             try {
-                using (HttpRequestMessage request = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, url)) {
+                Uri uri;
+                string local = Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsLoopback && body == null
+                    ? System.IO.Path.Combine(AppContext.BaseDirectory, "localhost", uri.AbsolutePath.TrimStart('/')) : null;
+                if (local != null && System.IO.File.Exists(local)) received = System.IO.File.ReadAllBytes(local);
+                else using (HttpRequestMessage request = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, url)) {
                     if (body != null) {
                         request.Content = new ByteArrayContent(body);
                         request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
