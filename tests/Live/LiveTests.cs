@@ -138,17 +138,53 @@ namespace DriftwoodIsland.Tests.Live
             Assert.True (counters [0].gameObject.activeSelf);
         }
 
+        // Waits for the live pack's button (its images come from this machine's server) and taps it.
+        internal static LivePackBanner OpenLivePack (Func<LivePackButton, bool> check = null)
+        {
+            WorkUntil (new Vector3 (0, -200, 0), () => Collection.GetObject<Build> ("build_campfire").Amount.IsFull ());
+            var button = UnityEngine.Object.FindObjectOfType<LivePackManager> ().GetComponentInChildren<LivePackButton> (true);
+            for (int i = 0; i < 10 && !button.gameObject.activeSelf; i++) { System.Threading.Thread.Sleep (200); GameHarness.Skip (TimeSpan.FromSeconds (6)); Wait (0); }
+            Assert.True (button.gameObject.activeSelf && (check == null || check (button)));
+            button.OnClick ();
+            Wait (1);
+            return UnityEngine.Object.FindObjectOfType<LivePackView> ().livePackBanner;
+        }
+
         [Fact]
-        public void TheLivePackButtonShowsWithItsTimeLeftOnceItsImagesAreServedFromThisMachine ()
+        public void TheLivePackButtonShowsWithItsTimeLeftAndItsGiftIsCollectedOnce ()
         {
             GameHarness.StartNew ();
             GameHarness.SkipTutorial ();
-            WorkUntil (new Vector3 (0, -200, 0), () => Collection.GetObject<Build> ("build_campfire").Amount.IsFull ());
-            var manager = UnityEngine.Object.FindObjectOfType<LivePackManager> ();
-            var button = manager.GetComponentInChildren<LivePackButton> (true);
-            for (int i = 0; i < 10 && !button.gameObject.activeSelf; i++) { System.Threading.Thread.Sleep (200); GameHarness.Skip (TimeSpan.FromSeconds (6)); Wait (0); }
-            Assert.True (button.gameObject.activeSelf);
-            Assert.StartsWith ("1", button.GetComponentsInChildren<TMPro.TextMeshProUGUI> (true).First (t => t.name == "timeText").text);
+            var gems = Collection.GetObject<Resource> ("resource_gem").Amount;
+            var banner = OpenLivePack (b => b.GetComponentsInChildren<TMPro.TextMeshProUGUI> (true).First (t => t.name == "timeText").text.StartsWith ("1"));
+            float before = gems.Current;
+            banner.buttons [0].onClick.Invoke ();
+            Wait (2);
+            banner.buttons [0].onClick.Invoke ();
+            Wait (2);
+            Assert.Equal (before + 25, gems.Current);
+            Assert.False (UnityEngine.Object.FindObjectOfType<LivePackManager> ().GetComponentInChildren<LivePackButton> (true).gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void APackWhoseConditionsFailIsPassedOverAndAnInAppPackAsksBillingAndGrantsNothing ()
+        {
+            string shipped = File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "PlayFab", "TitleData.json"));
+            JsonNode packs = JsonNode.Parse (shipped) ["livePackData"];
+            packs ["members"] [0] ["conditions"] [0] ["conditionType"] = "disable";
+            GameHarness.StartNew ();
+            TitleData ("livePackData", packs.ToJsonString ());
+            GameHarness.Restart ();
+            GameHarness.SkipTutorial ();
+            string asked = null;
+            UnityEngine.Events.UnityAction<bool, BillingProduct> ask = (paid, product) => asked = product.sku;
+            BillingManager.instance.OnPurchase.AddListener (ask);
+            float gems = Collection.GetObject<Resource> ("resource_gem").Amount.Current;
+            OpenLivePack ().buttons [0].onClick.Invoke ();
+            Wait (2);
+            BillingManager.instance.OnPurchase.RemoveListener (ask);
+            Assert.Equal ("gems_small", asked);
+            Assert.Equal (gems, Collection.GetObject<Resource> ("resource_gem").Amount.Current);
         }
     }
 }
