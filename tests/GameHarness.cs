@@ -67,7 +67,10 @@ namespace DriftwoodIsland.Tests
             }
         }
 
-        private static void Load ()
+        /// <summary>
+        /// Loads the scene on the current data root, stepped until the game is ready.
+        /// </summary>
+        public static void Load ()
         {
             EngineLoop.LoadScene (Player.Scene.Roots ());
             StepUntil (() => Game.IsReady, 600);

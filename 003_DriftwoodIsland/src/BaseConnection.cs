@@ -9,7 +9,7 @@ public abstract class BaseConnection : ConnectionBehaviour
     public bool connectOnInit = true;
     public bool hasAchievements;
 
-    [HideInInspector]
+    [HideInInspector, System.NonSerialized]
     public SocialManager manager;
 
     // Inside a connection, OnUpdate tells the listeners that its state changed: OnUpdate() or

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DriftwoodIsland.Data;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace DriftwoodIsland.Tests.Cloud
@@ -32,6 +35,81 @@ namespace DriftwoodIsland.Tests.Cloud
             GameHarness.StepUntil (() => Store ().Contains ("saveGame"), 3000);
             Assert.Contains ("\"info\"", Store ());
             Assert.False (connection.CanSave);
+        }
+
+        [Fact]
+        public void WithTheLocalSaveGoneANewStartOffersTheCloudGameAndLoadsIt ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Func<string> state = () => Collection.GetObject<Resource> ("resource_wood").Amount.Current + "/"
+                + Collection.PeopleHelper.VanillaPeople () [0].FindSkill (SkillType.Forage).Current;
+            Collection.GetObject<Resource> ("resource_wood").Amount.Change (new Change { current = 7 });
+            Collection.PeopleHelper.VanillaPeople () [0].FindSkill (SkillType.Forage).Change (new Change { current = 2, max = 2 });
+            string cloud = state ();
+            var connection = SocialManager.GetConnection<PlayfabConnection> ();
+            GameHarness.StepUntil (() => connection.IsConnected && Hourglass.IsEnforced && !connection.CanSave);
+            GameHarness.Skip (TimeSpan.FromMinutes (10));
+            Game.Instance.ScheduleAutoSave ();
+            GameHarness.StepUntil (() => { GameHarness.Settle (); return !connection.CanSave; }, 300);
+
+            GameHarness.Quit ();
+            File.Delete (SaveLoad.SavePath);
+            GameHarness.Load ();
+            GameHarness.StepUntil (() => RecoveryView.instance.gameObject.activeSelf, 600);
+            Assert.NotEqual (cloud, state ());
+
+            RecoveryView.instance.OnAccept ();
+            GameHarness.StepUntil (() => { GameHarness.Settle (); return state () == cloud; }, 600);
+        }
+
+        [Fact]
+        public void TheSignInButtonsShowLoggedOutAndATapIsDeclinedWithoutErrorWhileGameCenterHides ()
+        {
+            GameHarness.StartNew ();
+            var errors = new List<string> ();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add (text); };
+            Application.logMessageReceived += log;
+            try {
+                var facebook = UnityEngine.Object.FindObjectOfType<FacebookButton> ();
+                var google = UnityEngine.Object.FindObjectOfType<GoogleplayButton> ();
+                var kongregate = UnityEngine.Object.FindObjectOfType<KongregateButton> ();
+                facebook.GetComponentInChildren<Button> ().onClick.Invoke ();
+                google.OnClick ();
+                kongregate.GetComponentInChildren<Button> ().onClick.Invoke ();
+                GameHarness.Seconds (1);
+
+                Assert.Equal (Localization.Get (109), facebook.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text);
+                Assert.Equal (Localization.Get (112), google.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text);
+                Assert.Equal (Localization.Get (106), kongregate.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text);
+                Assert.Empty (errors);
+            } finally {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Null (GameObject.Find ("GamecenterButton"));
+            Assert.False (SocialManager.GetConnection<GamecenterConnection> ().isEnabled);
+        }
+
+        [Fact]
+        public void TheCloudKeepsFiveSavesInTurnAndRefusesOneTooBig ()
+        {
+            GameHarness.StartNew ();
+            var connection = SocialManager.GetConnection<PlayfabConnection> ();
+            GameHarness.StepUntil (() => connection.IsConnected);
+            for (int i = 0; i < 6; i++) {
+                connection.ForceSaveGame ();
+                connection.SaveGame ("turn" + i);
+                GameHarness.StepUntil (() => !connection.CanSave);
+            }
+            Assert.DoesNotContain ("turn0", Store ());
+            Assert.Contains ("turn5", Store ());
+            Assert.All (new [] { 0, 1, 2, 3, 4 }, i => Assert.Contains ("saveGame" + i, Store ()));
+            Assert.DoesNotContain ("saveGame5", Store ());
+
+            connection.ForceSaveGame ();
+            connection.SaveGame (new string ('b', 285001));
+            GameHarness.Seconds (1);
+            Assert.DoesNotContain ("bbbb", Store ());
         }
     }
 }
