@@ -29,16 +29,7 @@ namespace DriftwoodIsland.Tests.Exploring
             card.OnDrag (At (from + new Vector3 (0, 200, 0)));
             card.OnPointerUp (At (from + new Vector3 (0, 200, 0)));
             GameHarness.Seconds (1);
-            Settle ();
-        }
-
-        // Lets a save on the worker thread finish: the game doesn't tick work while it saves.
-        internal static void Settle ()
-        {
-            for (int i = 0; i < 1000 && Game.IsSaving; i++) {
-                System.Threading.Thread.Sleep (5);
-                EngineLoop.Step ();
-            }
+            GameHarness.Settle ();
         }
 
         private static void PressHandle ()
@@ -81,7 +72,7 @@ namespace DriftwoodIsland.Tests.Exploring
                 DragUp ();
                 Assert.Same (shore.Assignment, person.Assignment);
                 GameHarness.Skip (TimeSpan.FromSeconds (31));
-                Settle ();
+                GameHarness.Settle ();
             }
 
             Assert.True (shore.Discover.Amount.IsFull ());
@@ -103,7 +94,7 @@ namespace DriftwoodIsland.Tests.Exploring
             }
             var before = items.ToDictionary (x => x, x => x.Amount.Current);
             GameHarness.Skip (TimeSpan.FromSeconds (31));
-            Settle ();
+            GameHarness.Settle ();
 
             Story story = Collection.GetStories ().Single (x => x.Location == shore);
             Assert.Equal ("search", story.Generated);

@@ -27,7 +27,7 @@ namespace DriftwoodIsland.Tests.Healing
                 ExploreTests.DragUp ();
             }
             GameHarness.Skip (TimeSpan.FromSeconds (31));
-            ExploreTests.Settle ();
+            GameHarness.Settle ();
             return anna;
         }
 
