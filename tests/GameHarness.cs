@@ -2,6 +2,7 @@ using System;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace DriftwoodIsland.Tests
 {
@@ -30,6 +31,25 @@ namespace DriftwoodIsland.Tests
         {
             Quit ();
             Load ();
+        }
+
+        /// <summary>
+        /// Presses the top person card, drags it by the given world offset (left forage, down build,
+        /// right labor, up explore) and lets go; gives the person.
+        /// </summary>
+        public static Person Drag (Vector3 offset)
+        {
+            PersonView card = Game.PeopleView.CurrentView;
+            Person person = Game.PeopleView.CurrentModel;
+            Camera cam = Camera.allCameras[0];
+            Vector2 from = cam.WorldToScreenPoint (card.transform.position);
+            Vector2 to = cam.WorldToScreenPoint (card.transform.position + offset);
+            card.OnPointerDown (new PointerEventData (null) { position = from });
+            Seconds (0.2f);
+            card.OnDrag (new PointerEventData (null) { position = to });
+            Seconds (0.2f);
+            card.OnPointerUp (new PointerEventData (null) { position = to });
+            return person;
         }
 
         /// <summary>

@@ -15,19 +15,10 @@ namespace DriftwoodIsland.Tests.Exploring
             GameHarness.Quit ();
         }
 
-        private static PointerEventData At (Vector3 world)
-        {
-            return new PointerEventData (null) { position = RectTransformUtility.WorldToScreenPoint (Camera.allCameras [0], world) };
-        }
-
         // Drags the top person card upwards (onto the explore dial) and lets go.
         internal static void DragUp ()
         {
-            PersonView card = Game.PeopleView.CurrentView;
-            Vector3 from = card.transform.position;
-            card.OnPointerDown (At (from));
-            card.OnDrag (At (from + new Vector3 (0, 200, 0)));
-            card.OnPointerUp (At (from + new Vector3 (0, 200, 0)));
+            GameHarness.Drag (new Vector3 (0, 200, 0));
             GameHarness.Seconds (1);
             GameHarness.Settle ();
         }

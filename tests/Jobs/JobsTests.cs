@@ -17,20 +17,6 @@ namespace DriftwoodIsland.Tests.Jobs
             GameHarness.Quit ();
         }
 
-        // Presses the top card, drags it by the given world offset and lets go.
-        private static void Drag (Vector3 offset)
-        {
-            PersonView card = Game.PeopleView.CurrentView;
-            Camera cam = Camera.allCameras[0];
-            Vector2 from = cam.WorldToScreenPoint (card.transform.position);
-            Vector2 to = cam.WorldToScreenPoint (card.transform.position + offset);
-            card.OnPointerDown (new PointerEventData (null) { position = from });
-            GameHarness.Seconds (0.2f);
-            card.OnDrag (new PointerEventData (null) { position = to });
-            GameHarness.Seconds (0.2f);
-            card.OnPointerUp (new PointerEventData (null) { position = to });
-        }
-
         // Lets the game run until the condition holds: work goes on once a second, but not while
         // the game saves (on a worker thread, in real time).
         private static void WaitFor (Func<bool> condition)
@@ -57,7 +43,7 @@ namespace DriftwoodIsland.Tests.Jobs
         {
             Person[] people = Game.PeopleView.Group.VisibleModels.ToArray ();
             foreach (Person person in people) {
-                Drag (offset);
+                GameHarness.Drag (offset);
                 Assert.Same (location, person.Assignment?.Location);
             }
             return people;
@@ -110,7 +96,7 @@ namespace DriftwoodIsland.Tests.Jobs
             Person person = Game.PeopleView.CurrentModel;
             float skill = person.FindSkill (SkillType.Forage).Current;
 
-            Drag (Left);
+            GameHarness.Drag (Left);
             WaitFor (() => person.Assignment == null);
 
             Assert.Same (Collection.GetObject<Tool> ("tool_knife"), person.Equipment.Tool);
@@ -150,7 +136,7 @@ namespace DriftwoodIsland.Tests.Jobs
             Person cora = Collection.GetObject<Person> ("person_cora");
             cora.Unlock ();
             Game.PeopleView.Refresh ();
-            Drag (Right); // its two places are taken
+            GameHarness.Drag (Right); // its two places are taken
             Assert.Null (cora.Assignment);
             Assert.Contains ("No room for more workers.", Bubbles ());
             GameHarness.Seconds (2);
@@ -181,14 +167,14 @@ namespace DriftwoodIsland.Tests.Jobs
         {
             GameHarness.StartNew ();
             GameHarness.SkipTutorial ();
-            Drag (Left);
-            Drag (Down);
+            GameHarness.Drag (Left);
+            GameHarness.Drag (Down);
             Person cora = Collection.GetObject<Person> ("person_cora");
             cora.Unlock ();
             Game.PeopleView.Refresh ();
             WaitFor (() => Game.BuildView.CurrentModel.IsBusyWorking ());
 
-            Drag (Down);
+            GameHarness.Drag (Down);
             GameHarness.Seconds (0.1f);
             Assert.Null (cora.Assignment);
             Assert.Contains ("Someone is already working here.", Bubbles ());
@@ -200,7 +186,7 @@ namespace DriftwoodIsland.Tests.Jobs
             Build shelter = Collection.GetObject<Build> ("build_shelter");
             shelter.Unlock ();
             Pick (Game.BuildView, shelter);
-            Drag (Down);
+            GameHarness.Drag (Down);
             Assert.Null (cora.Assignment);
             Assert.Contains ("Not enough resources.", Bubbles ());
         }

@@ -52,13 +52,7 @@ namespace DriftwoodIsland.Tests.Stories
         internal static void ForageAll ()
         {
             for (int i = 0; i < 4 && Game.PeopleView.CurrentModel != null && Game.PeopleView.CurrentModel.Assignment == null; i++) {
-                PersonView card = Game.PeopleView.CurrentView;
-                Camera cam = Camera.allCameras[0];
-                Vector2 from = cam.WorldToScreenPoint (card.transform.position);
-                Vector2 to = cam.WorldToScreenPoint (card.transform.position + new Vector3 (-300, 0, 0));
-                card.OnPointerDown (new PointerEventData (null) { position = from });
-                card.OnDrag (new PointerEventData (null) { position = to });
-                card.OnPointerUp (new PointerEventData (null) { position = to });
+                GameHarness.Drag (new Vector3 (-300, 0, 0));
                 GameHarness.Seconds (1);
             }
             GameHarness.Settle ();

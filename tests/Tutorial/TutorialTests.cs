@@ -17,19 +17,10 @@ namespace DriftwoodIsland.Tests.Tutorial
             GameHarness.Quit ();
         }
 
-        // Presses the top card, drags it by the given world offset and lets go; gives the person.
+        // Drops the top card by the given offset and lets a second pass; gives the person.
         private static Person Drag (Vector3 offset)
         {
-            PersonView card = Game.PeopleView.CurrentView;
-            Person person = Game.PeopleView.CurrentModel;
-            Camera cam = Camera.allCameras[0];
-            Vector2 from = cam.WorldToScreenPoint (card.transform.position);
-            Vector2 to = cam.WorldToScreenPoint (card.transform.position + offset);
-            card.OnPointerDown (new PointerEventData (null) { position = from });
-            GameHarness.Seconds (0.2f);
-            card.OnDrag (new PointerEventData (null) { position = to });
-            GameHarness.Seconds (0.2f);
-            card.OnPointerUp (new PointerEventData (null) { position = to });
+            Person person = GameHarness.Drag (offset);
             GameHarness.Seconds (1);
             return person;
         }
