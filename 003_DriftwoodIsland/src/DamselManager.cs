@@ -128,15 +128,7 @@ public class DamselManager : MonoBehaviour
 
     void Visit()
     {
-        Recipe recipe;
-        if (!Collection.CookBook.Recipes.TryGetValue(storyId, out recipe)) return;
-        Story story = Collection.Factory.Create(recipe) as Story;
-        if (story == null) return;
-
-        story.Location = explore;
-        explore.AddStory(story);
-        explore.IsNew = true;
-        Game.ExploreView.Refresh();
+        if (explore.PlaceStory(storyId)) Game.ExploreView.Refresh();
     }
 
     void OnChoice(StoryChoice choice)

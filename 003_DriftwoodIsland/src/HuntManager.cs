@@ -125,15 +125,7 @@ public class HuntManager : MonoBehaviour
     {
         if (explore.HasStories()) return;
 
-        Recipe recipe;
-        if (!Collection.CookBook.Recipes.TryGetValue(storyId, out recipe)) return;
-        Story story = Collection.Factory.Create(recipe) as Story;
-        if (story == null) return;
-
-        story.Location = explore;
-        explore.AddStory(story);
-        explore.IsNew = true;
-        Game.ExploreView.Refresh();
+        if (explore.PlaceStory(storyId)) Game.ExploreView.Refresh();
     }
 
     void Next()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DriftwoodIsland.Logic;
 
 namespace DriftwoodIsland.Data
 {
@@ -64,6 +65,23 @@ namespace DriftwoodIsland.Data
         {
             Slot slot = GetSlotBySlotId();
             return slot != null && slot.Owner == this;
+        }
+
+        /// <summary>
+        /// Makes the cookbook's story storyId wait here, marking the explore new; false when there
+        /// is no such story.
+        /// </summary>
+        public bool PlaceStory(string storyId)
+        {
+            Recipe recipe;
+            if (!Collection.CookBook.Recipes.TryGetValue(storyId, out recipe)) return false;
+            Story story = Collection.Factory.Create(recipe) as Story;
+            if (story == null) return false;
+
+            story.Location = this;
+            this.AddStory(story);
+            IsNew = true;
+            return true;
         }
     }
 }
