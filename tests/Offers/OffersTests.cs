@@ -51,6 +51,7 @@ namespace DriftwoodIsland.Tests.Offers
         {
             StartWithOffers ();
             Assert.NotEqual ("0", Text (Object.FindObjectOfType<ValuePackButton> (), "badgeText"));
+            Assert.StartsWith ("23h", Text (Object.FindObjectOfType<ValuePackButton> (), "timeText"));
             var offers = OpenOffers ();
             Assert.StartsWith ("Cora", Text (offers, "standardTitle"));
             Assert.Equal (Localization.Get (206), Text (offers, "standardPrice"));

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using DriftwoodIsland.Data;
+using DriftwoodIsland.Logic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -8,7 +10,7 @@ namespace DriftwoodIsland
 {
     /// <summary>
     /// The offers button: shows the icons of the current offers in turn and a badge with the
-    /// number of offers not yet seen.
+    /// number of offers not yet seen, and the time left of the current pack's discount.
     /// </summary>
     public class ValuePackButton : MonoBehaviour
     {
@@ -20,6 +22,8 @@ namespace DriftwoodIsland
         private RectTransform badge;
         [SerializeField]
         private TextMeshProUGUI badgeText;
+        [SerializeField]
+        private TextMeshProUGUI timeText;
 
         public UnityEvent onClick = new UnityEvent();
 
@@ -50,6 +54,11 @@ namespace DriftwoodIsland
             }
             badge.gameObject.SetActive(count > 0);
             badgeText.text = count.ToString();
+        }
+
+        public void UpdateTime(ValuePackData standard)
+        {
+            timeText.text = standard != null && standard.settings.isDiscounted && !standard.IsBought ? DisplayUtil.ToString(standard.settings.end - Hourglass.ProjectedNow) : string.Empty;
         }
     }
 }

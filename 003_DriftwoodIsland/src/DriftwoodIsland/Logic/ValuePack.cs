@@ -485,6 +485,7 @@ namespace DriftwoodIsland.Logic {
             var seenReward = 0;
             var list = new List<Sprite>();
 
+            button.UpdateTime(standard);
             seenReward = reward.State.isCollected ? 0 : 1;
 
             if (seen) {
