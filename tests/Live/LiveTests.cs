@@ -106,6 +106,28 @@ namespace DriftwoodIsland.Tests.Live
         }
 
         [Fact]
+        public void AChristmasEventOpensItsPlaceOnceTheSwampIsDiscoveredAndClosesItAfterItsEnd ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            TitleData ("liveEvents", Event ("christmas", TimeSpan.FromDays (-1), TimeSpan.FromDays (2)));
+            GameHarness.Restart ();
+            WorkUntil (new Vector3 (0, 200, 0), () => Discovered ("explore_shore"));
+            Game.ExploreView.Select (Collection.GetObject<DriftwoodIsland.Data.Explore> ("explore_swamp"));
+            WorkUntil (new Vector3 (0, 200, 0), () => Discovered ("explore_swamp"));
+            Wait (61);
+
+            var place = Collection.GetObject<DriftwoodIsland.Data.Explore> ("explore_fir_grove");
+            Assert.False (place.IsBlacklisted () || place.IsLocked ());
+            Assert.True (Game.ExploreView.Get (place).gameObject.activeSelf);
+
+            GameHarness.Skip (TimeSpan.FromDays (2));
+            LeaveAndReturn ();
+            Assert.True (place.IsBlacklisted ());
+            Assert.False (Game.ExploreView.Get (place).gameObject.activeSelf);
+        }
+
+        [Fact]
         public void AnEventIsWaitingBeforeItsStartActiveUntilItsEndAndEndedAfterOnlyOnceTheTimeIsEnforced ()
         {
             GameHarness.StartNew ();
