@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
 using DriftwoodIsland.Tutorial;
@@ -44,6 +45,8 @@ namespace DriftwoodIsland.Tests.Tutorial
 
             Assert.IsType<OpenForageTutorialPart> (Game.Tutorial.Current);
             Assert.True (Game.Tutorial.Current.isActiveAndEnabled);
+            Transform hand = (Transform)typeof (TutorialPart).GetField ("handTransform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (Game.Tutorial.Current);
+            Assert.True (hand.gameObject.activeSelf && hand.localScale.x > 0.5f);
             Assert.False (Game.Instance.TutorialCanOpen ("shop"));
             Tap (Game.ExploreView.HandleView);
             Assert.False (Game.ExploreView.IsOpen);
@@ -51,6 +54,7 @@ namespace DriftwoodIsland.Tests.Tutorial
             Assert.Null (Drag (Up).Assignment);
             Tap (Game.ForageView.HandleView);
             Assert.True (Game.ForageView.IsOpen);
+            Assert.False (hand.gameObject.activeSelf);
         }
 
         // Drags every free card the given way and lets the work at the location run, round after

@@ -63,15 +63,17 @@ namespace DriftwoodIsland
             Add(last);
         }
 
+        // The main screen is in use: no dialog, popup or dial is open.
         public bool IsInUse()
         {
-            return Count > 0;
+            return Count == 0;
         }
 
+        // The main screen may animate its hints: nothing opens or closes.
         public bool IsAnimating()
         {
             animating.RemoveWhere(view => !view);
-            return animating.Count > 0;
+            return animating.Count == 0;
         }
 
         // Dialogs and dials mark themselves while they open or close.
