@@ -73,6 +73,16 @@ namespace DriftwoodIsland
 			Hide();
 		}
 
+		protected override void OnNavigation(GameObject view)
+		{
+			if (view == gameObject && fight != null)
+			{
+				Game.Navigation.Blocked();
+				return;
+			}
+			base.OnNavigation(view);
+		}
+
 		private void Finish(bool escape, bool win, XmlNode next)
 		{
 			Fight ended = fight;

@@ -48,6 +48,16 @@ namespace DriftwoodIsland
 			base.Hide();
 		}
 
+		protected override void OnNavigation(GameObject view)
+		{
+			if (view == gameObject && items.Exists(item => item.HasChoices))
+			{
+				Game.Navigation.Blocked();
+				return;
+			}
+			base.OnNavigation(view);
+		}
+
 		public void AddLogStart()
 		{
 			Add<LogbookViewItemSeparator>(new LogbookData());
