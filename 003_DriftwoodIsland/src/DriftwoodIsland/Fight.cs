@@ -39,20 +39,19 @@ namespace DriftwoodIsland
 			fight.people = reader.story.People != null ? reader.story.People.FindAll(x => x != null) : new List<Person>();
 			fight.uid = reader.story.Id;
 			fight.enemy = Enemy.Create(fight.telling);
-			fight.attack = handler.Create(Title(fight.telling, "attack", "Attack"), ChoiceType.Fight);
-			fight.escape = handler.Create(Title(fight.telling, "escape", "Escape"), ChoiceType.Escape);
+			fight.attack = handler.Create(Title(fight.telling, "attack"), ChoiceType.Fight);
+			fight.escape = handler.Create(Title(fight.telling, "escape"), ChoiceType.Escape);
 
 			reader.Save(fight.telling);
 			writer.PageQueue.Enqueue(() => { onFightStart.Invoke(fight); });
 		}
 
-		static string Title(XmlNode telling, string name, string fallback)
+		static string Title(XmlNode telling, string name)
 		{
 			XmlNode node = telling.SelectSingleNode(name);
-			if (node == null) return fallback;
 			int i = 0;
 			if (node.Attributes["i18n"] != null) int.TryParse(node.Attributes["i18n"].Value, out i);
-			return i > 0 ? Localization.Get(i) : (string.IsNullOrEmpty(node.InnerText) ? fallback : node.InnerText);
+			return i > 0 ? Localization.Get(i) : node.InnerText;
 		}
 		
 		public FightState Start ()
