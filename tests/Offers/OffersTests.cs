@@ -134,10 +134,11 @@ namespace DriftwoodIsland.Tests.Offers
             Assert.False (DailyRewardView.instance.gameObject.activeSelf);
             Assert.Equal (before, Total ());
 
-            // the next day: the game's clock and the server's day id move on
+            // the next day: the game's clock moves on and the title data names the next day
             GameHarness.Skip (TimeSpan.FromDays (1));
             var titleData = File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "PlayFab", "TitleData.json"));
-            File.WriteAllText (Path.Combine (GameHarness.DataRoot, "playfab", "TitleData.json"), titleData.Replace ("\"dailyRewardId\": \"20805\"", "\"dailyRewardId\": \"20806\""));
+            var day = (int)(DateTime.UtcNow - DateTime.UnixEpoch).TotalDays + 1;
+            File.WriteAllText (Path.Combine (GameHarness.DataRoot, "playfab", "TitleData.json"), "{ \"dailyRewardId\": \"" + day + "\"," + titleData.Substring (titleData.IndexOf ('{') + 1));
             GameHarness.Restart ();
             Assert.True (DailyRewardView.instance.gameObject.activeSelf);
         }

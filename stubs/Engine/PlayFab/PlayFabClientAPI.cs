@@ -86,6 +86,8 @@ namespace PlayFab {
                         }
                     }
                 }
+                // the server's day (of GetTime's clock) unless the file pins it
+                if (!data.ContainsKey("dailyRewardId")) data["dailyRewardId"] = ((int)(DateTime.UtcNow - DateTime.UnixEpoch).TotalDays).ToString();
                 return new GetTitleDataResult { Data = data };
             });
         }
