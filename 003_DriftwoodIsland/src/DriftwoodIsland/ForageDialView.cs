@@ -14,5 +14,11 @@ namespace DriftwoodIsland
             dialView = this;
             base.Awake();
         }
+
+        // A forage whose pile has been collected burns away.
+        protected override bool VisibiltyChecker(Forage model)
+        {
+            return base.VisibiltyChecker(model) && (model.ItemAmount == null || model.HasConsumables() || !model.ItemAmount.IsEmpty);
+        }
     }
 }
