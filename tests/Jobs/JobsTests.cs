@@ -104,6 +104,24 @@ namespace DriftwoodIsland.Tests.Jobs
         }
 
         [Fact]
+        public void AForageOfABuffAppliesItsModifierOnWhoIsSentAndIsUsedUp ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Forage palm = Collection.GetObject<Forage> ("forage_coconut_palm");
+            palm.Unlock ();
+            Pick (Game.ForageView, palm);
+            Person person = Game.PeopleView.CurrentModel;
+            float skill = person.FindSkill (SkillType.Build).Current;
+
+            GameHarness.Drag (Left);
+            WaitFor (() => person.Assignment == null);
+
+            Assert.Equal (skill + 1, person.FindSkill (SkillType.Build).Current);
+            Assert.Null (Collection.GetObject<Forage> ("forage_coconut_palm"));
+        }
+
+        [Fact]
         public void ABuildFromTheDownwardDragIsPaidOnceAndOnceBuiltUnlocksTheNextBuild ()
         {
             GameHarness.StartNew ();
