@@ -43,6 +43,7 @@ namespace DriftwoodIsland{
             if (www != null && www.error == null) {
                 Collection.Factory.Upgrade();
                 updateXMLText.text = "UPDATE XML";
+                updateXMLButton.interactable = true;
             }
             yield return null;
         }
