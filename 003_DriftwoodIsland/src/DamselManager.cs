@@ -96,6 +96,7 @@ public class DamselManager : MonoBehaviour
         explore = Collection.GetObject<Explore>(exploreId);
         string json;
         data = Collection.TryGetString(SAVE_KEY, out json) && !string.IsNullOrEmpty(json) ? JsonUtility.FromJson<DamselData>(json) : new DamselData();
+        if (isleView != null) isleView.gameObject.SetActive(HasStarted());
     }
 
     public void Save()
