@@ -1,56 +1,34 @@
 using System;
-using System.Linq;
-using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using UnityEngine;
 
-/// <summary>
-/// ValuePackManager's daily reward, offered in the offer view. It keeps the same "dailyReward"
-/// state by the same rules as DailyRewardManager's daily popup (one claim a day id, the streak
-/// starts over after a missed day), and rereads it before a claim, so that a day's reward is
-/// claimed once whichever of the two claims it.
-/// </summary>
+// ValuePackManager's daily reward, offered in the offer view; the scene's DailyRewardManager keeps
+// its state and rules.
 public class DailyReward
 {
-    private const string DAILY_REWARD_KEY = "dailyReward";
-
     [Serializable]
     public class RewardState
     {
         public bool isCollected = true;
-        public int count;
-        public DailyRewardType current;
-        public DailyRewardType next;
     }
 
     public Action OnComplete;
     public RewardState State = new RewardState();
 
-    private DailyRewardContent content = new DailyRewardContent();
+    private DailyRewardManager manager;
     private DailyRewardInfo info = new DailyRewardInfo();
-    private DailyRewardData data = new DailyRewardData();
     private int id;
-
-    public DailyRewardData Data { get { return data; } }
 
     public void Load(DailyRewardContent content, DailyRewardInfo info, DailyRewardData data)
     {
-        this.content = content;
         this.info = info;
-        this.data = data;
+        manager = UnityEngine.Object.FindObjectOfType<DailyRewardManager>();
         int.TryParse(GlobalSettings.GetString("dailyRewardId", null), out id);
-
-        var reset = CanReset();
-        var collected = reset ? 0 : info.Collected.Count;
-        State.isCollected = !CanCollect();
-        State.count = reset ? 0 : info.Count;
-        State.current = content.GetReward(Mathf.Min(collected, content.Count - 1));
-        State.next = content.GetReward(Mathf.Min(collected + 1, content.Count - 1));
+        manager.Load();
+        State.isCollected = !manager.CanCollect(id);
     }
 
-    /// <summary>
-    /// Opens the daily reward dialog for today's reward.
-    /// </summary>
+    // Opens the daily reward dialog for today's reward.
     public void Claim()
     {
         if (State.isCollected)
@@ -59,55 +37,20 @@ public class DailyReward
         }
         DailyRewardView.instance.Reward = null;
         DailyRewardView.instance.Reward += Gain;
-        DailyRewardView.instance.Show(State.count, State.current, State.next);
+        DailyRewardView.instance.Show(manager.CanReset(id) ? 0 : info.Count, manager.CurrentReward(id), manager.NextReward(id));
     }
 
     private ItemModifier Gain(DailyRewardType type)
     {
-        string json;
-        if (Collection.TryGetString(DAILY_REWARD_KEY, out json))
+        ItemModifier reward = manager.Gain(type);
+        if (reward != null)
         {
-            JsonUtility.FromJsonOverwrite(json, info);
+            State.isCollected = true;
+            if (OnComplete != null)
+            {
+                OnComplete();
+            }
         }
-        if (!CanCollect())
-        {
-            return null;
-        }
-
-        if (CanReset())
-        {
-            info.Collected.Clear();
-            info.Count = 0;
-        }
-        info.Collected.Add(id);
-        info.Count++;
-        while (info.Collected.Count > content.Count)
-        {
-            info.Collected.RemoveAt(0);
-        }
-        Collection.TrySetString(DAILY_REWARD_KEY, JsonUtility.ToJson(info));
-        if (LiveEventManager.instance != null)
-        {
-            LiveEventManager.instance.xmasLiveEvent.dailyCounter++;
-            Collection.TrySetInt("dailyXmas", LiveEventManager.instance.xmasLiveEvent.dailyCounter);
-        }
-
-        State.isCollected = true;
-        if (OnComplete != null)
-        {
-            OnComplete();
-        }
-        return content.GainReward(type);
-    }
-
-    private bool CanReset()
-    {
-        int count = info.Collected.Count;
-        return count > 0 && id - info.Collected[count - 1] > 1;
-    }
-
-    private bool CanCollect()
-    {
-        return (info.Collected.Count == 0 || info.Collected.Max() <= id) && !info.Collected.Contains(id);
+        return reward;
     }
 }

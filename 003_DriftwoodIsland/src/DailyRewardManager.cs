@@ -43,7 +43,7 @@ public class DailyRewardManager : MonoBehaviour {
         DailyRewardView.instance.Show(reset ? 0 : this.info.Count, current, next);
     }
 
-    private void Load() {
+    public void Load() {
         JsonUtility.FromJsonOverwrite(GlobalSettings.GetString("dailyRewardContent", null), content);
 
         if (Collection.TryGetString(DAILY_REWARD_KEY, out string jsonInfo)) {
@@ -69,8 +69,6 @@ public class DailyRewardManager : MonoBehaviour {
     }
 
     public ItemModifier Gain(DailyRewardType type) {
-        // reread the shared state: the offer view's DailyReward may have claimed the day meanwhile
-        Load();
         if (!CanCollect(dailyId)) {
             return null;
         }
