@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
 using UnityEngine;
@@ -61,6 +62,12 @@ namespace DriftwoodIsland.Tests
                 Game.Tutorial.Cancel ();
             }
             Seconds (1);
+        }
+
+        // The texts of the bubbles shown.
+        public static string[] Bubbles ()
+        {
+            return Game.BubbleView.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).Select (x => x.text).ToArray ();
         }
 
         public static void Quit ()

@@ -156,10 +156,10 @@ public class HuntManager : MonoBehaviour
         string id = reward.Id;
         switch (reward.Type)
         {
-            case StoryRewardType.Essence: id = "resource_essence"; break;
-            case StoryRewardType.Gem: id = "resource_gem"; break;
-            case StoryRewardType.Pearl: BuffHelper.GeneratePearls(reward.Amount); return;
-            case StoryRewardType.Potion: BuffHelper.GeneratePotions(reward.Amount); return;
+            case HuntRewardType.Essence: id = "resource_essence"; break;
+            case HuntRewardType.Gem: id = "resource_gem"; break;
+            case HuntRewardType.Pearl: BuffHelper.GeneratePearls(reward.Amount); return;
+            case HuntRewardType.Potion: BuffHelper.GeneratePotions(reward.Amount); return;
         }
         Gain.Parse(string.Format("<gain><itemModifier id=\"{0}\" current=\"{1}\"/></gain>", id, reward.Amount));
     }

@@ -57,7 +57,7 @@ public class HuntSettings {
 		new StoryReward() {
 		Rewards = new List<StoryRewardItem>() {
 			new StoryRewardItem() {
-				Type = StoryRewardType.Resource,
+				Type = HuntRewardType.Resource,
 				Chance = 10,
 				Amount = 10,
 			}
@@ -67,13 +67,13 @@ public class HuntSettings {
 		new StoryReward() {
 		Rewards = new List<StoryRewardItem>() {
 				new StoryRewardItem() {
-				Type = StoryRewardType.Resource,
+				Type = HuntRewardType.Resource,
 				Chance = 10,
 				Amount = 10,
 			},
 
 			new StoryRewardItem() {
-				Type = StoryRewardType.Potion,
+				Type = HuntRewardType.Potion,
 				Chance = 10,
 				Amount = 10,
 			}
@@ -82,30 +82,30 @@ public class HuntSettings {
 		new StoryReward() {
 		Rewards = new List<StoryRewardItem>() {
 				new StoryRewardItem() {
-				Type = StoryRewardType.Essence,
+				Type = HuntRewardType.Essence,
 				Chance = 10,
 				Amount = 10,
 			},
 
 			new StoryRewardItem() {
-				Type = StoryRewardType.Potion,
+				Type = HuntRewardType.Potion,
 				Chance = 10,
 				Amount = 10,
 			},
 
 			new StoryRewardItem() {
-				Type = StoryRewardType.Pearl,
+				Type = HuntRewardType.Pearl,
 				Chance = 10,
 				Amount = 10,
 			},
 				new StoryRewardItem() {
-				Type = StoryRewardType.Part,
+				Type = HuntRewardType.Part,
 				Chance = 10,
 				Amount = 10,
 			},
 
 			new StoryRewardItem() {
-				Type = StoryRewardType.Gem,
+				Type = HuntRewardType.Gem,
 				Chance = 10,
 				Amount = 10,
 			},
@@ -343,9 +343,6 @@ public class HuntSettings {
 		List<EnemySpawn> spawn = AllEnemies.FindAll(x => x.MinLevel <= level && level <= x.MaxLevel );
 		int totalChances = 0;
 		spawn.ForEach(item => { totalChances += item.Chance; });
-		// no chances set: every enemy of the level is as likely
-		bool even = totalChances == 0;
-		if (even) totalChances = spawn.Count;
 		
 		float min = 0;
 		float max = 0;
@@ -355,7 +352,7 @@ public class HuntSettings {
 		
 		foreach (EnemySpawn enemy in spawn) {
 			min = max;
-			max = min + (float)(even ? 1 : enemy.Chance) / (float)totalChances;
+			max = min + (float)enemy.Chance / (float)totalChances;
 			
 			if (min <= roll && roll <= max) {
 				selection = enemy;

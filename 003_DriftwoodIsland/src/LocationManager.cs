@@ -39,9 +39,6 @@ public partial class LocationManager<T> : MonoBehaviour where T : Location
         OnAfterWork.RemoveListener(AfterWork);
     }
 
-    /// <summary>
-    /// A finished job at a location of this manager's kind: before, during and after the work.
-    /// </summary>
     protected virtual void OnAssignmentComplete(Assignment assignment)
     {
         T location = assignment.Location as T;

@@ -58,10 +58,6 @@ public class RehabManager : LocationManager<Rehab>
         });
     }
 
-    /// <summary>
-    /// Sends a person who has run out of energy to the rehab (after work, a fight or a choice);
-    /// returns whether it did.
-    /// </summary>
     public static bool CheckDeath(Person person)
     {
         if (person == null || !person.IsDead() || person.IsHealing())

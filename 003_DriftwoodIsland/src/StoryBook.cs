@@ -216,13 +216,12 @@ public class StoryBook
         reader.Read(reader.telling);
     }
 
-    /// <summary> Whoever the choice's gain left without energy goes to rehab. </summary>
     void RehabilitateEmpty()
     {
         if (reader.story.People == null) { return; }
         foreach (Person person in reader.story.People)
         {
-            if (person != null && person.IsDead() && !person.IsHealing()) { RehabManager.Rehabilitate(person); }
+            RehabManager.CheckDeath(person);
         }
     }
 

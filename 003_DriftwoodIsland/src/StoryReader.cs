@@ -287,7 +287,7 @@ public class ChoiceHandler
                     choice.AddFlag(ChoiceType.End);
                     if (!dict.ContainsKey(NEXT)) { dict.Add(NEXT, telling); }
                     
-                    var rewardType = (StoryRewardType)Enum.Parse(typeof(StoryRewardType), child.Attributes["type"].Value);
+                    var rewardType = (HuntRewardType)Enum.Parse(typeof(HuntRewardType), child.Attributes["type"].Value);
                     var rewardChance = int.Parse(child.Attributes["chance"].Value);
                     var rewardAmount = int.Parse(child.Attributes["amount"].Value);
                     var rewardId = child.Attributes["id"].Value;
@@ -383,7 +383,6 @@ public class StoryReader
     public XmlNode telling { get { return _telling; } set { _telling = value; } }
     public bool IsReading { get { return _isReading; } }
 
-    /// <summary> Opens the story at its saved telling, else at the root of its content. </summary>
     public void Open(Story story)
     {
         this.story = story;

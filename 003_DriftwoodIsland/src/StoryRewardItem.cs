@@ -4,7 +4,7 @@ using System;
 [Serializable]
 public struct StoryRewardItem
 {
-    public StoryRewardType Type;
+    public HuntRewardType Type;
     public int Chance;
     public int Amount;
     public string Id;

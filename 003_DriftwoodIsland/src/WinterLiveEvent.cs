@@ -152,14 +152,14 @@ public class WinterLiveEvent : LiveEventTrigger
     {
         if (yetiConditionKey == null)
             yetiConditionKey = Collection.GetObject<Key>(yetiCondition);
-        return yetiConditionKey != null && !yetiConditionKey.Amount.IsEmpty;
+        return yetiConditionKey != null && !yetiConditionKey.Amount.IsEmpty();
     }
 
     public bool HaveDragon()
     {
         if (dragonConditionKey == null)
             dragonConditionKey = Collection.GetObject<Key>(dragonCondition);
-        return dragonConditionKey != null && !dragonConditionKey.Amount.IsEmpty;
+        return dragonConditionKey != null && !dragonConditionKey.Amount.IsEmpty();
     }
 
     public override bool HasFogOfWar()

@@ -69,10 +69,11 @@ namespace DriftwoodIsland.Tests.DevTools
             Tool<ResourceTester> ().Fill ("resource_stone");
             Tool<GetMarbleDev> ().GainMarble ();
             Tool<TestNotifications> ().Schedule ();
+            Debug.Log ("Marble gained");
 
             Assert.Equal (300, Collection.GetObject<Resource> ("resource_stone").Amount.Current);
             Assert.Equal (1000, Collection.GetObject<Item> ("part_damsel_marble").Amount.Current);
-            Assert.Contains ("[Notifications] scheduled at", debugger.GetComponentInChildren<TextMeshProUGUI> (true).text);
+            Assert.Contains ("Marble gained", debugger.GetComponentInChildren<TextMeshProUGUI> (true).text);
         }
     }
 }

@@ -105,11 +105,6 @@ namespace DriftwoodIsland.Tests.Exploring
             Game.ExploreView.Select (Collection.GetObject<Spot> (id));
         }
 
-        private static string[] Bubbles ()
-        {
-            return Game.BubbleView.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).Select (x => x.text).ToArray ();
-        }
-
         [Fact]
         public void DropsOnABusyAnUnaffordableOrAUsedUpLocationBounceBackWithTheirBubble ()
         {
@@ -124,7 +119,7 @@ namespace DriftwoodIsland.Tests.Exploring
 
             DragUp ();
             Assert.Null (cora.Assignment);
-            Assert.Contains ("Someone is already working here.", Bubbles ());
+            Assert.Contains ("Someone is already working here.", GameHarness.Bubbles ());
             GameHarness.Seconds (2);
             Assert.True (Game.PeopleView.CurrentView.transform.localPosition.magnitude < 1f);
 
@@ -133,7 +128,7 @@ namespace DriftwoodIsland.Tests.Exploring
             Pick ("explore_cliffs");
             DragUp ();
             Assert.Null (cora.Assignment);
-            Assert.Contains ("Not enough resources.", Bubbles ());
+            Assert.Contains ("Not enough resources.", GameHarness.Bubbles ());
 
             var woods = Collection.GetObject<Spot> ("explore_woods");
             woods.Unlock ();

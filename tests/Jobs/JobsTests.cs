@@ -58,11 +58,6 @@ namespace DriftwoodIsland.Tests.Jobs
             WaitFor (() => people.All (x => x.Assignment == null));
         }
 
-        private static string[] Bubbles ()
-        {
-            return Game.BubbleView.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).Select (x => x.text).ToArray ();
-        }
-
         [Fact]
         public void ForageFromTheLeftDragGrowsItsResourceThenItsWantUnlocksTheNextForage ()
         {
@@ -138,7 +133,7 @@ namespace DriftwoodIsland.Tests.Jobs
             Game.PeopleView.Refresh ();
             GameHarness.Drag (Right); // its two places are taken
             Assert.Null (cora.Assignment);
-            Assert.Contains ("No room for more workers.", Bubbles ());
+            Assert.Contains ("No room for more workers.", GameHarness.Bubbles ());
             GameHarness.Seconds (2);
             float before = food.Amount.Current;
 
@@ -177,7 +172,7 @@ namespace DriftwoodIsland.Tests.Jobs
             GameHarness.Drag (Down);
             GameHarness.Seconds (0.1f);
             Assert.Null (cora.Assignment);
-            Assert.Contains ("Someone is already working here.", Bubbles ());
+            Assert.Contains ("Someone is already working here.", GameHarness.Bubbles ());
             Assert.True (Game.BuildView.HandleView.transform.localScale.x > 1f);
             GameHarness.Seconds (2);
             Assert.True (Game.PeopleView.CurrentView.transform.localPosition.magnitude < 1f);
@@ -188,7 +183,7 @@ namespace DriftwoodIsland.Tests.Jobs
             Pick (Game.BuildView, shelter);
             GameHarness.Drag (Down);
             Assert.Null (cora.Assignment);
-            Assert.Contains ("Not enough resources.", Bubbles ());
+            Assert.Contains ("Not enough resources.", GameHarness.Bubbles ());
         }
     }
 }

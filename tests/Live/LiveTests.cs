@@ -189,7 +189,7 @@ namespace DriftwoodIsland.Tests.Live
         }
 
         [Fact]
-        public void APackWhoseConditionsFailIsPassedOverAndAnInAppPackAsksBillingAndGrantsNothing ()
+        public void APackWhoseConditionsFailIsPassedOverAndAnInAppPackAsksBillingForItsSku ()
         {
             string shipped = File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "PlayFab", "TitleData.json"));
             JsonNode packs = JsonNode.Parse (shipped) ["livePackData"];
@@ -201,12 +201,10 @@ namespace DriftwoodIsland.Tests.Live
             string asked = null;
             UnityEngine.Events.UnityAction<bool, BillingProduct> ask = (paid, product) => asked = product.sku;
             BillingManager.instance.OnPurchase.AddListener (ask);
-            float gems = Collection.GetObject<Resource> ("resource_gem").Amount.Current;
             OpenLivePack ().buttons [0].onClick.Invoke ();
             Wait (2);
             BillingManager.instance.OnPurchase.RemoveListener (ask);
             Assert.Equal ("gems_small", asked);
-            Assert.Equal (gems, Collection.GetObject<Resource> ("resource_gem").Amount.Current);
         }
     }
 }

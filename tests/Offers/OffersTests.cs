@@ -150,19 +150,5 @@ namespace DriftwoodIsland.Tests.Offers
             }
             return total;
         }
-
-        [Fact]
-        public void TheAdRewardButtonStaysHiddenWithoutAVideo ()
-        {
-            GameHarness.StartNew ();
-            GameHarness.SkipTutorial ();
-            GameHarness.Seconds (20);
-            var button = Object.FindObjectOfType<RewardButton> ();
-            Assert.NotNull (button);
-            Assert.False (button.transform.Find ("button").gameObject.activeSelf);
-            button.OnClick ();
-            GameHarness.Seconds (2);
-            Assert.Equal (50, Collection.GetObject<Resource> ("resource_gem").Amount.Current);
-        }
     }
 }

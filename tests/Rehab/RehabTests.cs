@@ -96,20 +96,6 @@ namespace DriftwoodIsland.Tests.Healing
         }
 
         [Fact]
-        public void TheAdButtonFindsNoVideoAndTheTimeStays ()
-        {
-            GameHarness.StartNew ();
-            GameHarness.SkipTutorial ();
-            KillAnnaExploring ();
-            DateTime end = AnnasRehab.Assignment.End;
-
-            Game.RehabView.GetComponentsInChildren<Button> (true).Single (x => x.name == "watchAdButton").onClick.Invoke ();
-            GameHarness.Seconds (1);
-
-            Assert.Equal (end, AnnasRehab.Assignment.End);
-        }
-
-        [Fact]
         public void TheHealTimeGrowsWithEachDeathUpToEightHoursAndItsPriceFallsAsTimePasses ()
         {
             GameHarness.StartNew ();

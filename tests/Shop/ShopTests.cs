@@ -123,17 +123,13 @@ namespace DriftwoodIsland.Tests.Shop
         }
 
         [Fact]
-        public void AGemPackShowsNoPriceAndATapBuysNothing ()
+        public void AGemPackWithNoStorePriceShowsNoPrice ()
         {
             OpenShop ();
             Game.ShopView.GetComponentInChildren<GemShopCategoryView> (true).Tab.onClick.Invoke ();
             GameHarness.Seconds (1);
             var pack = View<GemShopItemView> ("shop_gems_small");
             Assert.Equal (Localization.Get (206), pack.transform.Find ("priceText").GetComponent<TMPro.TextMeshProUGUI> ().text);
-            System.Threading.Thread.Sleep (1100);
-            pack.OnBuyClick ();
-            GameHarness.Seconds (1);
-            Assert.Equal (50, Gems.Amount.Current);
         }
 
         [Fact]

@@ -24,10 +24,6 @@ namespace DriftwoodIsland
 
 		public static FightEvent onFightStart = new FightEvent();
 
-		/// <summary>
-		/// Reads a fight node: its enemy, the win and lose stories, and the attack and escape choices.
-		/// The story is saved at the fight, so it goes on from there.
-		/// </summary>
 		public static void Interpret(StoryReader reader, StoryWriter writer, ChoiceHandler handler)
 		{
 			Fight fight = new Fight();

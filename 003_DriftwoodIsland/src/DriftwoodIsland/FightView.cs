@@ -92,7 +92,7 @@ namespace DriftwoodIsland
 
 			foreach (Person person in ended.people)
 			{
-				if (person.Energy.IsEmpty() && !person.IsHealing()) RehabManager.Rehabilitate(person);
+				RehabManager.CheckDeath(person);
 			}
 			Game.PeopleView.Refresh();
 

@@ -14,7 +14,6 @@ namespace DriftwoodIsland
 
 		public static GardenEvent onGardenStart = new GardenEvent();
 
-		/// <summary> Reads a garden node and starts its minigame; the story is saved at the garden, so it goes on from there. </summary>
 		public static void Interpret(StoryReader reader, StoryWriter writer, ChoiceHandler handler)
 		{
 			Garden garden = new Garden(reader.telling);

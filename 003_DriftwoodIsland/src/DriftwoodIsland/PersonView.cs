@@ -29,8 +29,6 @@ namespace DriftwoodIsland
         [System.NonSerialized]
         public PeopleView peopleView;
 
-        protected Location potentialDrop;
-
         public CharacterView CharacterView { get { return characterView; } }
 
         public Person Person
@@ -42,8 +40,6 @@ namespace DriftwoodIsland
                 Refresh();
             }
         }
-
-        public Location PotentialDrop { get { return potentialDrop; } }
 
         public override void Refresh()
         {
@@ -57,7 +53,6 @@ namespace DriftwoodIsland
 
         public void SetPotentialDrop(Location location)
         {
-            potentialDrop = location;
             dropTitle.text = location != null ? Title(location.DescriptionInfo) : string.Empty;
         }
 

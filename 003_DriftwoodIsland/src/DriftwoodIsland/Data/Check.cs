@@ -8,10 +8,6 @@ using DriftwoodIsland.Logic;
 
 namespace DriftwoodIsland.Data
 {
-	/// <summary>
-	/// A want's check: every condition in its check element must hold, tested on the objects its
-	/// filter picks (Filter) from the origin (Commands.Origin while it runs).
-	/// </summary>
 	public static class Check
 	{
 		// lowest location progress a locationProgress condition read in this parse

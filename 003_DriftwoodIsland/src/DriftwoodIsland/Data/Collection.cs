@@ -117,12 +117,6 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        public static bool IsLoaded{
-            get {
-                return IsGameDataLoaded;
-            }
-        }
-
         public static bool IsCookBookLoaded{
             get {
                 return Instance.isCookBookLoaded;
@@ -582,17 +576,10 @@ namespace DriftwoodIsland.Data
             return GetObject (id) as T;
         }
 
-        /// <summary>
-        /// The group's objects of type T (an empty list when there is no such group).
-        /// </summary>
         public static List<T> GetGroup<T> (string id) where T : Base {
             return GetGroup<T> (id, true);
         }
 
-        /// <summary>
-        /// With filter, the group's objects of type T (empty when there is no group); without, the
-        /// group itself (the stored list as Base, else each entry as T), or null when missing.
-        /// </summary>
         public static List<T> GetGroup<T> (string id, bool filter) where T : Base {
             var group = GetGroup (id);
             if (filter) {
@@ -734,10 +721,6 @@ namespace DriftwoodIsland.Data
                 }
             }
             return result;
-        }
-
-        public static List<Want> GetWants (string trigger) {
-            return GetWantsFromTrigger (trigger);
         }
 
         public static List<Want> GetWantsFromCompletedTrigger (string trigger) {

@@ -82,7 +82,7 @@ namespace DriftwoodIsland.Data
 				Origin = origin;
 			}
 			
-			List<Want> wants = Collection.GetWants(id);
+			List<Want> wants = Collection.GetWantsFromTrigger(id);
 			
 			if(wants != null)
 			{

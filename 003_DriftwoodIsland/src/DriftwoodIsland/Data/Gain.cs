@@ -7,10 +7,6 @@ using UnityEngine.SocialPlatforms;
 
 namespace DriftwoodIsland.Data
 {
-    /// <summary>
-    /// A want's or a choice's gain: runs each command in the xml on the objects its filter picks
-    /// from the origin (Commands.Origin).
-    /// </summary>
     public static class Gain
     {
         static List<string> commands = new List<string>(new string[] 
@@ -40,9 +36,6 @@ namespace DriftwoodIsland.Data
         // the progress a want was checked at, given to the stories it starts
         static float progress = 1;
 
-        /// <summary>
-        /// Gains a want whose check passed, from the origin it was checked with.
-        /// </summary>
         public static void Parse(TriggeredWant triggered)
         {
             Base temp = Commands.Origin;
@@ -93,9 +86,6 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        /// <summary>
-        /// The energy modifiers a gain gives (its energyModifier elements).
-        /// </summary>
         public static List<EnergyModifier> FindEnergyModifiers(string xml)
         {
             List<EnergyModifier> result = new List<EnergyModifier>();

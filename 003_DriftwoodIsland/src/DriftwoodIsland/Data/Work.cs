@@ -5,11 +5,6 @@ using UnityEngine.Events;
 
 namespace DriftwoodIsland.Data
 {
-    /// <summary>
-    /// The jobs: a Duration assignment runs from Send to its end and completes once; a Permanent
-    /// one (labor) completes and starts again every tick. A completed job goes to
-    /// OnAssignmentComplete, where the location managers do its work.
-    /// </summary>
     public static class Work
     {
         public static UnityEvent<Assignment> OnAssignmentComplete = new UnityEvent<Assignment>();
@@ -301,9 +296,6 @@ namespace DriftwoodIsland.Data
             }
         }
 
-        /// <summary>
-        /// Ends a job without its work.
-        /// </summary>
         public static void Cancel(Assignment assignment)
         {
             if (assignment == null) return;
@@ -321,9 +313,6 @@ namespace DriftwoodIsland.Data
             Cancel(Find(location));
         }
 
-        /// <summary>
-        /// Whether the location's assignment is a listed job whose people are all at it.
-        /// </summary>
         public static bool Verify(Location location)
         {
             Assignment assignment = location.Assignment;
@@ -331,10 +320,6 @@ namespace DriftwoodIsland.Data
                 && assignment.People.TrueForAll(x => x != null && x.Assignment == assignment);
         }
 
-        /// <summary>
-        /// Gives every open labor its permanent job and starts the labor timers now; the time away
-        /// is LaborManager's offline production.
-        /// </summary>
         public static void InitLabor()
         {
             List<Labor> labors = Collection.GetGroup<Labor>("labor");
@@ -345,9 +330,6 @@ namespace DriftwoodIsland.Data
             ResetAllTimers(true);
         }
 
-        /// <summary>
-        /// Starts the timers anew from now: the permanent (labor) jobs', else the running ones'.
-        /// </summary>
         public static void ResetAllTimers(bool permanent)
         {
             foreach (Assignment assignment in Collection.GameData.Assignments)
