@@ -6,34 +6,24 @@ using UnityEngine;
 
 namespace DG.Tweening {
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum LoopType { Restart, Yoyo }
+    public enum LogBehaviour { Verbose }
 
     public static class DOTween {
         public static float defaultEaseOvershootOrAmplitude = 1.70158f;
         public static Ease defaultEaseType = Ease.OutQuad;
         public static bool defaultAutoKill = true;
-        public static bool useSafeMode = true;
-        public static LogBehaviour logBehaviour = LogBehaviour.ErrorsOnly;
 
         private static readonly List<Tween> tweens = new List<Tween>();
         private static TweenRunner runner;
 
-        public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null) {
-            if (useSafeMode.HasValue) DOTween.useSafeMode = useSafeMode.Value;
-            if (logBehaviour.HasValue) DOTween.logBehaviour = logBehaviour.Value;
-        }
+        public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null) { }
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) {
             return Add(new TweenerCore<float>(getter, setter, endValue, duration, (a, b, e) => a + (b - a) * e));
-        }
-
-        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) {
-            return Add(new TweenerCore<int>(getter, setter, endValue, duration, (a, b, e) => (int)Math.Round(a + (b - a) * e)));
         }
 
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) {
@@ -44,11 +34,6 @@ namespace DG.Tweening {
             return Add(new TweenerCore<Vector3>(getter, setter, endValue, duration, (a, b, e) => a + (b - a) * e));
         }
 
-        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) {
-            return Add(new TweenerCore<Color>(getter, setter, endValue, duration,
-                (a, b, e) => new Color(a.r + (b.r - a.r) * e, a.g + (b.g - a.g) * e, a.b + (b.b - a.b) * e, a.a + (b.a - a.a) * e)));
-        }
-
         public static Tweener To(DOGetter<RectOffset> getter, DOSetter<RectOffset> setter, RectOffset endValue, float duration) {
             Func<int, int, float, int> lerp = (a, b, e) => (int)Math.Round(a + (b - a) * e);
             return Add(new TweenerCore<RectOffset>(getter, setter, endValue, duration,
@@ -57,7 +42,7 @@ namespace DG.Tweening {
 
         public static Sequence Sequence() { return Add(new Sequence()); }
 
-        // Kills the running tweens whose target or id is the given object; returns how many.
+        // Kills the running tweens whose target is the given object; returns how many.
         public static int Kill(object targetOrId, bool complete = false) {
             return ForEach(targetOrId, t => t.Kill(complete));
         }
@@ -67,7 +52,7 @@ namespace DG.Tweening {
         }
 
         private static bool Matches(Tween t, object targetOrId) {
-            return ReferenceEquals(t.target, targetOrId) || (t.id != null && t.id.Equals(targetOrId));
+            return ReferenceEquals(t.target, targetOrId);
         }
 
         private static int ForEach(object targetOrId, Action<Tween> action) {
@@ -99,7 +84,7 @@ namespace DG.Tweening {
                 UnityEngine.Object o = t.target as UnityEngine.Object;
                 if (!ReferenceEquals(o, null) && !o) { t.active = false; continue; }
                 try {
-                    t.Update(t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                    t.Update(Time.deltaTime);
                 } catch (Exception e) {
                     Debug.LogException(e);
                     t.active = false;
@@ -116,15 +101,6 @@ namespace DG.Tweening {
     public static class DOVirtual {
         public static float EasedValue(float from, float to, float lifetimePercentage, Ease easeType) {
             return from + (to - from) * EaseCurve.Evaluate(easeType, lifetimePercentage, DOTween.defaultEaseOvershootOrAmplitude);
-        }
-
-        public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate) {
-            float value = from;
-            return DOTween.To(() => value, v => { value = v; onVirtualUpdate(v); }, to, duration);
-        }
-
-        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true) {
-            return DOTween.Sequence().AppendInterval(delay).AppendCallback(callback).SetUpdate(ignoreTimeScale);
         }
     }
 }

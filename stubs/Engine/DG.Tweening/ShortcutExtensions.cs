@@ -10,9 +10,6 @@ namespace DG.Tweening {
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
             return DOTween.To(() => target.position, v => target.position = v, endValue, duration).On(target);
         }
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
-            return DOTween.To(() => target.localPosition, v => target.localPosition = v, endValue, duration).On(target);
-        }
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) {
             return DOTween.To(() => target.localScale, v => target.localScale = v, endValue, duration).On(target);
         }
@@ -29,9 +26,6 @@ namespace DG.Tweening {
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false) {
             return DOTween.To(() => target.anchoredPosition.x, v => target.anchoredPosition = new Vector2(v, target.anchoredPosition.y), endValue, duration).On(target);
         }
-        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false) {
-            return DOTween.To(() => target.anchoredPosition.y, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v), endValue, duration).On(target);
-        }
         public static Tweener DOAnchorMin(this RectTransform target, Vector2 endValue, float duration, bool snapping = false) {
             return DOTween.To(() => target.anchorMin, v => target.anchorMin = v, endValue, duration).On(target);
         }
@@ -42,17 +36,8 @@ namespace DG.Tweening {
             return DOTween.To(() => target.sizeDelta, v => target.sizeDelta = v, endValue, duration).On(target);
         }
 
-        public static Tweener DOColor(this Graphic target, Color endValue, float duration) {
-            return DOTween.To(() => target.color, v => target.color = v, endValue, duration).On(target);
-        }
         public static Tweener DOFade(this Graphic target, float endValue, float duration) {
             return DOTween.To(() => target.color.a, v => { Color c = target.color; c.a = v; target.color = c; }, endValue, duration).On(target);
-        }
-        public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) {
-            return DOTween.To(() => target.alpha, v => target.alpha = v, endValue, duration).On(target);
-        }
-        public static Tweener DOFillAmount(this Image target, float endValue, float duration) {
-            return DOTween.To(() => target.fillAmount, v => target.fillAmount = v, Mathf.Clamp01(endValue), duration).On(target);
         }
         public static Tweener DOPreferredSize(this LayoutElement target, Vector2 endValue, float duration, bool snapping = false) {
             return DOTween.To(() => new Vector2(target.preferredWidth, target.preferredHeight),

@@ -6,7 +6,6 @@ using UnityEngine;
 
 namespace DG.Tweening {
     public abstract class Tween {
-        public object id;
         public object target;
         public float timeScale = 1f;
 
@@ -15,9 +14,9 @@ namespace DG.Tweening {
         internal LoopType loopType = LoopType.Restart;
         internal Ease ease;
         internal float overshoot = DOTween.defaultEaseOvershootOrAmplitude;
-        internal bool autoKill = DOTween.defaultAutoKill, independentUpdate;
+        internal bool autoKill = DOTween.defaultAutoKill;
         internal bool active = true, playing = true, started, complete, nested;
-        internal TweenCallback onStart, onUpdate, onComplete, onKill, onStepComplete;
+        internal TweenCallback onStart, onUpdate, onComplete;
 
         internal Tween(Ease ease) { this.ease = ease; }
 
@@ -58,7 +57,6 @@ namespace DG.Tweening {
             while (!complete && position >= duration - 1e-5f) {
                 Apply(LoopTime(duration), callbacks);
                 completedLoops++;
-                Fire(onStepComplete);
                 if (LoopCount >= 0 && completedLoops >= LoopCount) { complete = true; position = duration; }
                 else {
                     position -= duration;
@@ -103,7 +101,6 @@ namespace DG.Tweening {
             active = false;
             playing = false;
             DOTween.Remove(this);
-            Fire(onKill);
         }
 
         internal void Rewind(bool includeDelay) {
@@ -169,7 +166,6 @@ namespace DG.Tweening {
         }
 
         private readonly List<Item> items = new List<Item>();
-        private float lastInsert;
 
         internal Sequence() : base(Ease.Linear) { }
 
@@ -178,20 +174,12 @@ namespace DG.Tweening {
                 if (tween.nested || !tween.active) return;
                 tween.nested = true;
                 DOTween.Remove(tween);
-                lastInsert = at;
             }
             items.Add(new Item { at = at, tween = tween, callback = callback });
             duration = Math.Max(duration, at + (tween != null ? tween.Span : 0f));
         }
 
         internal float Duration { get { return duration; } set { duration = value; } }
-        internal float LastInsert { get { return lastInsert; } }
-
-        internal void Shift(float interval) {
-            foreach (Item item in items) item.at += interval;
-            lastInsert += interval;
-            duration += interval;
-        }
 
         internal override void Apply(float time, bool callbacks) {
             float t = duration <= 0f || ease == Ease.Linear || time >= duration ? time : EaseCurve.Evaluate(ease, time / duration, overshoot) * duration;
