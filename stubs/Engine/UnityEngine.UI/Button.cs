@@ -1,24 +1,13 @@
-// Stand-in for UnityEngine.UI.Button: a click on an active, interactable button invokes onClick.
+// Stand-in for UnityEngine.UI.Button: holds the onClick event that a press invokes.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
-    public class Button : Selectable, IPointerClickHandler {
+    public class Button : Selectable {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
-        public virtual void OnPointerClick(PointerEventData eventData) {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
-        }
-
-        private void Press() {
-            if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
-        }
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Slider: value is kept between minValue and maxValue (whole numbers
-// when asked) and a change invokes onValueChanged.
+// Stand-in for UnityEngine.UI.Slider: value is kept between its minimum and maximum and a change
+// invokes onValueChanged.
 using System;
 using UnityEngine.Events;
 
@@ -13,17 +13,7 @@ namespace UnityEngine.UI {
         [SerializeField] private float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-
-        public float normalizedValue {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
-
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         private void Set(float input, bool sendCallback) {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
