@@ -7,7 +7,7 @@ using System.Threading;
 using UnityEngine;
 
 namespace CielaSpike {
-    public enum TaskState { Init, Running, Done, Cancelled, Error }
+    public enum TaskState { Init, Running, Done, Error }
 
     public static class Ninja {
         public static readonly object JumpBack = new object();
@@ -22,16 +22,12 @@ namespace CielaSpike {
 
         public Task(IEnumerator routine) { this.routine = routine; }
 
-        public TaskState State { get { return state; } }
-        public Exception Exception { get; private set; }
         public object Current { get { return current; } }
 
         // Waits (as a coroutine) until the task has ended.
         public IEnumerator Wait() {
             while (state == TaskState.Init || state == TaskState.Running) yield return null;
         }
-
-        public void Cancel() { if (state == TaskState.Init || state == TaskState.Running) state = TaskState.Cancelled; }
 
         // One step on the frame loop: runs the routine until it yields something for the loop to wait
         // on, moves to a worker, or ends.
@@ -62,13 +58,12 @@ namespace CielaSpike {
             onWorker = false;
         }
 
-        // Steps the routine once; false when it ended, failed or was cancelled.
+        // Steps the routine once; false when it ended or failed.
         private bool Step() {
             try {
                 if (routine.MoveNext()) return state == TaskState.Running;
                 if (state == TaskState.Running) state = TaskState.Done;
             } catch (Exception e) {
-                Exception = e;
                 state = TaskState.Error;
                 Debug.LogException(e);
             }
@@ -82,11 +77,6 @@ namespace CielaSpike {
         public static Coroutine StartCoroutineAsync(this MonoBehaviour behaviour, IEnumerator routine, out Task task) {
             task = new Task(routine);
             return behaviour.StartCoroutine(task);
-        }
-
-        public static Coroutine StartCoroutineAsync(this MonoBehaviour behaviour, IEnumerator routine) {
-            Task task;
-            return behaviour.StartCoroutineAsync(routine, out task);
         }
     }
 }

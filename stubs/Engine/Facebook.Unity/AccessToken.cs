@@ -4,8 +4,8 @@ namespace Facebook.Unity {
     public class AccessToken {
         public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string TokenString { get; private set; }
+        public string TokenString { get; }
 
-        public string UserId { get; private set; }
+        public string UserId { get; }
     }
 }

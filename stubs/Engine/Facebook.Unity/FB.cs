@@ -20,7 +20,7 @@ namespace Facebook.Unity {
 
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-        public static string AppId { get; private set; } = string.Empty;
+        public static string AppId { get; } = string.Empty;
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null) {
             EngineLoop.Post(() => {

@@ -10,9 +10,7 @@ namespace Facebook.Unity {
         bool Cancelled { get; }
     }
 
-    public interface ILoginResult : IResult {
-        AccessToken AccessToken { get; }
-    }
+    public interface ILoginResult : IResult { }
 
     public interface IAccessTokenRefreshResult : IResult {
         AccessToken AccessToken { get; }

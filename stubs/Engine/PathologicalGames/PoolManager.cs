@@ -40,16 +40,6 @@ namespace PathologicalGames {
             return instance;
         }
 
-        public Transform Spawn(Transform prefab) { return Spawn(prefab, null); }
-
-        public Transform Spawn(Transform prefab, Transform parent) {
-            string key = "#" + prefab.GetInstanceID();
-            Transform instance = Reuse(key, parent);
-            if (instance == null) instance = Object.Instantiate(prefab, parent);
-            spawned[instance] = key;
-            return instance;
-        }
-
         private Transform Reuse(string key, Transform parent) {
             Stack<Transform> stack;
             if (!despawned.TryGetValue(key, out stack)) return null;
@@ -78,7 +68,5 @@ namespace PathologicalGames {
         }
 
         public bool IsSpawned(Transform instance) { return !ReferenceEquals(instance, null) && spawned.ContainsKey(instance); }
-
-        public void DespawnAll() { foreach (Transform t in new List<Transform>(spawned.Keys)) Despawn(t); }
     }
 }

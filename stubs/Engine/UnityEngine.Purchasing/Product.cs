@@ -2,11 +2,11 @@
 // its localised price. The billing stand-in has no store, so none is ever made.
 namespace UnityEngine.Purchasing {
     public class Product {
-        public ProductMetadata metadata { get; private set; }
+        public ProductMetadata metadata { get; }
     }
 
     public class ProductMetadata {
-        public decimal localizedPrice { get; private set; }
-        public string isoCurrencyCode { get; private set; }
+        public decimal localizedPrice { get; }
+        public string isoCurrencyCode { get; }
     }
 }

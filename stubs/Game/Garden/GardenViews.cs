@@ -1,7 +1,6 @@
 // Stand-ins for the garden minigame's small views that the popups spawn or reach: the header with
 // the reward's target, the flying reward (genie), a chain's tile icons, and the frame animation of
-// an image.
-using System.Collections;
+// an image (no chain here has frames to play).
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
@@ -38,8 +37,8 @@ namespace TinkerIsland.Game.Garden
 
     public class ImageAnimate : MonoBehaviour
     {
-        public enum ImageAnimatePlayDirection { FORWARD, BACKWARD }
-        public enum ImageAnimatePlayLoop { ONCE, LOOP }
+        public enum ImageAnimatePlayDirection { FORWARD }
+        public enum ImageAnimatePlayLoop { LOOP }
 
         [SerializeField] Image image;
         Sprite[] frames = new Sprite[0];
@@ -52,23 +51,6 @@ namespace TinkerIsland.Game.Garden
         public void Play(ImageAnimatePlayDirection direction, ImageAnimatePlayLoop loop, UnityAction callback, float delay, float pause, int fps)
         {
             StopAllCoroutines();
-            if (frames.Length > 0) StartCoroutine(Animate(direction, loop, callback, delay, pause, fps));
-        }
-
-        IEnumerator Animate(ImageAnimatePlayDirection direction, ImageAnimatePlayLoop loop, UnityAction callback, float delay, float pause, int fps)
-        {
-            yield return new WaitForSeconds(delay);
-            do
-            {
-                for (int i = 0; i < frames.Length; i++)
-                {
-                    image.sprite = frames[direction == ImageAnimatePlayDirection.FORWARD ? i : frames.Length - 1 - i];
-                    yield return new WaitForSeconds(1f / Mathf.Max(fps, 1));
-                }
-                yield return new WaitForSeconds(pause);
-            }
-            while (loop == ImageAnimatePlayLoop.LOOP);
-            if (callback != null) callback();
         }
 
         public void Stop(bool reset)
