@@ -5,7 +5,7 @@ using System;
 using System.IO;
 
 namespace UnityEngine {
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public static partial class Application {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -32,9 +32,9 @@ namespace UnityEngine {
             return path;
         }
 
-        public static string version { get; set; } = "1.0";
-        public static string bundleIdentifier { get; set; } = "com.driftwood.island";
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static string version { get; } = "1.0";
+        public static string bundleIdentifier { get; } = "com.driftwood.island";
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }

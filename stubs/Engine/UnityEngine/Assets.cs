@@ -1,12 +1,12 @@
 // Stand-ins for Unity's asset types (Texture, Texture2D, RenderTexture, Sprite, Material, Shader,
-// AudioClip, Font, TextAsset, ScriptableObject): they hold their values; nothing is drawn or played.
+// TextAsset, ScriptableObject): they hold their values; nothing is drawn.
 using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
+    public enum TextureFormat { RGBA32 = 4 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class Texture : Object {
         public virtual int width { get; set; }
@@ -42,11 +42,10 @@ namespace UnityEngine {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect { get { return rect; } }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture != null ? texture.name : "" };
+            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
         }
     }
 
@@ -75,17 +74,12 @@ namespace UnityEngine {
         internal override Object CloneAsset() { return new Material(this); }
     }
 
-    public sealed class AudioClip : Object { }
-
-    public class Font : Object { }
-
     public class TextAsset : Object {
         private readonly byte[] data;
         public TextAsset() : this("") { }
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
     }
 

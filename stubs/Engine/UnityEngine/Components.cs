@@ -1,5 +1,5 @@
 // Stand-ins for Unity's built-in components the game touches: Camera, Canvas, CanvasGroup,
-// Animator, Animation, ParticleSystem, AudioSource, AudioListener. They hold values; nothing is
+// Animator, Animation, ParticleSystem, AudioListener. They hold values; nothing is
 // drawn, animated or played.
 using System.Collections.Generic;
 
@@ -22,7 +22,7 @@ namespace UnityEngine {
         }
         public static Camera[] allCameras { get { cameras.RemoveAll(c => c.destroyed); return cameras.FindAll(c => c.isActiveAndEnabled).ToArray(); } }
 
-        public float orthographicSize { get; set; } = 5f;
+        public float orthographicSize { get; } = 5f;
 
         private float UnitsPerPixel { get { return orthographicSize * 2f / Screen.height; } }
 
@@ -56,7 +56,7 @@ namespace UnityEngine {
         public void SetBool(int id, bool value) { bools[id] = value; }
     }
 
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum PlayMode { StopAll = 4 }
 
     // The legacy animation player: a played animation counts as finished at once.
     public sealed class Animation : Behaviour {
@@ -65,11 +65,6 @@ namespace UnityEngine {
     }
 
     public sealed class ParticleSystem : Component {
-        public void Play() { }
-    }
-
-    public class AudioSource : Behaviour {
-        public AudioClip clip { get; set; }
         public void Play() { }
     }
 

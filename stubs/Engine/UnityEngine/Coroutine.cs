@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's coroutine machinery: Coroutine, YieldInstruction and the waits
-// (WaitForSeconds, WaitForSecondsRealtime, WaitUntil, WaitWhile, WaitForEndOfFrame,
+// (WaitForSeconds, WaitUntil, WaitForEndOfFrame,
 // CustomYieldInstruction, AsyncOperation). EngineLoop steps them each frame.
 using System;
 using System.Collections;
@@ -34,30 +34,10 @@ namespace UnityEngine {
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction {
-        private float until = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting {
-            get {
-                if (until < 0f) until = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < until) return true;
-                until = -1f;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction {
         private readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     public class AsyncOperation : YieldInstruction {

@@ -5,24 +5,23 @@ using System;
 using System.IO;
 
 namespace UnityEngine {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3 }
+    public enum KeyCode { Escape = 27 }
 
     public static class SleepTimeout {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 
     public static class Screen {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
         public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
     public struct Touch {
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
+        public Vector2 position { get; }
+        public TouchPhase phase { get; }
     }
 
     public static class Input {

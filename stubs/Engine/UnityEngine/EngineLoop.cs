@@ -50,8 +50,6 @@ namespace UnityEngine {
             ProcessDestroyQueue();
         }
 
-        public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
-
         // Frames at about FramesPerSecond until cancelled or the game quits.
         public static void Run(CancellationToken token) {
             double frame = 1.0 / Math.Max(1, FramesPerSecond);
@@ -144,8 +142,6 @@ namespace UnityEngine {
         internal static List<GameObject> LiveObjects() {
             lock (gate) return objects.FindAll(o => !o.destroyed);
         }
-
-        internal static GameObject[] Roots() { return LiveObjects().FindAll(o => o.transform.parent == null).ToArray(); }
 
         internal static void Added(Component c) {
             if (c is MonoBehaviour) behaviours.Add(c);

@@ -10,8 +10,6 @@ namespace UnityEngine {
         internal bool isAsset;
         private readonly Transform trans;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, null) { }
 
         public GameObject(string name, params Type[] components) {
@@ -95,19 +93,6 @@ namespace UnityEngine {
             if (!includeInactive && !go.activeInHierarchy) return;
             foreach (Component c in go.components) if (c is T && !c.destroyed) list.Add((T)(object)c);
             foreach (Transform child in go.trans.children.ToArray()) Collect(child.gameObject, includeInactive, list);
-        }
-
-        public T GetComponentInParent<T>() {
-            for (Transform t = trans; t != null; t = t.parent) {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-        public T[] GetComponentsInParent<T>() {
-            List<T> list = new List<T>();
-            for (Transform t = trans; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
         }
 
         // An active object by name, or by path from a root ("Root/Child").

@@ -42,8 +42,6 @@ namespace UnityEngine {
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Instantiate(original, parent, worldPositionStays); }
 
         // Takes effect at the end of the frame.
         public static void Destroy(Object obj) { if (Alive(obj)) EngineLoop.QueueDestroy(obj); }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: int, float and string values kept in
+// Stand-in for UnityEngine.PlayerPrefs: int and string values kept in
 // Application.persistentDataPath/playerprefs.json, read on first use and written by Save() (and
 // by EngineLoop.Quit). A key holds one type; reading it as another gives the default.
 using System;
@@ -28,7 +28,7 @@ namespace UnityEngine {
             }
         }
 
-        // Values are stored as {"i": int}, {"f": float} or {"s": string}.
+        // Values are stored as {"i": int} or {"s": string}.
         private static void Set(string key, string tag, object value) {
             lock (gate) Values[key] = JsonSerializer.SerializeToElement(new Dictionary<string, object> { { tag, value } });
         }
@@ -42,19 +42,12 @@ namespace UnityEngine {
         }
 
         public static void SetInt(string key, int value) { Set(key, "i", value); }
-        public static void SetFloat(string key, float value) { Set(key, "f", value); }
         public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { JsonElement v; return TryGet(key, "i", out v) ? v.GetInt32() : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { JsonElement v; return TryGet(key, "f", out v) ? v.GetSingle() : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { JsonElement v; return TryGet(key, "s", out v) ? v.GetString() : defaultValue; }
 
-        public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (gate) Values.Remove(key); }
-        public static void DeleteAll() { lock (gate) Values.Clear(); }
 
         public static void Save() {
             lock (gate) {

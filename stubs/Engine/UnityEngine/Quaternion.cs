@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Quaternion (Euler angles in Unity's Z, X, Y order).
+// Stand-in for UnityEngine.Quaternion.
 using System;
 
 namespace UnityEngine {
@@ -9,39 +9,6 @@ namespace UnityEngine {
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
-
-        public static Quaternion Euler(Vector3 euler) {
-            double hx = euler.x * Math.PI / 360.0, hy = euler.y * Math.PI / 360.0, hz = euler.z * Math.PI / 360.0;
-            Quaternion qx = new Quaternion((float)Math.Sin(hx), 0, 0, (float)Math.Cos(hx));
-            Quaternion qy = new Quaternion(0, (float)Math.Sin(hy), 0, (float)Math.Cos(hy));
-            Quaternion qz = new Quaternion(0, 0, (float)Math.Sin(hz), (float)Math.Cos(hz));
-            return qy * qx * qz;
-        }
-
-        public Vector3 eulerAngles {
-            get {
-                double sx = 2.0 * (w * x - y * z);
-                double ax, ay, az;
-                if (Math.Abs(sx) >= 0.99999) {
-                    ax = Math.Sign(sx) * Math.PI / 2;
-                    ay = Math.Atan2(-2.0 * (x * z - w * y), 1 - 2.0 * (y * y + z * z));
-                    az = 0;
-                } else {
-                    ax = Math.Asin(sx);
-                    ay = Math.Atan2(2.0 * (x * z + w * y), 1 - 2.0 * (x * x + y * y));
-                    az = Math.Atan2(2.0 * (x * y + w * z), 1 - 2.0 * (x * x + z * z));
-                }
-                return new Vector3(Deg(ax), Deg(ay), Deg(az));
-            }
-            set { this = Euler(value); }
-        }
-
-        private static float Deg(double rad) {
-            double d = rad * 180.0 / Math.PI % 360.0;
-            if (d < 0) d += 360.0;
-            if (d >= 359.9999) d = 0;
-            return (float)d;
-        }
 
         public static Quaternion Inverse(Quaternion q) {
             float n = Dot(q, q);

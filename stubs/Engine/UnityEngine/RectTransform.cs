@@ -9,7 +9,6 @@ namespace UnityEngine {
 
         public Vector2 anchorMin { get { return min; } set { min = value; } }
         public Vector2 anchorMax { get { return max; } set { max = value; } }
-        public Vector2 pivot { get { return pivotPoint; } set { pivotPoint = value; } }
         public Vector2 sizeDelta { get { return size; } set { size = value; } }
 
         public Vector2 anchoredPosition {

@@ -1,11 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement: the game has one scene, which the start program loads
-// through EngineLoop.LoadScene.
+// Stand-in for UnityEngine.SceneManagement: the game names the namespace but calls nothing in it;
+// its one scene is loaded by the start program through EngineLoop.LoadScene.
 namespace UnityEngine.SceneManagement {
-    public struct Scene {
-        public string name { get; internal set; }
-    }
-
-    public static class SceneManager {
-        public static Scene GetActiveScene() { return new Scene { name = "Main" }; }
-    }
+    public static class SceneManager { }
 }

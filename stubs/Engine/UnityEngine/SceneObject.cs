@@ -6,8 +6,8 @@ namespace UnityEngine {
     public sealed class SceneObject {
         public string Name { get; }
         public Type[] Components { get; }
-        // Whether the root starts active (a scene can hold an inactive root).
-        public bool Active { get; set; } = true;
+        // Whether the root starts active.
+        public bool Active { get; } = true;
         // The object's tag, e.g. "MainCamera" for the camera that Camera.main finds.
         public string Tag { get; set; }
 

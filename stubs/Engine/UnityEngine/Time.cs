@@ -5,7 +5,6 @@ namespace UnityEngine {
         internal static double appliedShift;
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
@@ -13,7 +12,6 @@ namespace UnityEngine {
         public static float realtimeSinceStartup { get { return EngineLoop.Now; } }
 
         internal static void NextFrame(float unscaled) {
-            unscaledDeltaTime = unscaled;
             deltaTime = unscaled * timeScale;
             unscaledTime += unscaled;
             time += deltaTime;
@@ -21,7 +19,7 @@ namespace UnityEngine {
         }
 
         internal static void Reset() {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+            deltaTime = time = unscaledTime = 0f;
             frameCount = 0;
             timeScale = 1f;
             appliedShift = 0;

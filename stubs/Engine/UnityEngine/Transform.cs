@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Transform: position, rotation and scale relative to the parent, and the
 // hierarchy of children. Every GameObject carries a RectTransform (a Transform), as UI objects do.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -13,7 +12,7 @@ namespace UnityEngine {
 
         protected Transform() { }
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
+        public Transform parent { get { return parentTransform; } }
         public int childCount { get { return children.Count; } }
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
@@ -28,7 +27,6 @@ namespace UnityEngine {
             get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
             set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         private Vector3 lossyScale { get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
@@ -73,11 +71,6 @@ namespace UnityEngine {
             localScl = other.localScl;
         }
 
-        public Transform GetChild(int index) {
-            if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
-            return children[index];
-        }
-
         // A child by name, or a descendant by path ("a/b").
         public Transform Find(string n) {
             Transform current = this;
@@ -97,9 +90,5 @@ namespace UnityEngine {
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-    }
-
-    public class UnityException : Exception {
-        public UnityException(string message) : base(message) { }
     }
 }
