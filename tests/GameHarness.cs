@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DriftwoodIsland;
 using DriftwoodIsland.Data;
@@ -68,6 +69,20 @@ namespace DriftwoodIsland.Tests
         public static string[] Bubbles ()
         {
             return Game.BubbleView.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).Select (x => x.text).ToArray ();
+        }
+
+        // Runs the action and gives the errors and exceptions logged meanwhile.
+        public static List<string> ErrorsLoggedBy (Action action)
+        {
+            var errors = new List<string> ();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add (text); };
+            Application.logMessageReceived += log;
+            try {
+                action ();
+            } finally {
+                Application.logMessageReceived -= log;
+            }
+            return errors;
         }
 
         public static void Quit ()

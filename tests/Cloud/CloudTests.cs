@@ -67,10 +67,7 @@ namespace DriftwoodIsland.Tests.Cloud
         public void TheSignInButtonsShowLoggedOutAndATapIsDeclinedWithoutErrorWhileGameCenterHides ()
         {
             GameHarness.StartNew ();
-            var errors = new List<string> ();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add (text); };
-            Application.logMessageReceived += log;
-            try {
+            Assert.Empty (GameHarness.ErrorsLoggedBy (() => {
                 var facebook = UnityEngine.Object.FindObjectOfType<FacebookButton> ();
                 var google = UnityEngine.Object.FindObjectOfType<GoogleplayButton> ();
                 var kongregate = UnityEngine.Object.FindObjectOfType<KongregateButton> ();
@@ -82,10 +79,7 @@ namespace DriftwoodIsland.Tests.Cloud
                 Assert.Equal (Localization.Get (109), facebook.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text);
                 Assert.Equal (Localization.Get (112), google.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text);
                 Assert.Equal (Localization.Get (106), kongregate.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text);
-                Assert.Empty (errors);
-            } finally {
-                Application.logMessageReceived -= log;
-            }
+            }));
             Assert.Null (GameObject.Find ("GamecenterButton"));
             Assert.False (SocialManager.GetConnection<GamecenterConnection> ().isEnabled);
         }

@@ -174,18 +174,12 @@ namespace DriftwoodIsland.Tests.Stories
         {
             GameHarness.StartNew ();
             GameHarness.SkipTutorial ();
-            var errors = new List<string> ();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add (text); };
-            Application.logMessageReceived += log;
-            try {
+            Assert.Empty (GameHarness.ErrorsLoggedBy (() => {
                 Open ("story_shore", Collection.GetObject<Explore> ("explore_shore"));
                 Assert.Contains ("A rusty gear from a wreck.", Log ());
                 Choose ("Okay");
                 Assert.False (LogbookView.instance.gameObject.activeSelf);
-                Assert.Empty (errors);
-            } finally {
-                Application.logMessageReceived -= log;
-            }
+            }));
         }
 
         [Fact]
