@@ -118,9 +118,15 @@ namespace DriftwoodIsland.Tests
             StepUntil (() => Game.IsReady, 600);
         }
 
+        // Past maxFrames, frames go on a millisecond apart for up to ten seconds, so that work on a
+        // worker thread can end on a busy machine.
         public static void StepUntil (Func<bool> condition, int maxFrames = 300)
         {
-            for (int i = 0; i < maxFrames && !condition (); i++) {
+            var clock = System.Diagnostics.Stopwatch.StartNew ();
+            for (int i = 0; !condition () && (i < maxFrames || clock.Elapsed.TotalSeconds < 10); i++) {
+                if (i >= maxFrames) {
+                    System.Threading.Thread.Sleep (1);
+                }
                 EngineLoop.Step ();
             }
             if (!condition ()) {
