@@ -153,7 +153,7 @@ namespace DriftwoodIsland.Data
 
 			for (int i = 0; i < list.Count; i++)
 			{
-				if (((list[i].Memory != null) && (list[i].Memory.Contains(id) != test)))
+				if (((list[i].Memory != null) && list[i].Memory.Contains(id)) != test)
 				{
 					return false;
 				}
@@ -336,7 +336,7 @@ namespace DriftwoodIsland.Data
 			if (float.TryParse(reader.GetAttribute("equal"), out equal))
 			{
 				//only checked when there is no less or more
-				if (less == -1 && more == -1)
+				if (reader.GetAttribute("less") == null && reader.GetAttribute("more") == null)
 				{
 					test = test && equal == target;
 				}
