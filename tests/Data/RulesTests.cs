@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DriftwoodIsland.Data;
 using Xunit;
 
@@ -16,6 +17,11 @@ namespace DriftwoodIsland.Tests.Data
             return Check.Parse ("<check>" + conditions + "</check>", null).canTrigger;
         }
 
+        static string[] Ids (string filter)
+        {
+            return Collection.Filter.Parse ("<filter>" + filter + "</filter>", null).Select (b => b.Id).ToArray ();
+        }
+
         [Fact]
         public void AnEqualBoundAndAMemoryAreCheckedAsWritten ()
         {
@@ -27,6 +33,20 @@ namespace DriftwoodIsland.Tests.Data
             Assert.False (Passes (met));
             Gain.Parse ("<gain><addMemory id=\"met_stranger\"><one id=\"person_anna\"/></addMemory></gain>");
             Assert.True (Passes (met));
+        }
+
+        [Fact]
+        public void UnknownAndKnownPickAmongTheLockedOrTheUnlockedAndKeepWhatEarlierTagsAdded ()
+        {
+            GameHarness.StartNew ();
+            string[] ids = Ids ("<one id=\"person_anna\"/><unknown id=\"person\" num=\"1\"/>");
+            Assert.Equal (2, ids.Length);
+            Assert.Equal ("person_anna", ids[0]);
+            Assert.Contains (ids[1], new[] { "person_cora", "person_dora" });
+
+            for (int i = 0; i < 10; i++) {
+                Assert.Equal (new[] { "forage_driftwood" }, Ids ("<known id=\"forage\" num=\"1\"/>"));
+            }
         }
     }
 }

@@ -55,21 +55,13 @@ namespace DriftwoodIsland.Data
                             break;
                         case "unknown":
                             id = reader.GetAttribute("id");
-                            if (int.TryParse(reader.GetAttribute("num"), out num)) AddAll(id, num);
-                            else AddAll(id, int.MaxValue);
-                            for (int i = list.Count - 1; i >= 0; i--)
-                            {
-                                if (!list[i].IsLocked()) list.RemoveAt(i);
-                            }
+                            if (int.TryParse(reader.GetAttribute("num"), out num)) AddAll(id, num, true);
+                            else AddAll(id, int.MaxValue, true);
                             break;
                         case "known":
                             id = reader.GetAttribute("id");
-                            if (int.TryParse(reader.GetAttribute("num"), out num)) AddAll(id, num);
-                            else AddAll(id, int.MaxValue);
-                            for (int i = list.Count - 1; i >= 0; i--)
-                            {
-                                if (list[i].IsLocked()) list.RemoveAt(i);
-                            }
+                            if (int.TryParse(reader.GetAttribute("num"), out num)) AddAll(id, num, false);
+                            else AddAll(id, int.MaxValue, false);
                             break;
                         case "not": 
                             id = reader.GetAttribute("id");
@@ -128,14 +120,14 @@ namespace DriftwoodIsland.Data
             AddRandomSelection(randomList, num);
         }
 
-        private void AddAll(string id, int num)
+        private void AddAll(string id, int num, bool? locked = null)
         {
             List<Base> randomList = Collection.GetGroup(id);
             if (randomList == null || randomList.Count == 0)
             {
                 return;
             }
-            randomList = randomList.ToList();
+            randomList = randomList.Where(x => locked == null || x.IsLocked() == locked).ToList();
             num = Mathf.Min(num, randomList.Count);
             AddRandomSelection(randomList, num);
         }
