@@ -197,5 +197,25 @@ namespace DriftwoodIsland.Tests.Stories
             Assert.Contains ("Among the wreckage", Log ());
             Assert.Equal ("Okay", Buttons ().Single ().Data.look.Text);
         }
+
+        [Fact]
+        public void AChoicesGainGivesEachItemOfItsFilterAndTakesHealthFromTheStorysPeople ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Collection.CookBook.Recipes["story_storm"] = new Recipe { Id = "story_storm", Group = "story", Content =
+                "<story id=\"story_storm\"><description>A storm washes planks and fish ashore.</description>" +
+                "<choice id=\"gather\"><title>Gather them</title><gain>" +
+                "<itemModifier current=\"5\"><one id=\"resource_wood\"/><one id=\"resource_food\"/></itemModifier>" +
+                "<healthModifier current=\"-5\"><group id=\"person\"/></healthModifier>" +
+                "</gain></choice></story>" };
+            float wood = Amount ("resource_wood"), food = Amount ("resource_food"), health = Anna.Health.Current;
+            Open ("story_storm", Driftwood, Anna);
+            Choose ("Gather them");
+
+            Assert.Equal (wood + 5, Amount ("resource_wood"));
+            Assert.Equal (food + 5, Amount ("resource_food"));
+            Assert.Equal (health - 5, Anna.Health.Current);
+        }
     }
 }

@@ -70,6 +70,7 @@ namespace DriftwoodIsland.Data
 						case "itemModifier": GainItemModifier(xmlTypeBlock); break;
                         case "skillModifier": GainSkillModifier(xmlTypeBlock); break;
                         case "energyModifier": GainEnergyModifier(xmlTypeBlock); break;
+                        case "healthModifier": GainEnergyModifier(xmlTypeBlock); break;
                         case "itemAmountModifier": GainItemAmountModifier(xmlTypeBlock); break;
                         case "durationModifier": GainDurationModifier(xmlTypeBlock); break;
                         case "upgrade": GainUpgrade(xmlTypeBlock); break;
@@ -432,7 +433,7 @@ namespace DriftwoodIsland.Data
                 if (list[i] is Item)
                 {
                     Item item = list[i] as Item;
-                    ItemModifier modifier = Collection.Factory.CreateItemModifier(reader.ReadSubtree(), item.Id);
+                    ItemModifier modifier = Collection.Factory.CreateItemModifier(Collection.Factory.CreateXMLReader(xml), item.Id);
                     if (item.Amount != null && !item.Amount.Unlimited)
                     {
                         ResourceChangeType type = modifier.Add().current > 0 ? ResourceChangeType.Gain : ResourceChangeType.Lose;
