@@ -487,12 +487,16 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
         }
     }
     /// <summary>
-    /// This reader never creates an instance. Each field is assigned straight onto obj, so the
-    /// caller must pass a non-null object, and any property not on the wire keeps its current
-    /// value.
+    /// An instance is created when the caller passes none, so an empty message still yields a new
+    /// AchievementInfo. Any property not on the wire keeps its current value.
     /// </summary>
     private static global::DriftwoodIsland.Data.AchievementInfo Read(global::DriftwoodIsland.Data.AchievementInfo obj, ProtoReader source)
     {
+        if (obj == null)
+        {
+            obj = new global::DriftwoodIsland.Data.AchievementInfo();
+            ProtoReader.NoteObject(obj, source);
+        }
         int fieldNumber;
         while ((fieldNumber = source.ReadFieldHeader()) > 0)
         {
