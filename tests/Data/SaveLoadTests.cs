@@ -17,7 +17,7 @@ namespace DriftwoodIsland.Tests.Data
         public void ASavedGameComesBackWithItsSubTypesAndSharedObjects ()
         {
             var person = new Person { Id = "person_jack", Group = "person" };
-            var forage = new Forage { Id = "forage_beach", Group = "forage" };
+            var forage = new Forage { Id = "forage_beach", Group = "forage", ItemAmount = new ItemAmount { Chance = 0 } };
             var assignment = new Assignment { Location = forage, People = new List<Person> { person } };
             forage.Assignment = assignment;
             var gd = new GameData ();
@@ -25,6 +25,7 @@ namespace DriftwoodIsland.Tests.Data
             gd.Objects [forage.Id] = forage;
             gd.Groups ["person"] = new List<Base> { person };
             gd.Assignments.Add (assignment);
+            gd.Stories ["story_stranger"] = new Story { Id = "story_stranger", Progress = 0 };
 
             var saveLoad = new SaveLoad ();
             using (var ms = new MemoryStream ()) {
@@ -39,6 +40,8 @@ namespace DriftwoodIsland.Tests.Data
             Assert.Same (loadedPerson, loaded.Groups ["person"] [0]);
             Assert.Same (loadedForage, loadedForage.Assignment.Location);
             Assert.Same (loaded.Assignments [0], loadedForage.Assignment);
+            Assert.Equal (0f, loadedForage.ItemAmount.Chance);
+            Assert.Equal (0f, loaded.Stories ["story_stranger"].Progress);
         }
 
         [Fact]

@@ -182,12 +182,12 @@ namespace DriftwoodIsland.Data {
                 return new Change {
                 min = -this.min, max = -this.max, current = -this.current};
             }
-            // The setter copies the given fields without negating them. Reading Inverse after
-            // assigning c therefore returns the negation of c.
+            // The setter negates the given fields too, so reading Inverse after assigning c
+            // returns c.
             set {
-                current = value.current;
-                max = value.max;
-                min = value.min;
+                current = -value.current;
+                max = -value.max;
+                min = -value.min;
             }
         }
         public override string ToString() {
@@ -292,7 +292,7 @@ namespace DriftwoodIsland.Data {
         [ProtoMember(1, DynamicType = true)]
         public Item Item { get; set; }
 
-        [ProtoMember(2)]
+        [ProtoMember(2, IsRequired = true)]
         public float Chance { get; set; }
     }
 
@@ -627,7 +627,7 @@ namespace DriftwoodIsland.Data {
         [ProtoMember(11, AsReference = true, DataFormat = DataFormat.Group)]
         public List<Person> People { get; set; }
 
-        [ProtoMember(12)]
+        [ProtoMember(12, IsRequired = true)]
         public float Progress { get; set; }
 
         [ProtoMember(13)]
