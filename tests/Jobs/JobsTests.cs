@@ -203,5 +203,22 @@ namespace DriftwoodIsland.Tests.Jobs
             Assert.Null (cora.Assignment);
             Assert.Contains ("Not enough resources.", GameHarness.Bubbles ());
         }
+
+        [Fact]
+        public void AWantThatIsResetStartsAgainFromItsCookbookAmountEveryTime ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Want want = Collection.CookBook.Wants.Values.First (w => w.Id == "want_driftwood_collected");
+            float start = want.Amount.Current;
+
+            Collection.ResetWant (want.Id);
+            WorkOnce (Left, Game.ForageView.CurrentModel);
+            WorkOnce (Left, Game.ForageView.CurrentModel); // the driftwood is complete: the want is met
+            Assert.Equal (start - 1, want.Amount.Current);
+
+            Collection.ResetWant (want.Id);
+            Assert.Equal (start, want.Amount.Current);
+        }
     }
 }

@@ -386,7 +386,7 @@ namespace DriftwoodIsland.Data
                     peopleCount++;
                 }
 
-                return total / peopleCount;
+                return peopleCount > 0 ? total / peopleCount : 0f;
             }
 
             private static float SkillAvg(SkillType skillType, AvgValueType valueType) {
@@ -428,7 +428,7 @@ namespace DriftwoodIsland.Data
                     peopleCount++;
                 }
 
-                return total / peopleCount;
+                return peopleCount > 0 ? total / peopleCount : 0f;
 
             }
 
@@ -634,7 +634,7 @@ namespace DriftwoodIsland.Data
         public static void ResetWant (string wantId) {
             var wantOriginalAmount = GetOriginalWantAmount(wantId);
             var want = GetWant (wantId);
-            want.Amount = wantOriginalAmount;
+            want.Amount = SaveLoad.DeepClone (wantOriginalAmount);
 
             Amount amount = null;
             if(GameData.WantAmounts.TryGetValue(wantId, out amount)){
