@@ -108,5 +108,23 @@ namespace DriftwoodIsland.Tests.Healing
             GameHarness.Skip (TimeSpan.FromHours (4));
             Assert.True (ShopManager.instance.CalculateHealCost (AnnasRehab).Current > before);
         }
+
+        [Fact]
+        public void AHealMadeWhileEveryoneIsInRehabAndTheAveragesOfASkillNobodyHasAreNumbers ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Collection.GetObject<Person> ("person_ben").Energy.RawCurrent = 10;
+            KillAnnaExploring ();
+            Assert.True (Collection.GetObject<Person> ("person_ben").IsHealing ());
+
+            BuffTemplates.GeneratePotion ();
+            Buff potion = Collection.GetGroup<Buff> ("buff").Single (x => x.Generated == "Potion");
+            Assert.False (float.IsNaN (potion.Modifiers [0].Current));
+            Assert.DoesNotContain ("NaN", potion.DescriptionInfo.Description);
+
+            Assert.False (float.IsNaN (Collection.PeopleHelper.SkillAvgCurrent ()));
+            Assert.False (float.IsNaN (Collection.PeopleHelper.SkillAvgMax ()));
+        }
     }
 }

@@ -683,8 +683,8 @@ namespace DriftwoodIsland
     #region Helper
 
     /// <summary>
-    /// Returns the mean Energy.Max over available people in the Person group; unavailable people
-    /// count in neither the sum nor the count.
+    /// Returns the mean Energy.Max over available people in the Person group, or 0 when none are
+    /// available; unavailable people count in neither the sum nor the count.
     /// </summary>
     private static float AverageHP()
     {
@@ -700,7 +700,7 @@ namespace DriftwoodIsland
         }
       }
 
-      hp /= count;
+      if (count > 0) hp /= count;
 
       return hp;
     }
