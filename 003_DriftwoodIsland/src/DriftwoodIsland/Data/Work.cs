@@ -173,7 +173,7 @@ namespace DriftwoodIsland.Data
                 assignment.Location = location;
                 assignment.People = null;
             }
-            assignment.State = AssignmentState.Queue;
+            if (assignment.State != AssignmentState.Working) assignment.State = AssignmentState.Queue;
 
             // a person works at one place: leave the one before
             if (person.Assignment != null && person.Assignment != assignment && person.Assignment.Location != null)
