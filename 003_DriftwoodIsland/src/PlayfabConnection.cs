@@ -968,6 +968,7 @@ public class PlayfabConnection : BaseConnection
 		};
 		PlayFab.PlayFabClientAPI.GetUserData(request, (result) =>
 		{
+			_isBusy = false;
 			foreach (var record in result.Data)
 			{
 				if (record.Key == CurrentSaveKey())

@@ -90,6 +90,8 @@ namespace DriftwoodIsland.Tests.Cloud
             GameHarness.StartNew ();
             var connection = SocialManager.GetConnection<PlayfabConnection> ();
             GameHarness.StepUntil (() => connection.IsConnected);
+            connection.LoadGame (); // nothing saved in the cloud yet
+            GameHarness.Seconds (1);
             for (int i = 0; i < 6; i++) {
                 connection.ForceSaveGame ();
                 connection.SaveGame ("turn" + i);
