@@ -795,7 +795,7 @@ public class PlayfabConnection : BaseConnection
 							action.TryGetValue("peopleIds", out value);
 							if (value != null)
 							{
-								peopleIds = value as List<string>;
+								peopleIds = (value as List<object>)?.ConvertAll(x => x as string);
 							}
 							if (peopleIds == null) peopleIds = new List<string>();
 

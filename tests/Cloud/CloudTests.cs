@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using DriftwoodIsland.Data;
 using UnityEngine;
 using UnityEngine.UI;
@@ -106,6 +107,28 @@ namespace DriftwoodIsland.Tests.Cloud
             connection.SaveGame (new string ('b', 285001));
             GameHarness.Seconds (1);
             Assert.DoesNotContain ("bbbb", Store ());
+        }
+
+        [Fact]
+        public void AStoryGiftInTheInventoryStartsItsStoryWithThePeopleItNames ()
+        {
+            GameHarness.StartNew ();
+            var connection = SocialManager.GetConnection<PlayfabConnection> ();
+            GameHarness.StepUntil (() => connection.IsConnected);
+            Person person = Collection.PeopleHelper.VanillaPeople () [0];
+            string gift = "{\"story\":{\"storyId\":\"story_winter_intro\",\"locationId\":\"explore_shore\",\"peopleIds\":[\"" + person.Id + "\"]}}";
+            string playfab = Path.Combine (GameHarness.DataRoot, "playfab");
+            File.WriteAllText (Path.Combine (playfab, "Catalog.json"), new JsonArray (new JsonObject { ["ItemId"] = "gift_story", ["CustomData"] = gift }).ToJsonString ());
+            string player = Path.Combine (playfab, "players", connection.PlayfabId + ".json");
+            Directory.CreateDirectory (Path.GetDirectoryName (player));
+            JsonObject data = File.Exists (player) ? JsonNode.Parse (File.ReadAllText (player)).AsObject () : new JsonObject ();
+            data ["Inventory"] = new JsonArray (new JsonObject { ["ItemInstanceId"] = "gift1", ["ItemId"] = "gift_story", ["DisplayName"] = "A story" });
+            File.WriteAllText (player, data.ToJsonString ());
+
+            EngineLoop.Pause (true);
+            EngineLoop.Pause (false);
+            GameHarness.StepUntil (() => Collection.GameData.Stories.ContainsKey ("story_winter_intro"));
+            Assert.Equal (new [] { person }, Collection.GameData.Stories ["story_winter_intro"].People);
         }
     }
 }
