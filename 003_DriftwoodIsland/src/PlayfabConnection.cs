@@ -200,6 +200,7 @@ public class PlayfabConnection : BaseConnection
 			}
 			else
 			{
+				this._isConnecting = false;
 				if (!PlayFabClientAPI.IsClientLoggedIn())
 				{
 					ConnectWithCustomId();
