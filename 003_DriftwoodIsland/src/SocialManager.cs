@@ -194,6 +194,7 @@ public class SocialManager : MonoBehaviour {
             #if UNITY_EDITOR
             Debug.Log("Locations not found");
             #endif
+            coSave = null;
             yield break;
         }
 
@@ -250,6 +251,7 @@ public class SocialManager : MonoBehaviour {
         #if UNITY_EDITOR
         Debug.Log(web.downloadHandler.text);
         #endif
+        web.Dispose();
 
         coSave = null;
     }
