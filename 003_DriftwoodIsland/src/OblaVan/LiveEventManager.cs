@@ -75,6 +75,7 @@ namespace DriftwoodIsland
         protected override void OnDestroy()
         {
             GlobalSettings.OnUpdate.RemoveListener(OnUpdateTrigger);
+            Game.OnGameChanged.RemoveListener(OnGameReady);
             base.OnDestroy();
         }
 
