@@ -140,11 +140,11 @@ public class WinterLiveEvent : LiveEventTrigger
 
     public string GetConditionsText()
     {
-        if (conditionLocation == null)
-            conditionLocation = Collection.GetObject<Explore>(displayLocationId);
+        if (displayAfterLocation == null)
+            displayAfterLocation = Collection.GetObject<Explore>(displayLocationId);
 
         var text = string.Format(Localization.Get("LOCATION_DIRECTION"),
-            conditionLocation.DescriptionInfo.Title);
+            displayAfterLocation.DescriptionInfo.Title);
         return text;
     }
 

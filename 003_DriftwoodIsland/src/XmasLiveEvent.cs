@@ -63,7 +63,7 @@ public class XmasLiveEvent : LiveEventTrigger
                 Blacklist(locations, true);
                 if (string.IsNullOrEmpty(Collection.Flavor))
                 {
-                    Collection.Flavor = null;
+                    Collection.Flavor = TAG;
                 }
 
                 break;
@@ -142,11 +142,11 @@ public class XmasLiveEvent : LiveEventTrigger
 
     public string GetConditionsText()
     {
-        if (conditionLocation == null)
-            conditionLocation = Collection.GetObject<Explore>(displayLocationId);
+        if (displayAfterLocation == null)
+            displayAfterLocation = Collection.GetObject<Explore>(displayLocationId);
 
         var text = string.Format(Localization.Get("LOCATION_DIRECTION"),
-            conditionLocation.DescriptionInfo.Title);
+            displayAfterLocation.DescriptionInfo.Title);
         return text;
     }
 

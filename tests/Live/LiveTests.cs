@@ -206,5 +206,28 @@ namespace DriftwoodIsland.Tests.Live
             BillingManager.instance.OnPurchase.RemoveListener (ask);
             Assert.Equal ("gems_small", asked);
         }
+
+        [Fact]
+        public void AnXmasEventInItsDatesSetsItsFlavourAndAConditionsTextLeavesTheUnlockCheckOnItsOwnPlace ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            WorkUntil (new Vector3 (0, 200, 0), () => Discovered ("explore_shore"));
+            TitleData ("liveEvents", Event ("xmas", TimeSpan.FromDays (-1), TimeSpan.FromDays (2)));
+            GameHarness.Restart ();
+            Wait (61);
+            Assert.Equal (LiveEventState.Active, LiveEventManager.instance.GetLiveEventTriggerByName ("xmas").LiveEvent.State);
+            Assert.Equal (XmasLiveEvent.TAG, Collection.Flavor);
+
+            // shown after the swamp, opened by the shore
+            var xmas = new XmasLiveEvent { unlockLocationId = "explore_shore", displayLocationId = "explore_swamp" };
+            xmas.GetConditionsText ();
+            Assert.True (xmas.HasConditions ());
+            var winter = new WinterLiveEvent { unlockLocationId = "explore_shore", displayLocationId = "explore_swamp", locations = new System.Collections.Generic.List<string> () };
+            winter.GetConditionsText ();
+            winter.Load (new LiveEvent ());
+            Assert.True (winter.HasConditions ());
+        }
+
     }
 }
