@@ -28,7 +28,7 @@ public class LiveEventSetting
     {
         get
         {
-            DateTime.TryParseExact(start, timeFormat, null, System.Globalization.DateTimeStyles.AssumeUniversal,
+            DateTime.TryParseExact(start, timeFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal,
                 out startDate);
             startDate = startDate.ToUniversalTime();
             return startDate;
@@ -40,7 +40,7 @@ public class LiveEventSetting
     {
         get
         {
-            DateTime.TryParseExact(end, timeFormat, null, System.Globalization.DateTimeStyles.AssumeUniversal, out endDate);
+            DateTime.TryParseExact(end, timeFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal, out endDate);
             endDate = endDate.ToUniversalTime();
             return endDate;
         }

@@ -229,5 +229,19 @@ namespace DriftwoodIsland.Tests.Live
             Assert.True (winter.HasConditions ());
         }
 
+        [Fact]
+        public void AnEventsDatesReadAlikeOnADeviceSetToAnotherCulture ()
+        {
+            string json = Event ("winter", TimeSpan.FromDays (-1), TimeSpan.FromDays (2));
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo ("ar-SA");
+                LiveEventSetting setting = JsonUtility.FromJson<LiveEventsSettings> (json).events [0];
+                Assert.InRange (setting.StartDate, DateTime.UtcNow.AddDays (-1.01), DateTime.UtcNow.AddDays (-0.99));
+                Assert.InRange (setting.EndDate, DateTime.UtcNow.AddDays (0.99), DateTime.UtcNow.AddDays (1.01));
+            } finally {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }
