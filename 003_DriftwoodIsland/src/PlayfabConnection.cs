@@ -200,6 +200,7 @@ public class PlayfabConnection : BaseConnection
 			}
 			else
 			{
+				this._isConnecting = false;
 				if (!PlayFabClientAPI.IsClientLoggedIn())
 				{
 					ConnectWithCustomId();
@@ -795,7 +796,7 @@ public class PlayfabConnection : BaseConnection
 							action.TryGetValue("peopleIds", out value);
 							if (value != null)
 							{
-								peopleIds = value as List<string>;
+								peopleIds = (value as List<object>)?.ConvertAll(x => x as string);
 							}
 							if (peopleIds == null) peopleIds = new List<string>();
 
@@ -968,6 +969,7 @@ public class PlayfabConnection : BaseConnection
 		};
 		PlayFab.PlayFabClientAPI.GetUserData(request, (result) =>
 		{
+			_isBusy = false;
 			foreach (var record in result.Data)
 			{
 				if (record.Key == CurrentSaveKey())

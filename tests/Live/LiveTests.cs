@@ -206,5 +206,42 @@ namespace DriftwoodIsland.Tests.Live
             BillingManager.instance.OnPurchase.RemoveListener (ask);
             Assert.Equal ("gems_small", asked);
         }
+
+        [Fact]
+        public void AnXmasEventInItsDatesSetsItsFlavourAndAConditionsTextLeavesTheUnlockCheckOnItsOwnPlace ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            WorkUntil (new Vector3 (0, 200, 0), () => Discovered ("explore_shore"));
+            TitleData ("liveEvents", Event ("xmas", TimeSpan.FromDays (-1), TimeSpan.FromDays (2)));
+            GameHarness.Restart ();
+            Wait (61);
+            Assert.Equal (LiveEventState.Active, LiveEventManager.instance.GetLiveEventTriggerByName ("xmas").LiveEvent.State);
+            Assert.Equal (XmasLiveEvent.TAG, Collection.Flavor);
+
+            // shown after the swamp, opened by the shore
+            var xmas = new XmasLiveEvent { unlockLocationId = "explore_shore", displayLocationId = "explore_swamp" };
+            xmas.GetConditionsText ();
+            Assert.True (xmas.HasConditions ());
+            var winter = new WinterLiveEvent { unlockLocationId = "explore_shore", displayLocationId = "explore_swamp", locations = new System.Collections.Generic.List<string> () };
+            winter.GetConditionsText ();
+            winter.Load (new LiveEvent ());
+            Assert.True (winter.HasConditions ());
+        }
+
+        [Fact]
+        public void AnEventsDatesReadAlikeOnADeviceSetToAnotherCulture ()
+        {
+            string json = Event ("winter", TimeSpan.FromDays (-1), TimeSpan.FromDays (2));
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo ("ar-SA");
+                LiveEventSetting setting = JsonUtility.FromJson<LiveEventsSettings> (json).events [0];
+                Assert.InRange (setting.StartDate, DateTime.UtcNow.AddDays (-1.01), DateTime.UtcNow.AddDays (-0.99));
+                Assert.InRange (setting.EndDate, DateTime.UtcNow.AddDays (0.99), DateTime.UtcNow.AddDays (1.01));
+            } finally {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }
