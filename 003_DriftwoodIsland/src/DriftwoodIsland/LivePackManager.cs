@@ -808,6 +808,7 @@ namespace DriftwoodIsland
         void GetData()
         {
             spriteListHelper = new List<Dictionary<int, LivePackSpriteData>>();
+            contentReady.buttonReady = contentReady.bannerReady = false;
 
             int helperIndex = 0;
             bool createNew = true;
@@ -874,6 +875,7 @@ namespace DriftwoodIsland
                 else
                 {
                     createNew = false;
+                    contentReady.bannerReady = true;
                 }
             }
             else
