@@ -4,6 +4,7 @@ using System.Collections;
 using PlayFab;
 using PlayFab.ClientModels;
 using System.Collections.Generic;
+using System.Globalization;
 using DriftwoodIsland.Data;
 using UnityEngine;
 using UnityEngine.UI;
@@ -637,7 +638,7 @@ namespace DriftwoodIsland
                             s = null;
                             s = banner.payload[1];
                             float tmpFloat;
-                            if (!float.TryParse(s, out tmpFloat))
+                            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out tmpFloat))
                             {
                                 valid = false;
                             }
@@ -1192,7 +1193,7 @@ namespace DriftwoodIsland
             {
                 s = null;
                 s = payload[1];
-                float count = float.Parse(s);
+                float count = float.Parse(s, CultureInfo.InvariantCulture);
 
                 itemToChange.Change(new DriftwoodIsland.Data.Change { current = count }, DriftwoodIsland.Logic.ResourceChangeType.Gain, "LivePack Gain", null);
 

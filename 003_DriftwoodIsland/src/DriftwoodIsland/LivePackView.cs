@@ -9,6 +9,7 @@
 using DG.Tweening;
 using PathologicalGames;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -113,7 +114,8 @@ namespace DriftwoodIsland
 
         }
         /// <summary>
-        /// When the id is absent, the image keeps whatever sprite and height it already has.
+        /// When the id or its image index is absent, the image keeps whatever sprite and height it
+        /// already has.
         /// </summary>
         private void SetSprite(string id, int imageCount, GeneralImage im)
         {
@@ -124,7 +126,8 @@ namespace DriftwoodIsland
                 Debug.Log("assign image");
                 Debug.Log(imageCount);
                 LivePackSpriteData lpsd;
-                di.TryGetValue(imageCount, out lpsd);
+                if (!di.TryGetValue(imageCount, out lpsd))
+                    return;
                 Debug.Log(lpsd.sprite);
                 im.images[0].sprite = lpsd.sprite;
                 // Keeps the sprite's aspect ratio at a fixed width of 188; a 400×200 sprite gets
@@ -318,7 +321,9 @@ namespace DriftwoodIsland
         /// </summary>
         private void SetColor(TextMeshProUGUI tmpro, List<string> color)
         {
-            if (float.TryParse(color[0], out float r) && float.TryParse(color[1], out float g) && float.TryParse(color[2], out float b))
+            if (float.TryParse(color[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float r)
+                && float.TryParse(color[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float g)
+                && float.TryParse(color[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float b))
             {
                 tmpro.color = new Color(r, g, b);
             }
