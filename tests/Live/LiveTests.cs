@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -186,6 +187,10 @@ namespace DriftwoodIsland.Tests.Live
             Wait (2);
             Assert.Equal (before + 25, gems.Current);
             Assert.False (UnityEngine.Object.FindObjectOfType<LivePackManager> ().GetComponentInChildren<LivePackButton> (true).gameObject.activeSelf);
+            // the gift comes back once its delay is over
+            GameHarness.Skip (TimeSpan.FromHours (3.1));
+            Wait (6);
+            Assert.True (UnityEngine.Object.FindObjectOfType<LivePackManager> ().GetComponentInChildren<LivePackButton> (true).gameObject.activeSelf);
         }
 
         [Fact]
@@ -206,5 +211,49 @@ namespace DriftwoodIsland.Tests.Live
             BillingManager.instance.OnPurchase.RemoveListener (ask);
             Assert.Equal ("gems_small", asked);
         }
+
+        [Fact]
+        public void ALivePackShowsThePicturesThatCameAndItsNumbersAsSentAndTheNextPackWaitsForItsOwnPictures ()
+        {
+            string shipped = File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "PlayFab", "TitleData.json"));
+            JsonNode packs = JsonNode.Parse (shipped) ["livePackData"];
+            // the gift shows twice; its first picture isn't on the server, its text is orange
+            JsonNode gift = packs ["members"] [0];
+            gift ["repeat"] = "1";
+            gift ["elements"] = JsonNode.Parse ("[\"image\", \"image\", \"text\", \"button\"]");
+            gift ["spriteNames"] = JsonNode.Parse ("[\"lp_gems_later.png\", \"lp_gems_gift.png\"]");
+            gift ["spriteVersions"] = JsonNode.Parse ("[\"1\", \"1\"]");
+            gift ["texts"] [0] ["info"] = JsonNode.Parse ("{\"fontColor\": [\"1\", \"0.5\", \"0\"]}");
+            gift ["payload"] [1] = "12.5";
+            // nor is the next pack's picture
+            packs ["members"] [1] ["spriteNames"] [0] = "lp_gems_later.png";
+            GameHarness.StartNew ();
+            TitleData ("livePackData", packs.ToJsonString ());
+            GameHarness.Restart ();
+            GameHarness.SkipTutorial ();
+            var gems = Collection.GetObject<Resource> ("resource_gem").Amount;
+            float before = gems.Current;
+            // a device that writes numbers with a decimal comma
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo ("de-DE");
+            try {
+                var banner = OpenLivePack ();
+                Assert.DoesNotContain (banner.GetComponentsInChildren<GeneralImage> (false), i => float.IsNaN (i.layoutElement.preferredHeight));
+                Assert.Equal (0.5f, banner.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).First (t => t.text.StartsWith ("A gift")).color.g);
+                banner.buttons [0].onClick.Invoke ();
+                Wait (2);
+            } finally {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal (before + 12.5f, gems.Current);
+
+            GameHarness.Skip (TimeSpan.FromHours (3.1));
+            OpenLivePack ().buttons [0].onClick.Invoke ();
+            Wait (2);
+            GameHarness.Skip (TimeSpan.FromHours (3.1));
+            Wait (6);
+            Assert.False (UnityEngine.Object.FindObjectOfType<LivePackManager> ().GetComponentInChildren<LivePackButton> (true).gameObject.activeSelf);
+        }
+
     }
 }
