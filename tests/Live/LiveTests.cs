@@ -255,5 +255,28 @@ namespace DriftwoodIsland.Tests.Live
             Assert.False (UnityEngine.Object.FindObjectOfType<LivePackManager> ().GetComponentInChildren<LivePackButton> (true).gameObject.activeSelf);
         }
 
+        [Fact]
+        public void TheDaysSinceTheLastPurchaseAreCountedKeptInTheSaveAndSentToTheServer ()
+        {
+            GameHarness.StartNew ();
+            LivePackEvents.LivePackEventHandler.SetPurchaseDate ();
+            Wait (0);
+            GameHarness.Skip (TimeSpan.FromDays (2));
+            LivePackEvents.LivePackEventHandler.CheckDaysSincePurchased ();
+            Wait (0);
+            int sent = -1;
+            PlayFab.PlayFabClientAPI.GetPlayerStatistics (new PlayFab.ClientModels.GetPlayerStatisticsRequest (), r => sent = r.Statistics.First (x => x.StatisticName == "DaysSincePurchase").Value, null);
+            Wait (0);
+            Assert.Equal (2, PlayerPrefs.GetInt ("daysSincePurchase", -1));
+            Assert.Equal (2, sent);
+
+            // the device's own copy is lost, the save still has it
+            PlayerPrefs.DeleteKey ("lastPurchaseDate");
+            PlayerPrefs.DeleteKey ("daysSincePurchase");
+            GameHarness.Skip (TimeSpan.FromDays (1));
+            LivePackEvents.LivePackEventHandler.CheckDaysSincePurchased ();
+            Wait (0);
+            Assert.Equal (3, PlayerPrefs.GetInt ("daysSincePurchase", -1));
+        }
     }
 }

@@ -83,16 +83,17 @@ namespace LivePackEvents
             if (!string.IsNullOrEmpty(dateString))
             {
                 int daysSincePurchase = PlayerPrefs.GetInt("daysSincePurchase", -1);
-                if (daysSincePurchase != -1)
+                if (daysSincePurchase == -1)
                 {
                     Collection.TryGetInt("daysSincePurchase", out daysSincePurchase);
                 }
-                if (daysSincePurchase > 0) // 0 is just purchased today
+                if (daysSincePurchase >= 0) // 0 is just purchased today
                 {
                     DateTime lastDate = Hourglass.DateTimeFromString(dateString);
                     TimeSpan timeDiff = Hourglass.ProjectedNow - lastDate;
                     if (daysSincePurchase < timeDiff.Days)
                     {
+                        daysSincePurchase = timeDiff.Days;
                         PlayerPrefs.SetInt("daysSincePurchase", timeDiff.Days);
                         Collection.TrySetInt("daysSincePurchase", timeDiff.Days);
                     }
