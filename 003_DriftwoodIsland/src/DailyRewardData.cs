@@ -24,10 +24,10 @@ public class DailyRewardSet {
     public ItemModifier Random() {
         var total = Resource.Chance + Gem.Chance + Essence.Chance;
         var roll = UnityEngine.Random.Range(0, total);
-        if (roll <= Resource.Chance) {
+        if (roll < Resource.Chance) {
             return GetResource(Resource);
         }
-        if (Resource.Chance <= roll && roll <= (Resource.Chance + Gem.Chance)) {
+        if (Resource.Chance <= roll && roll < (Resource.Chance + Gem.Chance)) {
             return GetResource(Gem, "resource_gem");
         }
         if (Collection.World.UseEssence) {
