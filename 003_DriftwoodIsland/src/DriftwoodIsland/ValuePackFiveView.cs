@@ -86,7 +86,7 @@ namespace DriftwoodIsland
             TimeSpan timeLeft = TimeSpan.Zero;
             while ((timeLeft = this.timeEnd - Hourglass.ProjectedNow) > TimeSpan.Zero)
             {
-                if (this.person.IsSealed())
+                if (this.person == null || this.person.IsSealed())
                 {
                     int hours = Mathf.FloorToInt((float)timeLeft.TotalHours);
                     int minutes = Mathf.FloorToInt((float)timeLeft.TotalMinutes);

@@ -83,7 +83,7 @@ namespace DriftwoodIsland
             System.TimeSpan diff = System.TimeSpan.Zero;
             while ((diff = timeEnd - Hourglass.ProjectedNow) > System.TimeSpan.Zero)
             {
-                if (!this.person.IsSealed())
+                if (this.person != null && !this.person.IsSealed())
                 {
                     this.Hide();
                     break;
