@@ -4,6 +4,7 @@ using System.Collections;
 using PlayFab;
 using PlayFab.ClientModels;
 using System.Collections.Generic;
+using System.Globalization;
 using DriftwoodIsland.Data;
 using UnityEngine;
 using UnityEngine.UI;
@@ -637,7 +638,7 @@ namespace DriftwoodIsland
                             s = null;
                             s = banner.payload[1];
                             float tmpFloat;
-                            if (!float.TryParse(s, out tmpFloat))
+                            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out tmpFloat))
                             {
                                 valid = false;
                             }
@@ -808,6 +809,7 @@ namespace DriftwoodIsland
         void GetData()
         {
             spriteListHelper = new List<Dictionary<int, LivePackSpriteData>>();
+            contentReady.buttonReady = contentReady.bannerReady = false;
 
             int helperIndex = 0;
             bool createNew = true;
@@ -874,6 +876,7 @@ namespace DriftwoodIsland
                 else
                 {
                     createNew = false;
+                    contentReady.bannerReady = true;
                 }
             }
             else
@@ -1190,7 +1193,7 @@ namespace DriftwoodIsland
             {
                 s = null;
                 s = payload[1];
-                float count = float.Parse(s);
+                float count = float.Parse(s, CultureInfo.InvariantCulture);
 
                 itemToChange.Change(new DriftwoodIsland.Data.Change { current = count }, DriftwoodIsland.Logic.ResourceChangeType.Gain, "LivePack Gain", null);
 
