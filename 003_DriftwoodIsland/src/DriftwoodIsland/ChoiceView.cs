@@ -27,6 +27,7 @@ namespace DriftwoodIsland
         private string normalString = string.Empty;
         private string shadowString = string.Empty;
         private WaitForSeconds triggerWait = new WaitForSeconds(0.1f);
+        private Coroutine triggerCoroutine;
 
         public StoryChoiceEvent onSelect = new StoryChoiceEvent();
 
@@ -66,20 +67,23 @@ namespace DriftwoodIsland
         private void OnDown(PointerEventData eventData)
         {
             isButtonDown = true;
-            StartCoroutine(TriggerCoroutine());
+            triggerCoroutine = StartCoroutine(TriggerCoroutine());
         }
 
         private void OnUp(PointerEventData eventData)
         {
             isButtonDown = false;
-            StopCoroutine(TriggerCoroutine());
+            if (triggerCoroutine != null)
+            {
+                StopCoroutine(triggerCoroutine);
+            }
         }
 
         private IEnumerator TriggerCoroutine()
         {
             // The first tick runs as soon as the button is pressed. Holding for 0.25 seconds gives
-            // ticks at 0, 0.1 and 0.2, so up to three payments and selections. The loop ends at
-            // the next check after OnUp clears isButtonDown.
+            // ticks at 0, 0.1 and 0.2, so up to three payments and selections. OnUp stops the
+            // loop.
             while(isButtonDown)
             {
                 if (interaction)
