@@ -71,6 +71,7 @@ namespace DriftwoodIsland.Tests.Garden
 
             Assert.True (Collection.GetGroup<Person> ("person").OfType<Bird> ().Count () > birds);
             Assert.Contains ("The garden grows.", StoriesTests.Log ());
+            Assert.Null (Collection.LoadGardenData ("winter"));
         }
 
         [Fact]

@@ -24,6 +24,7 @@ namespace DriftwoodIsland
 		private ResourceRequest request;
 		public Dictionary<object, CardInfo> rewards = new Dictionary<object, CardInfo>();
 		bool showBirdCagePopup;
+		bool isStoryGarden;
 		
 		protected override void Awake ()
 		{
@@ -74,6 +75,7 @@ namespace DriftwoodIsland
 			if (state != DialogState.CLOSED) return;
 			
 			showBirdCagePopup = false;
+			isStoryGarden = storyGarden != null;
 
 			// Activate now so that it gets initialized.
 			gameObject.SetActive (true);
@@ -260,7 +262,7 @@ namespace DriftwoodIsland
 					storyGarden.End (save.ToJson (), false);
 					storyGarden = null;
 				}
-				else
+				else if (!isStoryGarden)
 				{
 					Collection.SaveGardenData("winter", save.ToJson ());
 				}
@@ -381,7 +383,7 @@ namespace DriftwoodIsland
 				{
 					storyGarden.Save (save.ToJson ());
 				}
-				else
+				else if (!isStoryGarden)
 				{
 					Collection.SaveGardenData ("winter", save.ToJson ());
 				}
