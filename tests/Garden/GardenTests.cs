@@ -108,6 +108,16 @@ namespace DriftwoodIsland.Tests.Garden
             board.SpecialBuyMovesEnd ();
             Assert.Equal (5, gems.Current);
             Assert.True (MissingView.instance.gameObject.activeSelf);
+
+            // the board asks for moves with a callback; the gems bought meanwhile pay on the retry
+            var answers = new System.Collections.Generic.List<bool> ();
+            board.OnSpendGems.Invoke (10, "garden", "moves", answers.Add);
+            GameHarness.Seconds (1);
+            Assert.Empty (answers);
+            gems.RawCurrent = 25;
+            MissingView.instance.Purchase ();
+            Assert.Equal (new [] { true }, answers);
+            Assert.Equal (15, gems.Current);
         }
     }
 }

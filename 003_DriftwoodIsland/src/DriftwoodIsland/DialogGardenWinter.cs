@@ -207,9 +207,11 @@ namespace DriftwoodIsland
 			}
 			else
 			{
+				// the retry answers once the missing gems are bought
 				MissingInfo missingInfo = MissingManager.instance.Buy (mix);
 				missingInfo.callback = () => { DoSpendGems (amount, reason, context, callback); };
 				MissingView.instance.Show (missingInfo);
+				return;
 			}
 			
 			if (callback != null) callback (spent);
