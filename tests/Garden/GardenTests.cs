@@ -49,6 +49,16 @@ namespace DriftwoodIsland.Tests.Garden
             Assert.IsType<GameGardenWinter> (board);
             Assert.Equal (1, board.model.level.level);
             Assert.True (board.popup.HasContent);
+
+            // a popup opened while the last one slides out still closes
+            board.popup.OnOkClick ();
+            GameHarness.Seconds (0.2f);
+            board.OnShow ();
+            GameHarness.Seconds (1);
+            board.popup.OnOkClick ();
+            GameHarness.Seconds (1);
+            Assert.False (board.popup.HasContent);
+            Assert.False (board.popup.gameObject.activeSelf);
         }
 
         [Fact]

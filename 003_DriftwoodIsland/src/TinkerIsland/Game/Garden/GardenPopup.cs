@@ -396,6 +396,7 @@ namespace TinkerIsland.Game.Garden
             gameObject.SetActive(true);
 
             rectTransform.DOKill();
+            isHiding = false;
             rectTransform.anchoredPosition = new Vector2(300f, 0f);
             rectTransform.DOAnchorPosX(0f, 0.5f)
                 .SetEase(Ease.OutBack)
