@@ -65,6 +65,8 @@ public class RewardButton : UIBehaviour {
     {
         GlobalSettings.OnUpdate.RemoveListener(OnSettingsUpdate);
         DriftwoodIsland.Game.OnGameChanged.RemoveListener(OnGameChanged);
+        DriftwoodIsland.Game.Tutorial.OnTutorialUpdate.RemoveListener(OnTutorialUpdate);
+        bubbleAnim.Kill();
     }
 
     // shown once the game is ready
