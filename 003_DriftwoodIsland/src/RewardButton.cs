@@ -159,7 +159,7 @@ public class RewardButton : UIBehaviour {
         if (success) {
             HideButton();
             ShowReward();
-            StartCoroutine(CheckVideo());
         }
+        StartCoroutine(CheckVideo());
     }
 }
