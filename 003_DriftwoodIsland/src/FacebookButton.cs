@@ -32,6 +32,9 @@ public class FacebookButton : UnityEngine.EventSystems.UIBehaviour
 
 	protected override void OnDestroy()
 	{
+		if (this.connection != null)
+			this.connection.OnUpdate.RemoveListener(this.OnUpdate);
+
 		// Prevent multiple destroy calls.
 		this.connection = null;
 
