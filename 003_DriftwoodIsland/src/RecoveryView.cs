@@ -70,4 +70,8 @@ public class RecoveryView : DialogView {
 		if (pfc != null)
 			pfc.IsSwitching = false;
 	}
+	protected override void OnDestroy() {
+		Localization.OnUpdate.RemoveListener(UpdateTexts);
+		base.OnDestroy();
+	}
 }
