@@ -155,5 +155,11 @@ namespace DriftwoodIsland {
 		{
 			base.Hide ();
 		}
+
+		protected override void OnDestroy ()
+		{
+			AdsManager.OnAdAvailable.RemoveListener(OnVideoAvailable);
+			base.OnDestroy();
+		}
 	}
 }
