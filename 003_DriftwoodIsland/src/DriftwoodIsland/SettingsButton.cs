@@ -48,7 +48,11 @@ namespace DriftwoodIsland{
 
         public static void UpdateAchievementCounter() {
             if (instance != null) {
-                instance.StartCoroutine(instance.UpdateCounters());
+                if (instance._coroutine != null)
+                {
+                    instance.StopCoroutine(instance._coroutine);
+                }
+                instance.StartCoroutine(instance._coroutine = instance.UpdateCounters());
             }
         }
 
