@@ -116,7 +116,7 @@ public class ImageAnimation : UIBehaviour {
     this.callback = callback;
 
     // On an inactive object no coroutine starts, and End runs the callback at once.
-    if ( gameObject.activeSelf ) {
+    if ( gameObject.activeInHierarchy ) {
       coroutine = this.StartCoroutine(Animate());
       playing = true;
     }
