@@ -7,6 +7,7 @@ using UnityEngine;
 namespace DriftwoodIsland.Tutorial {
 	public class RushTutorialPart : TutorialPart {
 		bool wasShown = false;
+		Tween handTween;
 
 		protected override bool CheckEndCondition() {
 			if(!wasShown) return false;
@@ -32,7 +33,7 @@ namespace DriftwoodIsland.Tutorial {
 			Game.ExploreView.Refresh();
 			handTransform.gameObject.SetActive(true);
 			handTransform.localScale = Vector3.zero;
-			handTransform.DOScale(1, 0.4f).SetEase(Ease.OutBack).SetDelay(0.5f).OnComplete(
+			handTween = handTransform.DOScale(1, 0.4f).SetEase(Ease.OutBack).SetDelay(0.5f).OnComplete(
 				() => {
 					sequence.Play();
 				}
@@ -42,10 +43,10 @@ namespace DriftwoodIsland.Tutorial {
 		private void LateUpdate() {
 			if(hidden) return;
 			var target = Game.ExploreView.HandleView.rushButton;
-			if(target.shown && !sequence.IsPlaying()) {
+			if(target.shown && !sequence.IsPlaying() && !handTween.IsPlaying()) {
 				handTransform.gameObject.SetActive(true);
 				handTransform.localScale = Vector3.zero;
-				handTransform.DOScale(1, 0.4f).SetEase(Ease.OutBack).SetDelay(0.5f).OnComplete(
+				handTween = handTransform.DOScale(1, 0.4f).SetEase(Ease.OutBack).SetDelay(0.5f).OnComplete(
 					() => {
 						sequence.Play();
 					}
