@@ -160,6 +160,7 @@ namespace DriftwoodIsland{
 			if (rectTransform) {
 				rectTransform.sizeDelta = new Vector2 (rectTransform.sizeDelta.x, template.height);
 			}
+			UpdateText ();
 		}
 
 		private void UpdateText(){
