@@ -103,7 +103,7 @@ public class DialogNewCharacterUnlocked : MonoBehaviour
             timer += Time.deltaTime * 2;
 
             characterContainer.anchoredPosition = Vector2.Lerp(startSourcePosition, targetPosition, timer);
-            characterContainer.localScale = Vector2.Lerp(startSourceScale, targetScale, timer);
+            characterContainer.localScale = Vector3.Lerp(startSourceScale, targetScale, timer);
 
             yield return null;
         }
