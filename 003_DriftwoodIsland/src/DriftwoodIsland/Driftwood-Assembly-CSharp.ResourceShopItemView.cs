@@ -88,9 +88,9 @@ namespace DriftwoodIsland
                     break;
                 case "resource_wood":
                     icon.sprite = Collection.GetIcon("store_wood", Collection.IconType.Id);
-                    if (!bestValue.gameObject.activeSelf)
+                    if (bestValue != null && !bestValue.gameObject.activeSelf)
                     {
-                        bestValue.gameObject.SetActive(false);
+                        bestValue.gameObject.SetActive(true);
                     }
                     break;
                 case "resource_stone":
