@@ -1344,6 +1344,7 @@ namespace DriftwoodIsland
 				{
 					Select(viewList[i]);
 					Focus(viewList[i]);
+					break;
 				}
 			}
 		}
