@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using DriftwoodIsland.Data;
+using DriftwoodIsland.Logic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -48,6 +49,14 @@ namespace DriftwoodIsland.Tests.Exploring
             Game.Navigation.Back ();
             GameHarness.Seconds (2);
             Assert.False (Game.ExploreView.IsOpen);
+
+            // the picked location locks again: the last location shown takes the selection
+            var woods = Collection.GetObject<Spot> ("explore_woods");
+            woods.Unlock ();
+            Pick ("explore_woods");
+            LockExtension.Lock (woods);
+            Game.ExploreView.Refresh ();
+            Assert.Equal ("explore_cliffs", Game.ExploreView.CurrentModel.Id);
         }
 
         [Fact]

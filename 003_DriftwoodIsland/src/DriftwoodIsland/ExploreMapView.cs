@@ -1378,6 +1378,7 @@ namespace DriftwoodIsland
 						continue;
 					
 					Select(viewList[i].Model);
+					break;
 				}
 
 			} else {
