@@ -49,6 +49,16 @@ namespace DriftwoodIsland.Tests.Garden
             Assert.IsType<GameGardenWinter> (board);
             Assert.Equal (1, board.model.level.level);
             Assert.True (board.popup.HasContent);
+
+            // a popup opened while the last one slides out still closes
+            board.popup.OnOkClick ();
+            GameHarness.Seconds (0.2f);
+            board.OnShow ();
+            GameHarness.Seconds (1);
+            board.popup.OnOkClick ();
+            GameHarness.Seconds (1);
+            Assert.False (board.popup.HasContent);
+            Assert.False (board.popup.gameObject.activeSelf);
         }
 
         [Fact]
@@ -71,6 +81,7 @@ namespace DriftwoodIsland.Tests.Garden
 
             Assert.True (Collection.GetGroup<Person> ("person").OfType<Bird> ().Count () > birds);
             Assert.Contains ("The garden grows.", StoriesTests.Log ());
+            Assert.Null (Collection.LoadGardenData ("winter"));
         }
 
         [Fact]
@@ -107,6 +118,16 @@ namespace DriftwoodIsland.Tests.Garden
             board.SpecialBuyMovesEnd ();
             Assert.Equal (5, gems.Current);
             Assert.True (MissingView.instance.gameObject.activeSelf);
+
+            // the board asks for moves with a callback; the gems bought meanwhile pay on the retry
+            var answers = new System.Collections.Generic.List<bool> ();
+            board.OnSpendGems.Invoke (10, "garden", "moves", answers.Add);
+            GameHarness.Seconds (1);
+            Assert.Empty (answers);
+            gems.RawCurrent = 25;
+            MissingView.instance.Purchase ();
+            Assert.Equal (new [] { true }, answers);
+            Assert.Equal (15, gems.Current);
         }
     }
 }

@@ -24,6 +24,7 @@ namespace DriftwoodIsland
 		private ResourceRequest request;
 		public Dictionary<object, CardInfo> rewards = new Dictionary<object, CardInfo>();
 		bool showBirdCagePopup;
+		bool isStoryGarden;
 		
 		protected override void Awake ()
 		{
@@ -74,6 +75,7 @@ namespace DriftwoodIsland
 			if (state != DialogState.CLOSED) return;
 			
 			showBirdCagePopup = false;
+			isStoryGarden = storyGarden != null;
 
 			// Activate now so that it gets initialized.
 			gameObject.SetActive (true);
@@ -205,9 +207,11 @@ namespace DriftwoodIsland
 			}
 			else
 			{
+				// the retry answers once the missing gems are bought
 				MissingInfo missingInfo = MissingManager.instance.Buy (mix);
 				missingInfo.callback = () => { DoSpendGems (amount, reason, context, callback); };
 				MissingView.instance.Show (missingInfo);
+				return;
 			}
 			
 			if (callback != null) callback (spent);
@@ -260,7 +264,7 @@ namespace DriftwoodIsland
 					storyGarden.End (save.ToJson (), false);
 					storyGarden = null;
 				}
-				else
+				else if (!isStoryGarden)
 				{
 					Collection.SaveGardenData("winter", save.ToJson ());
 				}
@@ -381,7 +385,7 @@ namespace DriftwoodIsland
 				{
 					storyGarden.Save (save.ToJson ());
 				}
-				else
+				else if (!isStoryGarden)
 				{
 					Collection.SaveGardenData ("winter", save.ToJson ());
 				}

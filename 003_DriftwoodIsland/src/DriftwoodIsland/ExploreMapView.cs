@@ -1344,6 +1344,7 @@ namespace DriftwoodIsland
 				{
 					Select(viewList[i]);
 					Focus(viewList[i]);
+					break;
 				}
 			}
 		}
@@ -1377,6 +1378,7 @@ namespace DriftwoodIsland
 						continue;
 					
 					Select(viewList[i].Model);
+					break;
 				}
 
 			} else {
