@@ -191,6 +191,7 @@ namespace DriftwoodIsland
 				MissingInfo missingInfo = MissingManager.instance.Buy (mix);
 				missingInfo.callback = () => { DoSpendGems (amount, reason, context, callback); };
 				MissingView.instance.Show (missingInfo);
+				return;
 			}
 
 			if (callback != null) callback (spent);
