@@ -154,6 +154,8 @@ namespace DriftwoodIsland.Tests.Jobs
             Assert.Contains ("No room for more workers.", GameHarness.Bubbles ());
             GameHarness.Seconds (2);
             float before = food.Amount.Current;
+            WaitFor (() => food.Amount.Current > before); // the start's offline check has run (after the start's save) and work ticks
+            before = food.Amount.Current;
 
             GameHarness.Skip (TimeSpan.FromHours (1));
             WaitFor (() => food.Amount.Current > before + 100);
@@ -173,6 +175,19 @@ namespace DriftwoodIsland.Tests.Jobs
             dialog.okButton.onClick.Invoke ();
             GameHarness.Seconds (1);
             Assert.Equal (before + gain.ItemModifier.Current, food.Amount.Current, 0);
+
+            // the player leaves the app while the next start still loads: the offline hour stays one hour
+            Hourglass.AddOffset (TimeSpan.FromHours (1));
+            GameHarness.Quit ();
+            EngineLoop.LoadScene (Player.Scene.Roots ());
+            GameHarness.StepUntil (() => Collection.IsGameDataLoaded);
+            Assert.False (Game.IsReady);
+            EngineLoop.Pause (true);
+            EngineLoop.Pause (false);
+            GameHarness.StepUntil (() => Game.IsReady, 600);
+            WaitFor (() => LaborTrackerView.instance.gameObject.activeSelf);
+            gain = LaborTrackerView.instance.GetComponentsInChildren<ItemModifierStatView> (false).Single ();
+            Assert.InRange (gain.ItemModifier.Current, 180, 182);
         }
 
         [Fact]

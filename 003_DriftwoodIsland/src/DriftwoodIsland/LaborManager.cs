@@ -36,7 +36,7 @@ namespace DriftwoodIsland
 		
 		public LaborTracking Save(){
 			if(tracking == null){
-				tracking = new LaborTracking();
+				Load();
 			}
 			
 			if(gain != null && !gain.IsCollected){
