@@ -191,6 +191,54 @@ namespace DriftwoodIsland.Tests.Jobs
         }
 
         [Fact]
+        public void TwoLaborsOfOneResourceBothCountInTheOfflineDialog ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Resource food = Collection.GetObject<Resource> ("resource_food");
+            Labor fishing = Game.LaborView.CurrentModel;
+            Labor second = Collection.GetObject<Labor> ("labor_woodcutting");
+            second.Unlock ();
+            second.ItemModifier.Item = food;
+            SendAll (Right, fishing);
+            Person cora = Collection.GetObject<Person> ("person_cora");
+            cora.Unlock ();
+            Game.PeopleView.Refresh ();
+            Pick (Game.LaborView, second);
+            GameHarness.Drag (Right);
+            Assert.Same (second, cora.Assignment?.Location);
+            float before = food.Amount.Current;
+            WaitFor (() => food.Amount.Current > before);
+
+            EngineLoop.Pause (true);
+            Hourglass.AddOffset (TimeSpan.FromHours (1));
+            EngineLoop.Pause (false);
+            WaitFor (() => LaborTrackerView.instance.gameObject.activeSelf);
+            ItemModifierStatView gain = LaborTrackerView.instance.GetComponentsInChildren<ItemModifierStatView> (false).Single ();
+            DateTime now = DateTime.UtcNow;
+            float both = fishing.Production (now, now.AddHours (1)).Current + second.Production (now, now.AddHours (1)).Current;
+            Assert.InRange (gain.ItemModifier.Current, both - 2, both + 2);
+        }
+
+        [Fact]
+        public void AReachabilityChangeWhileThePlayerPlaysKeepsOneTickPerClearedStack ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Labor fishing = Game.LaborView.CurrentModel;
+            Hourglass.onInternetReachabiliyChange.Invoke ();
+            GameHarness.Seconds (1);
+            GameHarness.Settle ();
+
+            int ticks = 0;
+            UnityEngine.Events.UnityAction<Assignment> count = a => { if (a.Location == fishing) ticks++; };
+            Work.OnAssignmentComplete.AddListener (count);
+            Game.PeopleView.OnPeopleCleared.Invoke ();
+            Work.OnAssignmentComplete.RemoveListener (count);
+            Assert.Equal (1, ticks);
+        }
+
+        [Fact]
         public void RefusedDropsSendTheCardBackBounceTheHandleAndSayWhy ()
         {
             GameHarness.StartNew ();

@@ -290,6 +290,7 @@ namespace DriftwoodIsland
 
         private void ContinueGame()
         {
+            PeopleView.OnPeopleCleared.RemoveListener(Tick);
             PeopleView.OnPeopleCleared.AddListener(Tick);
             Work.InitLabor();
             StopUpdates();

@@ -122,7 +122,7 @@ namespace DriftwoodIsland
 						item = new ItemModifier{ Item = res};
 						production.Add(res, item);
 					}
-					item.Current = labor.Production(gain.Start, gain.End).Current;
+					item.Current += labor.Production(gain.Start, gain.End).Current;
 				}
 				
 				gain.Production = production;
