@@ -116,15 +116,15 @@ public class BetChallenge
 							return;
 						default:
 							onComplete.Invoke(challengeType, false);
-							break;
+							return;
 						}
 					}
 					onComplete.Invoke(challengeType, false);
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
-
+				Debug.LogException(e);
 			}
 		}
 	}
@@ -327,7 +327,7 @@ public class BetChallenge
 
 	public void TriggerStory(Location location, List<Person> people)
 	{
-		if(_data.count > _data.templates.Count)
+		if(_data.count >= _data.templates.Count)
 		{
 			CreateEndingStory(_data.templates[_data.templates.Count - 1], location, people);
 		}
@@ -343,6 +343,7 @@ public class BetChallenge
 
 	public void Destroy()
 	{
+		StoryManager.onChoice.RemoveListener(OnChoice);
 		if(_data == null)
 		{
 			return;

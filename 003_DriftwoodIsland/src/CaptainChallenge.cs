@@ -118,5 +118,6 @@ public class CaptainChallenge
 
 	public void Destroy()
 	{
+		StoryManager.onChoice.RemoveListener(OnStoryChoice);
 	}
 }

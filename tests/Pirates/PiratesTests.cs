@@ -122,6 +122,44 @@ namespace DriftwoodIsland.Tests.Pirates
         }
 
         [Fact]
+        public void ABetOfThreeWinsWhoseEndingWasLeftPlaysTheEndingAgain ()
+        {
+            var pirates = Start ("explore_pirates", Pirates);
+            Work (pirates);
+            Choose ("Hand over the food");
+            PirateManager.GetState ().Data.bet.count = 3;
+
+            Work (pirates);
+            Until (() => Button ("Farewell") != null || Button ("Look at the crabs") != null);
+            Assert.NotNull (Button ("Farewell"));
+        }
+
+        [Fact]
+        public void ADestroyedCaptainOrBetChallengeNoLongerAnswersTheStoryChoices ()
+        {
+            var pirates = Start ("explore_pirates", Pirates);
+            int heard = 0;
+            var captain = new CaptainChallenge (pirates);
+            captain.Create ();
+            captain.onComplete.AddListener ((type, complete) => heard++);
+            captain.Destroy ();
+            var bet = new BetChallenge (pirates);
+            bet.Create (0, new System.Collections.Generic.List<string> { "pirate_bet_1" });
+            bet.onComplete.AddListener ((type, complete) => heard++);
+            bet.Destroy ();
+
+            Work (pirates);
+            Choose ("Hand over the food");
+            foreach (var r in Collection.GetGroup<Resource> ("resource")) r.Amount.RawCurrent = r.Amount.Max;
+            Work (pirates);
+            Choose ("Look at the crabs");
+            Choose ("Bet on the red crab");
+
+            Assert.Equal ("red", PirateManager.GetState ().Data.bet.challenger);
+            Assert.Equal (0, heard);
+        }
+
+        [Fact]
         public void AnActiveHuntIsTaggedOnTheMapAndItsHuntEndGrantsTheRewardAndCountsTheKillAcrossARestart ()
         {
             var hunt = Start ("explore_hunt", () => HuntManager.GetState ().Data != null);
