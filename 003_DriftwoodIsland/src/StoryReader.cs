@@ -156,9 +156,9 @@ public class ChoiceHandler
                     if (success)
                     {
                         choice.RemoveFlag(ChoiceType.Ad);
-                        callback();
+                        if (callback != null) { callback(); }
                     }
-                    else { choice.look.Type = choice.type = ChoiceType.Disabled; callback(); }
+                    else { choice.look.Type = choice.type = ChoiceType.Disabled; if (callback != null) { callback(); } }
                 });
                 result = false;
             }

@@ -197,5 +197,22 @@ namespace DriftwoodIsland.Tests.Stories
             Assert.Contains ("Among the wreckage", Log ());
             Assert.Equal ("Okay", Buttons ().Single ().Data.look.Text);
         }
+
+        [Fact]
+        public void AnAdChoiceSelectedWithoutAFallbackIsDisabledOnceNoVideoWasWatched ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            var story = new System.Xml.XmlDocument ();
+            story.LoadXml ("<story id=\"story_bottle\"><description>A bottle drifts ashore.</description><choice id=\"open\"><title>Open it</title><ad/></choice></story>");
+            StoryChoice choice = new ChoiceHandler ().Create (story.DocumentElement, story.DocumentElement.SelectSingleNode ("choice"));
+            Assert.True (choice.HasFlag (ChoiceType.Ad));
+
+            Assert.Empty (GameHarness.ErrorsLoggedBy (() => {
+                Assert.False (choice.Select ());
+                GameHarness.Seconds (0.5f);
+            }));
+            Assert.Equal (ChoiceType.Disabled, choice.look.Type);
+        }
     }
 }
