@@ -301,7 +301,7 @@ public static class XMLRemaper
             }
 
             var changed = false;
-            changed |= SetValue(node.SelectSingleNode("type"), line[1]);
+            changed |= SetValue(node.SelectSingleNode("@type"), line[1]);
             changed |= SetValue(node.SelectSingleNode("cost/itemModifier[1]/@id"), line[2]);
             var costval = SetValue(node.SelectSingleNode("cost/itemModifier[1]/@current"), line[3]);
             changed |= costval;
@@ -318,6 +318,8 @@ public static class XMLRemaper
     public static void AssembleOverrides(XmlDocument doc, List<string[]> lines, bool onlyChanges = true)
     {
         var node = doc.SelectSingleNode("/content/overrides");
+        if (node != null)
+            node.ParentNode.RemoveChild(node);
         node = doc.CreateElement("overrides");
         doc.SelectSingleNode("/content").AppendChild(node);
         foreach (var line in lines)

@@ -75,5 +75,22 @@ namespace DriftwoodIsland.Tests.DevTools
             Assert.Equal (1000, Collection.GetObject<Item> ("part_damsel_marble").Amount.Current);
             Assert.Contains ("Marble gained", debugger.GetComponentInChildren<TextMeshProUGUI> (true).text);
         }
+
+        [Fact]
+        public void TheCookbookRemaperWritesAnEditedShopTypeAndAssemblesTheOverridesAnew ()
+        {
+            var doc = new System.Xml.XmlDocument ();
+            doc.LoadXml (Resources.Load<TextAsset> ("cookbook").text);
+            var lines = XMLRemaper.ExtractShop (doc).ConvertAll (l => Array.ConvertAll (l, v => v.Trim ('"')));
+            lines.Find (l => l[0] == "shop_wood")[1] = "other";
+            XMLRemaper.AssembleShop (doc, lines);
+            Assert.Equal ("other", doc.SelectSingleNode ("//shop/shopItem[@id='shop_wood']/@type").Value);
+
+            XMLRemaper.AssembleOverrides (doc, new System.Collections.Generic.List<string[]> { new[] { "rushConfirmation", "True", "30" } });
+            XMLRemaper.AssembleOverrides (doc, new System.Collections.Generic.List<string[]> { new[] { "rushConfirmation", "True", "40" } });
+            var overrides = doc.SelectNodes ("/content/overrides/override");
+            Assert.Equal (1, overrides.Count);
+            Assert.Equal ("40", overrides[0].Attributes["value"].Value);
+        }
     }
 }
