@@ -74,8 +74,7 @@ namespace DriftwoodIsland{
         }
 
         private void ClaimNormal() {
-            Resource gem = Collection.GetObject<Resource>("resource_gem");
-            gem.Change(new Change {current = claimReward.Current}, ResourceChangeType.Gain, "Rewarded wideo");
+            claimReward.Item.Change(new Change {current = claimReward.Current}, ResourceChangeType.Gain, "Rewarded wideo");
             ToastView.AddToastMessage(string.Format(Localization.Get(212), (int) claimReward.Current), 2.5f);
             AudioController.Play("reward_collect");
             claimReward = null;
