@@ -33,7 +33,7 @@ namespace DriftwoodIsland
                 paradropAdLimit         = Mathf.Max(0, PlayerPrefs.GetInt("paradropAdLimit", 10));
                 paradropAdRewardMin       = Mathf.Max(0,  PlayerPrefs.GetInt("paradropAdRewardMin", 1));
                 paradropAdRewardMax       = Mathf.Max(0,  PlayerPrefs.GetInt("paradropAdRewardMax", 3));
-                paradropAdRewardExp       = Mathf.Max(0,  PlayerPrefs.GetInt("paradropAdRewardExp", 3));
+                paradropAdRewardExp       = Mathf.Max(0,  PlayerPrefs.GetInt("paradropAdRewardExp", 4));
                 rushConfirmation          = Mathf.Max(0,  PlayerPrefs.GetInt("rushConfirmation", 30));
                 steamEngineCost           = Mathf.Max(0,  PlayerPrefs.GetInt("steamEngineCost", 50));
                 healHours                 = Mathf.Max(0,  PlayerPrefs.GetInt("healHours", 2));

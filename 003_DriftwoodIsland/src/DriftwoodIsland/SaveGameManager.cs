@@ -42,9 +42,9 @@ namespace DriftwoodIsland{
             print("download complete");
             if (www != null && www.error == null) {
                 Collection.Factory.Upgrade();
-                updateXMLText.text = "UPDATE XML";
-                updateXMLButton.interactable = true;
             }
+            updateXMLText.text = "UPDATE XML";
+            updateXMLButton.interactable = true;
             yield return null;
         }
 
