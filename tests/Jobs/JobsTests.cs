@@ -154,6 +154,8 @@ namespace DriftwoodIsland.Tests.Jobs
             Assert.Contains ("No room for more workers.", GameHarness.Bubbles ());
             GameHarness.Seconds (2);
             float before = food.Amount.Current;
+            WaitFor (() => food.Amount.Current > before); // the start's offline check has run (after the start's save) and work ticks
+            before = food.Amount.Current;
 
             GameHarness.Skip (TimeSpan.FromHours (1));
             WaitFor (() => food.Amount.Current > before + 100);
@@ -173,6 +175,67 @@ namespace DriftwoodIsland.Tests.Jobs
             dialog.okButton.onClick.Invoke ();
             GameHarness.Seconds (1);
             Assert.Equal (before + gain.ItemModifier.Current, food.Amount.Current, 0);
+
+            // the player leaves the app while the next start still loads: the offline hour stays one hour
+            Hourglass.AddOffset (TimeSpan.FromHours (1));
+            GameHarness.Quit ();
+            EngineLoop.LoadScene (Player.Scene.Roots ());
+            GameHarness.StepUntil (() => Collection.IsGameDataLoaded);
+            Assert.False (Game.IsReady);
+            EngineLoop.Pause (true);
+            EngineLoop.Pause (false);
+            GameHarness.StepUntil (() => Game.IsReady, 600);
+            WaitFor (() => LaborTrackerView.instance.gameObject.activeSelf);
+            gain = LaborTrackerView.instance.GetComponentsInChildren<ItemModifierStatView> (false).Single ();
+            Assert.InRange (gain.ItemModifier.Current, 180, 182);
+        }
+
+        [Fact]
+        public void TwoLaborsOfOneResourceBothCountInTheOfflineDialog ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Resource food = Collection.GetObject<Resource> ("resource_food");
+            Labor fishing = Game.LaborView.CurrentModel;
+            Labor second = Collection.GetObject<Labor> ("labor_woodcutting");
+            second.Unlock ();
+            second.ItemModifier.Item = food;
+            SendAll (Right, fishing);
+            Person cora = Collection.GetObject<Person> ("person_cora");
+            cora.Unlock ();
+            Game.PeopleView.Refresh ();
+            Pick (Game.LaborView, second);
+            GameHarness.Drag (Right);
+            Assert.Same (second, cora.Assignment?.Location);
+            float before = food.Amount.Current;
+            WaitFor (() => food.Amount.Current > before);
+
+            EngineLoop.Pause (true);
+            Hourglass.AddOffset (TimeSpan.FromHours (1));
+            EngineLoop.Pause (false);
+            WaitFor (() => LaborTrackerView.instance.gameObject.activeSelf);
+            ItemModifierStatView gain = LaborTrackerView.instance.GetComponentsInChildren<ItemModifierStatView> (false).Single ();
+            DateTime now = DateTime.UtcNow;
+            float both = fishing.Production (now, now.AddHours (1)).Current + second.Production (now, now.AddHours (1)).Current;
+            Assert.InRange (gain.ItemModifier.Current, both - 2, both + 2);
+        }
+
+        [Fact]
+        public void AReachabilityChangeWhileThePlayerPlaysKeepsOneTickPerClearedStack ()
+        {
+            GameHarness.StartNew ();
+            GameHarness.SkipTutorial ();
+            Labor fishing = Game.LaborView.CurrentModel;
+            Hourglass.onInternetReachabiliyChange.Invoke ();
+            GameHarness.Seconds (1);
+            GameHarness.Settle ();
+
+            int ticks = 0;
+            UnityEngine.Events.UnityAction<Assignment> count = a => { if (a.Location == fishing) ticks++; };
+            Work.OnAssignmentComplete.AddListener (count);
+            Game.PeopleView.OnPeopleCleared.Invoke ();
+            Work.OnAssignmentComplete.RemoveListener (count);
+            Assert.Equal (1, ticks);
         }
 
         [Fact]
