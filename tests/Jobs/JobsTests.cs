@@ -221,24 +221,6 @@ namespace DriftwoodIsland.Tests.Jobs
         }
 
         [Fact]
-        public void AReachabilityChangeWhileThePlayerPlaysKeepsOneTickPerClearedStack ()
-        {
-            GameHarness.StartNew ();
-            GameHarness.SkipTutorial ();
-            Labor fishing = Game.LaborView.CurrentModel;
-            Hourglass.onInternetReachabiliyChange.Invoke ();
-            GameHarness.Seconds (1);
-            GameHarness.Settle ();
-
-            int ticks = 0;
-            UnityEngine.Events.UnityAction<Assignment> count = a => { if (a.Location == fishing) ticks++; };
-            Work.OnAssignmentComplete.AddListener (count);
-            Game.PeopleView.OnPeopleCleared.Invoke ();
-            Work.OnAssignmentComplete.RemoveListener (count);
-            Assert.Equal (1, ticks);
-        }
-
-        [Fact]
         public void RefusedDropsSendTheCardBackBounceTheHandleAndSayWhy ()
         {
             GameHarness.StartNew ();

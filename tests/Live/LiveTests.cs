@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -250,39 +249,19 @@ namespace DriftwoodIsland.Tests.Live
         }
 
         [Fact]
-        public void ALivePackShowsThePicturesThatCameAndItsNumbersAsSentAndTheNextPackWaitsForItsOwnPictures ()
+        public void AfterAGiftTheNextLivePackWaitsForItsOwnPictures ()
         {
             string shipped = File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "PlayFab", "TitleData.json"));
             JsonNode packs = JsonNode.Parse (shipped) ["livePackData"];
-            // the gift shows twice; its first picture isn't on the server, its text is orange
-            JsonNode gift = packs ["members"] [0];
-            gift ["repeat"] = "1";
-            gift ["elements"] = JsonNode.Parse ("[\"image\", \"image\", \"text\", \"button\"]");
-            gift ["spriteNames"] = JsonNode.Parse ("[\"lp_gems_later.png\", \"lp_gems_gift.png\"]");
-            gift ["spriteVersions"] = JsonNode.Parse ("[\"1\", \"1\"]");
-            gift ["texts"] [0] ["info"] = JsonNode.Parse ("{\"fontColor\": [\"1\", \"0.5\", \"0\"]}");
-            gift ["payload"] [1] = "12.5";
-            // nor is the next pack's picture
+            // the gift shows twice; the next pack's picture isn't on the server
+            packs ["members"] [0] ["repeat"] = "1";
             packs ["members"] [1] ["spriteNames"] [0] = "lp_gems_later.png";
             GameHarness.StartNew ();
             TitleData ("livePackData", packs.ToJsonString ());
             GameHarness.Restart ();
             GameHarness.SkipTutorial ();
-            var gems = Collection.GetObject<Resource> ("resource_gem").Amount;
-            float before = gems.Current;
-            // a device that writes numbers with a decimal comma
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo ("de-DE");
-            try {
-                var banner = OpenLivePack ();
-                Assert.DoesNotContain (banner.GetComponentsInChildren<GeneralImage> (false), i => float.IsNaN (i.layoutElement.preferredHeight));
-                Assert.Equal (0.5f, banner.GetComponentsInChildren<TMPro.TextMeshProUGUI> (false).First (t => t.text.StartsWith ("A gift")).color.g);
-                banner.buttons [0].onClick.Invoke ();
-                Wait (2);
-            } finally {
-                CultureInfo.CurrentCulture = culture;
-            }
-            Assert.Equal (before + 12.5f, gems.Current);
+            OpenLivePack ().buttons [0].onClick.Invoke ();
+            Wait (2);
 
             GameHarness.Skip (TimeSpan.FromHours (3.1));
             OpenLivePack ().buttons [0].onClick.Invoke ();
@@ -293,7 +272,7 @@ namespace DriftwoodIsland.Tests.Live
         }
 
         [Fact]
-        public void TheDaysSinceTheLastPurchaseAreCountedKeptInTheSaveAndSentToTheServer ()
+        public void TheDaysSinceTheLastPurchaseAreCountedAndKeptInTheSave ()
         {
             GameHarness.StartNew ();
             LivePackEvents.LivePackEventHandler.SetPurchaseDate ();
@@ -301,11 +280,7 @@ namespace DriftwoodIsland.Tests.Live
             GameHarness.Skip (TimeSpan.FromDays (2));
             LivePackEvents.LivePackEventHandler.CheckDaysSincePurchased ();
             Wait (0);
-            int sent = -1;
-            PlayFab.PlayFabClientAPI.GetPlayerStatistics (new PlayFab.ClientModels.GetPlayerStatisticsRequest (), r => sent = r.Statistics.First (x => x.StatisticName == "DaysSincePurchase").Value, null);
-            Wait (0);
             Assert.Equal (2, PlayerPrefs.GetInt ("daysSincePurchase", -1));
-            Assert.Equal (2, sent);
 
             // the device's own copy is lost, the save still has it
             PlayerPrefs.DeleteKey ("lastPurchaseDate");

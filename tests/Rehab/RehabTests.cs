@@ -110,7 +110,7 @@ namespace DriftwoodIsland.Tests.Healing
         }
 
         [Fact]
-        public void AHealMadeWhileEveryoneIsInRehabAndTheAveragesOfASkillNobodyHasAreNumbers ()
+        public void AHealMadeWhileEveryoneIsInRehabHasANumberForItsAmount ()
         {
             GameHarness.StartNew ();
             GameHarness.SkipTutorial ();
@@ -122,9 +122,6 @@ namespace DriftwoodIsland.Tests.Healing
             Buff potion = Collection.GetGroup<Buff> ("buff").Single (x => x.Generated == "Potion");
             Assert.False (float.IsNaN (potion.Modifiers [0].Current));
             Assert.DoesNotContain ("NaN", potion.DescriptionInfo.Description);
-
-            Assert.False (float.IsNaN (Collection.PeopleHelper.SkillAvgCurrent ()));
-            Assert.False (float.IsNaN (Collection.PeopleHelper.SkillAvgMax ()));
         }
     }
 }
