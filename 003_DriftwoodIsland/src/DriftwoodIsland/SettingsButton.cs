@@ -48,11 +48,7 @@ namespace DriftwoodIsland{
 
         public static void UpdateAchievementCounter() {
             if (instance != null) {
-                if (instance._coroutine != null)
-                {
-                    instance.StopCoroutine(instance._coroutine);
-                }
-                instance.StartCoroutine(instance._coroutine = instance.UpdateCounters());
+                instance.OnEnable();
             }
         }
 
