@@ -9,7 +9,7 @@ namespace OblaVan.Data
         private const string COOKED = "Cooked ";
         public Cookable() : base() { }
 
-        public bool IsCooked { get { return Current > 0 ? true : false; } }
+        public bool IsCooked { get { return Current > 0; } }
 
         public override string ToString()
         {
