@@ -31,8 +31,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, LiveEvent>(key, value);
-        return result;
+        return new KeyValuePair<string, LiveEvent>(key, value);
     }
 
     private static void Write(KeyValuePair<string, string> obj, ProtoBuf.ProtoWriter dest)
@@ -76,8 +75,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, string>(key, value);
-        return result;
+        return new KeyValuePair<string, string>(key, value);
     }
 
     private static void Write(KeyValuePair<int, Want> obj, ProtoBuf.ProtoWriter dest)
@@ -114,8 +112,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<int, Want>(key, value);
-        return result;
+        return new KeyValuePair<int, Want>(key, value);
     }
 
     private static void Write(KeyValuePair<string, List<int>> obj, ProtoBuf.ProtoWriter dest)
@@ -127,8 +124,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
         }
         if (obj.Value != null)
         {
-            List<int> enumerable = obj.Value;
-            foreach (int item in enumerable)
+            foreach (int item in obj.Value)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
                 ProtoBuf.ProtoWriter.WriteInt32(item, dest);
@@ -185,8 +181,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, List<int>>(key, value);
-        return result;
+        return new KeyValuePair<string, List<int>>(key, value);
     }
 
     private static void Write(KeyValuePair<string, ShopItem> obj, ProtoBuf.ProtoWriter dest)
@@ -230,8 +225,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, ShopItem>(key, value);
-        return result;
+        return new KeyValuePair<string, ShopItem>(key, value);
     }
 
     private static void Write(KeyValuePair<int, List<string>> obj, ProtoBuf.ProtoWriter dest)
@@ -240,8 +234,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
         ProtoBuf.ProtoWriter.WriteInt32(obj.Key, dest);
         if (obj.Value != null)
         {
-            List<string> enumerable = obj.Value;
-            foreach (string item in enumerable)
+            foreach (string item in obj.Value)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
                 ProtoBuf.ProtoWriter.WriteString(item, dest);
@@ -282,8 +275,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<int, List<string>>(key, value);
-        return result;
+        return new KeyValuePair<int, List<string>>(key, value);
     }
 
     private static void Write(KeyValuePair<Person, System.DateTime> obj, ProtoBuf.ProtoWriter dest)
@@ -322,8 +314,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<Person, System.DateTime>(key, value);
-        return result;
+        return new KeyValuePair<Person, System.DateTime>(key, value);
     }
 
     private static void Write(KeyValuePair<string, MapSlot> obj, ProtoBuf.ProtoWriter dest)
@@ -367,8 +358,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, MapSlot>(key, value);
-        return result;
+        return new KeyValuePair<string, MapSlot>(key, value);
     }
 
     private static void Write(KeyValuePair<int, Slot> obj, ProtoBuf.ProtoWriter dest)
@@ -405,8 +395,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<int, Slot>(key, value);
-        return result;
+        return new KeyValuePair<int, Slot>(key, value);
     }
 
     private static void Write(KeyValuePair<string, CampSlot> obj, ProtoBuf.ProtoWriter dest)
@@ -450,8 +439,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, CampSlot>(key, value);
-        return result;
+        return new KeyValuePair<string, CampSlot>(key, value);
     }
 
     private static void Write(KeyValuePair<string, List<CampSlot>> obj, ProtoBuf.ProtoWriter dest)
@@ -463,8 +451,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
         }
         if (obj.Value != null)
         {
-            List<CampSlot> enumerable = obj.Value;
-            foreach (CampSlot item in enumerable)
+            foreach (CampSlot item in obj.Value)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
                 ProtoBuf.BclHelpers.WriteNetObject(item, dest, 53, ProtoBuf.BclHelpers.NetObjectOptions.UseConstructor | ProtoBuf.BclHelpers.NetObjectOptions.AsReference);
@@ -509,8 +496,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, List<CampSlot>>(key, value);
-        return result;
+        return new KeyValuePair<string, List<CampSlot>>(key, value);
     }
 
     private static void Write(KeyValuePair<string, List<Slot>> obj, ProtoBuf.ProtoWriter dest)
@@ -522,8 +508,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
         }
         if (obj.Value != null)
         {
-            List<Slot> enumerable = obj.Value;
-            foreach (Slot item in enumerable)
+            foreach (Slot item in obj.Value)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
                 ProtoBuf.BclHelpers.WriteNetObject(item, dest, 53, ProtoBuf.BclHelpers.NetObjectOptions.UseConstructor | ProtoBuf.BclHelpers.NetObjectOptions.AsReference);
@@ -568,8 +553,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, List<Slot>>(key, value);
-        return result;
+        return new KeyValuePair<string, List<Slot>>(key, value);
     }
 
     private static void Write(KeyValuePair<string, int> obj, ProtoBuf.ProtoWriter dest)
@@ -606,8 +590,7 @@ public sealed partial class DriftwoodIslandSerializer : TypeModel
                     break;
             }
         }
-        result = new KeyValuePair<string, int>(key, value);
-        return result;
+        return new KeyValuePair<string, int>(key, value);
     }
 
     protected override int GetKeyImpl(System.Type type)

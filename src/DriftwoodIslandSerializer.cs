@@ -25,17 +25,15 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
     private static global::DriftwoodIsland.Data.AssignmentState Read(global::DriftwoodIsland.Data.AssignmentState obj, ProtoReader source)
     {
         global::DriftwoodIsland.Data.AssignmentState result = default;
-        // Despite its name, fieldNumber holds the enum's wire value here, not a protobuf field
-        // number.
-        int fieldNumber = source.ReadInt32();
-        switch (fieldNumber)
+        int wireValue = source.ReadInt32();
+        switch (wireValue)
         {
             case 0: result = global::DriftwoodIsland.Data.AssignmentState.START; break;
             case 1: result = global::DriftwoodIsland.Data.AssignmentState.RESUME; break;
             case 2: result = global::DriftwoodIsland.Data.AssignmentState.COMPLETE; break;
             // Any number outside 0 to 2, such as 3 from a newer save or a damaged stream, throws
             // instead of yielding an undefined enum value.
-            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.AssignmentState), fieldNumber); break;
+            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.AssignmentState), wireValue); break;
         }
         return result;
     }
@@ -62,12 +60,12 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
     private static global::DriftwoodIsland.Data.AssignmentType Read(global::DriftwoodIsland.Data.AssignmentType obj, ProtoReader source)
     {
         global::DriftwoodIsland.Data.AssignmentType result = default;
-        int fieldNumber = source.ReadInt32();
-        switch (fieldNumber)
+        int wireValue = source.ReadInt32();
+        switch (wireValue)
         {
             case 0: result = global::DriftwoodIsland.Data.AssignmentType.Tutorial; break;
             case 1: result = global::DriftwoodIsland.Data.AssignmentType.Regular; break;
-            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.AssignmentType), fieldNumber); break;
+            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.AssignmentType), wireValue); break;
         }
         return result;
     }
@@ -97,8 +95,8 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
     private static global::DriftwoodIsland.Data.ShopItemType Read(global::DriftwoodIsland.Data.ShopItemType obj, ProtoReader source)
     {
         global::DriftwoodIsland.Data.ShopItemType result = default;
-        int fieldNumber = source.ReadInt32();
-        switch (fieldNumber)
+        int wireValue = source.ReadInt32();
+        switch (wireValue)
         {
             case 0: result = global::DriftwoodIsland.Data.ShopItemType.InfiniteMoves; break;
             case 1: result = global::DriftwoodIsland.Data.ShopItemType.Vines; break;
@@ -107,7 +105,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             case 4: result = global::DriftwoodIsland.Data.ShopItemType.Ratchet; break;
             case 5: result = global::DriftwoodIsland.Data.ShopItemType.Blossom; break;
             case 6: result = global::DriftwoodIsland.Data.ShopItemType.ExplodeAll; break;
-            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.ShopItemType), fieldNumber); break;
+            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.ShopItemType), wireValue); break;
         }
         return result;
     }
@@ -145,7 +143,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             // A null Dependency writes nothing, but an empty string is still written as field 2
             // with length zero, so null and empty stay distinct.
             string tmp = obj.Dependency;
-            if ((object)tmp != null)
+            if (tmp != null)
             {
                 ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, dest);
                 ProtoWriter.WriteString(tmp, dest);
@@ -177,8 +175,8 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
                     global::DriftwoodIsland.Data.ShopItemType tmp = default;
                     // Same 0 to 6 mapping as the ShopItemType reader above. An unknown number
                     // throws here, which aborts the whole item.
-                    int fieldNumber2 = source.ReadInt32();
-                    switch (fieldNumber2)
+                    int wireValue = source.ReadInt32();
+                    switch (wireValue)
                     {
                         case 0: tmp = global::DriftwoodIsland.Data.ShopItemType.InfiniteMoves; break;
                         case 1: tmp = global::DriftwoodIsland.Data.ShopItemType.Vines; break;
@@ -187,7 +185,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
                         case 4: tmp = global::DriftwoodIsland.Data.ShopItemType.Ratchet; break;
                         case 5: tmp = global::DriftwoodIsland.Data.ShopItemType.Blossom; break;
                         case 6: tmp = global::DriftwoodIsland.Data.ShopItemType.ExplodeAll; break;
-                        default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.ShopItemType), fieldNumber2); break;
+                        default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.ShopItemType), wireValue); break;
                     }
                     obj.Type = tmp;
                     break;
@@ -259,8 +257,8 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
     private static global::DriftwoodIsland.Data.BuildCategory Read(global::DriftwoodIsland.Data.BuildCategory obj, ProtoReader source)
     {
         global::DriftwoodIsland.Data.BuildCategory result = default;
-        int fieldNumber = source.ReadInt32();
-        switch (fieldNumber)
+        int wireValue = source.ReadInt32();
+        switch (wireValue)
         {
             case 0: result = global::DriftwoodIsland.Data.BuildCategory.Vines; break;
             case 1: result = global::DriftwoodIsland.Data.BuildCategory.Crates; break;
@@ -279,7 +277,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             case 14: result = global::DriftwoodIsland.Data.BuildCategory.SurpriseFuse; break;
             case 15: result = global::DriftwoodIsland.Data.BuildCategory.BlossomRand; break;
             case 16: result = global::DriftwoodIsland.Data.BuildCategory.Comp_Magic; break;
-            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.BuildCategory), fieldNumber); break;
+            default: source.ThrowEnumException(typeof(global::DriftwoodIsland.Data.BuildCategory), wireValue); break;
         }
         return result;
     }
@@ -459,7 +457,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
     {
         {
             string tmp = obj.Id;
-            if ((object)tmp != null)
+            if (tmp != null)
             {
                 ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, dest);
                 ProtoWriter.WriteString(tmp, dest);
@@ -548,7 +546,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
         }
         {
             string tmp = obj.Tag;
-            if ((object)tmp != null)
+            if (tmp != null)
             {
                 ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, dest);
                 ProtoWriter.WriteString(tmp, dest);
@@ -657,7 +655,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             // BoardState and Data are written as plain length-prefixed strings and are not parsed
             // here. An empty string is still written.
             string tmp = obj.BoardState;
-            if ((object)tmp != null)
+            if (tmp != null)
             {
                 ProtoWriter.WriteFieldHeader(10, global::ProtoBuf.WireType.String, dest);
                 ProtoWriter.WriteString(tmp, dest);
@@ -665,7 +663,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
         }
         {
             string tmp = obj.Data;
-            if ((object)tmp != null)
+            if (tmp != null)
             {
                 ProtoWriter.WriteFieldHeader(11, global::ProtoBuf.WireType.String, dest);
                 ProtoWriter.WriteString(tmp, dest);
@@ -678,7 +676,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             int[] tmp = obj.Goals;
             if (tmp != null)
             {
-                foreach (int tmpItem in (int[])tmp)
+                foreach (int tmpItem in tmp)
                 {
                     ProtoWriter.WriteFieldHeader(20, global::ProtoBuf.WireType.Varint, dest);
                     ProtoWriter.WriteInt32(tmpItem, dest);
@@ -690,7 +688,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             int[] tmp = obj.CurrentPiece;
             if (tmp != null)
             {
-                foreach (int tmpItem in (int[])tmp)
+                foreach (int tmpItem in tmp)
                 {
                     ProtoWriter.WriteFieldHeader(21, global::ProtoBuf.WireType.Varint, dest);
                     ProtoWriter.WriteInt32(tmpItem, dest);
@@ -703,7 +701,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             int[] tmp = obj.StoragePiece;
             if (tmp != null)
             {
-                foreach (int tmpItem in (int[])tmp)
+                foreach (int tmpItem in tmp)
                 {
                     ProtoWriter.WriteFieldHeader(22, global::ProtoBuf.WireType.Varint, dest);
                     ProtoWriter.WriteInt32(tmpItem, dest);
@@ -714,7 +712,7 @@ public sealed partial class DriftwoodIslandSerializer : global::ProtoBuf.Meta.Ty
             // Field 30 needs a two-byte header, 0xF2 0x01, because its key (30 << 3 | 2 = 242) is
             // above 127.
             string tmp = obj.GroupId;
-            if ((object)tmp != null)
+            if (tmp != null)
             {
                 ProtoWriter.WriteFieldHeader(30, global::ProtoBuf.WireType.String, dest);
                 ProtoWriter.WriteString(tmp, dest);
