@@ -103,7 +103,7 @@ namespace DriftwoodIsland
 			get { return terrain; }
 		}
 
-		Bounds cb;
+		Bounds cameraBounds;
 
 		Vector2 lastPos = Vector2.zero;
 		Vector2 screen0Prev = Vector2.zero;
@@ -311,13 +311,11 @@ namespace DriftwoodIsland
 				return;
 
 			foreach(FriendExplore friend in friends) {
-				FriendExplore fi = friend;
-
 				// Try to find friend a spot previously used
-				if(!fi.HasSlot()) {
-					Slot slot = fi.GetSlotBySlotId();
-					if (slot.CanOwn(fi))
-						slot.SetOwner(fi);
+				if(!friend.HasSlot()) {
+					Slot slot = friend.GetSlotBySlotId();
+					if (slot.CanOwn(friend))
+						slot.SetOwner(friend);
 				}
 
 				ExploreView view = null;
@@ -327,7 +325,7 @@ namespace DriftwoodIsland
 					// If view is a friendview
 					FriendItemView fiv = view as FriendItemView;
 					if(fiv != null) {
-						fiv.Slot = fi.HasSlot() ? fi.GetSlotBySlotId() : null;
+						fiv.Slot = friend.HasSlot() ? friend.GetSlotBySlotId() : null;
 						fiv.Refresh();
 					}
 				}
@@ -364,11 +362,11 @@ namespace DriftwoodIsland
 				if(fiv != null) {
 					fiv.Slot = null;
 					for (int i = connection.locations.Length-1; i >= 0; i--) {
-						string n = connection.locations[i];
-						if(n == null)
+						string location = connection.locations[i];
+						if(location == null)
 							continue;
 						
-						connection.currentLocation = n;
+						connection.currentLocation = location;
 
 						fiv.Connection = connection;
 						Explore explore = Collection.GetObject<Explore>(connection.currentLocation);
@@ -403,7 +401,7 @@ namespace DriftwoodIsland
 		void UpdateHuntViews() {
 			List<HuntExplore> hunts = Collection.GetGroup<HuntExplore>("explore", true);
 			foreach(HuntExplore hunt in hunts) {
-				Slot slot = (hunt as HuntExplore).GetSlotBySlotId();
+				Slot slot = hunt.GetSlotBySlotId();
 				if (slot.CanOwn(hunt)) {
 					(hunt as IBindable).SlotId = slot.SlotId;
 					slot.Owner = hunt;
@@ -483,7 +481,7 @@ namespace DriftwoodIsland
 			else if (model is HuntExplore) {
 				HuntItemView huntView = null;
 				if (!modelToViewDictionary.TryGetValue(model, out view)) {
-					huntView = PoolManager.Pools["views"].Spawn("HuntItemView", (Transform)containerTransform).
+					huntView = PoolManager.Pools["views"].Spawn("HuntItemView", containerTransform).
 						GetComponent<HuntItemView>();
 					#if UNITY_EDITOR
 					if (huntView == null)
@@ -507,7 +505,7 @@ namespace DriftwoodIsland
 			else if (model is PirateExplore) {
 				PirateItemView pirateView = null;
 				if (!modelToViewDictionary.TryGetValue(model, out view)) {
-					pirateView = PoolManager.Pools["views"].Spawn("PirateItemView", (Transform)containerTransform).
+					pirateView = PoolManager.Pools["views"].Spawn("PirateItemView", containerTransform).
 						GetComponent<PirateItemView>();
 					#if UNITY_EDITOR
 					if (pirateView == null)
@@ -537,7 +535,7 @@ namespace DriftwoodIsland
 				if (modelToViewDictionary.TryGetValue(model, out view))
 				{
 					// Add slot
-					Slot slot = (model as Explore).GetSlotByOwnerId();
+					Slot slot = model.GetSlotByOwnerId();
 					slot.SetOwner(model);
 					view.Slot = slot;
 					// Initially refresh the view
@@ -561,14 +559,14 @@ namespace DriftwoodIsland
             foreach (ExploreView view in modelToViewDictionary.Values)
             {
 				// skip blacklisted locations (pirate island)
-				List<string> exlcuded=new List<string>(){"explore_damsel", "explore_marble_long", "explore_marble_short", "explore_marble_manual", };
+				List<string> excluded=new List<string>(){"explore_damsel", "explore_marble_long", "explore_marble_short", "explore_marble_manual", };
                 if ((view.Model.IsBlacklisted()) && 
                 !(view.Model is HuntExplore) && 
                 !(view.Model is PirateExplore) && 
-                !exlcuded.Contains(view.Model.Id))
+                !excluded.Contains(view.Model.Id))
 					continue;
 
-				if(exlcuded.Contains(view.Model.Id) && 
+				if(excluded.Contains(view.Model.Id) && 
 					DamselManager.instance.GetCurrentState() != DamselStateType.Active && 
 					!DamselManager.instance.IsCompleted()) 
 					continue;
@@ -591,10 +589,10 @@ namespace DriftwoodIsland
 				// Add positions for fog of war
                 slotPositions.Add(new Vector3(posx, posy, 128f));
 				if (count++ == 0) {
-					cb.center = new Vector3(posx, posy, 0);
-					cb.size = Vector3.zero;
+					cameraBounds.center = new Vector3(posx, posy, 0);
+					cameraBounds.size = Vector3.zero;
 				} else {
-					cb.Encapsulate(new Vector3(posx, posy, 0));
+					cameraBounds.Encapsulate(new Vector3(posx, posy, 0));
 				}
 			}
 
@@ -602,44 +600,44 @@ namespace DriftwoodIsland
 			if (!halloweenFOW) {
 				Vector3 pos = new Vector3(1500, 1200, 320);
 				slotPositions.Add(pos);
-				cb.Encapsulate(pos);
+				cameraBounds.Encapsulate(pos);
 			}
 
 			if (!winterFOW) {
 				Vector3 pos = new Vector3(1230, 1680, 320);
 				slotPositions.Add(pos);
-				cb.Encapsulate(pos);
+				cameraBounds.Encapsulate(pos);
 			}
 
 			if (!christmasFOW) {
 				Vector3 pos = new Vector3(1065, 1630, 150);
 				slotPositions.Add(pos);
-				cb.Encapsulate(pos);
+				cameraBounds.Encapsulate(pos);
 			}
 			if (!valentinesFOW) {
 				Vector3 pos = new Vector3(1040, 1096, 150);
 				slotPositions.Add(pos);
-				cb.Encapsulate(pos);
+				cameraBounds.Encapsulate(pos);
 			}
             if (Collection.World.UsePirates)
             {
                 Vector3 pos = new Vector3(1665, 710, 240);
                 slotPositions.Add(pos);
-                cb.Encapsulate(pos);
+                cameraBounds.Encapsulate(pos);
             }
             if (DamselManager.instance.IsTeased() || DamselManager.instance.IsCompleted())
             {
                 Vector3 pos = new Vector3(360, 742, 300);
-                cb.Encapsulate(pos);
+                cameraBounds.Encapsulate(pos);
             }
             if (TempleManager.instance.IsInitialized)
             {
                 Vector3 pos = new Vector3(1435, 550, 300);
-                cb.Encapsulate(pos);
+                cameraBounds.Encapsulate(pos);
             }
 
             // Set new map size
-            fogSize = new Vector2(cb.size.x + viewport.rect.width, cb.size.y + viewport.rect.height);
+            fogSize = new Vector2(cameraBounds.size.x + viewport.rect.width, cameraBounds.size.y + viewport.rect.height);
 
             if (!useFogOfWar)
                 return;
@@ -736,15 +734,15 @@ namespace DriftwoodIsland
 		private Vector2 CameraOffset(Vector2 POS)
 		{
 			Vector2 result = Vector2.zero;
-            float left  = -cb.max.x * content.localScale.x;
-			float right = -cb.min.x * content.localScale.x;
+            float left  = -cameraBounds.max.x * content.localScale.x;
+			float right = -cameraBounds.min.x * content.localScale.x;
             if (POS.x < left)
 				result.x = POS.x - left;
 			if (POS.x > right)
 				result.x = POS.x - right;
 
-            float bottom = cb.min.y * content.localScale.y;
-			float top    = cb.max.y * content.localScale.y;
+            float bottom = cameraBounds.min.y * content.localScale.y;
+			float top    = cameraBounds.max.y * content.localScale.y;
             if (POS.y < bottom)
 				result.y = POS.y - bottom;
 			if (POS.y > top)
@@ -1042,12 +1040,11 @@ namespace DriftwoodIsland
 		{
 			var worldCorners = new Vector3[4];
 			uiElement.GetWorldCorners(worldCorners);
-			var result = new Rect(
+			return new Rect(
                 worldCorners[0].x,
                 worldCorners[0].y,
                 worldCorners[2].x - worldCorners[0].x,
                 worldCorners[2].y - worldCorners[0].y);
-			return result;
 		}
 
 		#region UNITY TRIGGERS
@@ -1172,9 +1169,9 @@ namespace DriftwoodIsland
 				content.localScale = Vector3.one;
 
 				Vector3 startPosition = content.anchoredPosition;
-				Vector3 tmp = DamselManager.instance.IsleView.rectTransform.anchoredPosition;
-				Vector3 size = DamselManager.instance.IsleView.rectTransform.rect.center;
-				Vector3 targetAnchoredPosition = new Vector3(tmp.x + size.x, tmp.y + size.y, 0) * -1;
+				Vector3 islePosition = DamselManager.instance.IsleView.rectTransform.anchoredPosition;
+				Vector3 isleCenter = DamselManager.instance.IsleView.rectTransform.rect.center;
+				Vector3 targetAnchoredPosition = new Vector3(islePosition.x + isleCenter.x, islePosition.y + isleCenter.y, 0) * -1;
 
 				do
 				{
