@@ -4,7 +4,7 @@
  * the Buff for a resource cost, a Forage that hands out one unit of it, and a Want whose XML
  * content unlocks the Forage once the Build is built. The Build is unlocked at once, while the
  * Forage waits for the Want. Costs and yields come from current game state: level, food storage
- * cap, available people's max energy and their top Chop skill.
+ * cap, available people's max energy and their top Build skill.
  */
 using DriftwoodIsland.Data;
 using DriftwoodIsland.Logic;
@@ -44,7 +44,7 @@ namespace DriftwoodIsland
     /// </summary>
     private const float ROUND_FACTOR = 10;
     /// <summary>
-    /// A Build's Amount.Max is half the top Chop skill, rounded up.
+    /// A Build's Amount.Max is half the top Build skill, rounded up.
     /// </summary>
     private const float SKILL_CAP_MULTIPLIER = 0.5f;
     /// <summary>
@@ -122,13 +122,13 @@ namespace DriftwoodIsland
       pearlCost = Mathf.Ceil(pearlCost / ROUND_FACTOR) * ROUND_FACTOR;
       pearlCost = Mathf.Max(MIN_COST, pearlCost);
       int skillGain = UnityEngine.Random.Range(MIN_SKILL_GAIN, MAX_SKILL_GAIN);
-      // Example: if the top available Chop max skill is 15, the cap is ceil(7.5) = 8.
+      // Example: if the top available Build max skill is 15, the cap is ceil(7.5) = 8.
       float skillCap = Mathf.Ceil(SkillCap() * SKILL_CAP_MULTIPLIER);
       int effectTime = MAX_SKILL_GAIN;
       List<SkillType> types = new List<SkillType>
       { SkillType.Build, SkillType.Explore, SkillType.Fight, SkillType.Forage };
       // The skill is picked uniformly from the four types, independently of SkillCap, which always
-      // reads Chop.
+      // reads Build.
       Data.SkillType pearlType = types[UnityEngine.Random.Range(0, types.Count)];
       // The check runs before any object is created, so a failed pick leaves nothing
       // half-registered.
@@ -341,8 +341,7 @@ namespace DriftwoodIsland
       want.Amount.Min = 0;
       want.Amount.Unlimited = false;
 
-      string recipe;
-      recipe = string.Format(
+      want.Content = string.Format(
         @"<want id=""gain_{0}"">
 				<trigger>
 				<one id=""{1}""/>
@@ -361,8 +360,6 @@ namespace DriftwoodIsland
         buff.Id,
         GetPearlBuildId(buff.Id), 
         GetPearlForageId(buff.Id));
-
-      want.Content = recipe;
 
       return want;
     }
@@ -478,16 +475,16 @@ namespace DriftwoodIsland
       energyModifier.Current = effect;
       buff.Modifiers.Add(energyModifier);
 
-      string effectName = null;
+      string iconId = null;
       switch (type)
       {
-        case HealType.Pill: effectName = "consumables_pill"; break;
-        case HealType.Medicine: effectName = "consumables_medicine"; break;
-        case HealType.Potion: effectName = "consumables_potion_red"; break;
+        case HealType.Pill: iconId = "consumables_pill"; break;
+        case HealType.Medicine: iconId = "consumables_medicine"; break;
+        case HealType.Potion: iconId = "consumables_potion_red"; break;
       }
 
       buff.IconInfo = new IconInfo();
-      buff.IconInfo.IconId = effectName;
+      buff.IconInfo.IconId = iconId;
       buff.IconInfo.GroupIconId = "icons_boost_min";
       buff.DescriptionInfo = new DescriptionInfo();
 
@@ -592,7 +589,7 @@ namespace DriftwoodIsland
       want.Generated = buff.Generated;
       want.Lock = new Lock();
       want.CreationTime = Hourglass.ProjectedNow;
-      want.Id = GetPearlWantId(buff.Id);
+      want.Id = GetHealWantId(buff.Id);
       want.Group = "want";
       want.IsNew = true;
       want.Memory = new List<string>();
@@ -602,8 +599,7 @@ namespace DriftwoodIsland
       want.Amount.Min = 0;
       want.Amount.Unlimited = false;
 
-      string recipe;
-      recipe = string.Format(
+      want.Content = string.Format(
         @"<want id=""gain_{0}"">
 				<trigger>
 				<one id=""{1}""/>
@@ -622,8 +618,6 @@ namespace DriftwoodIsland
         buff.Id,
         GetHealBuildId(buff.Id),
         GetHealForageId(buff.Id));
-
-      want.Content = recipe;
 
       return want;
     }
@@ -714,7 +708,7 @@ namespace DriftwoodIsland
     }
 
     /// <summary>
-    /// Returns the highest Chop max skill among available people in PeopleView, or 0 when none are
+    /// Returns the highest Build max skill among available people in PeopleView, or 0 when none are
     /// available, which makes the build cap 0.
     /// </summary>
     private static float SkillCap()
