@@ -196,19 +196,19 @@ namespace DriftwoodIsland
 		{
 			bool spent = false;
 			
-			ItemModifier mix = new ItemModifier ();
-			mix.Item = Collection.GetObject <Resource>("resource_gem");
-			mix.Current = -amount;
+			ItemModifier gemCost = new ItemModifier ();
+			gemCost.Item = Collection.GetObject <Resource>("resource_gem");
+			gemCost.Current = -amount;
 
-			if (ShopManager.instance.CanPay (mix))
+			if (ShopManager.instance.CanPay (gemCost))
 			{
-				ShopManager.instance.TryToPay (mix, reason, context);
+				ShopManager.instance.TryToPay (gemCost, reason, context);
 				spent = true;
 			}
 			else
 			{
 				// the retry answers once the missing gems are bought
-				MissingInfo missingInfo = MissingManager.instance.Buy (mix);
+				MissingInfo missingInfo = MissingManager.instance.Buy (gemCost);
 				missingInfo.callback = () => { DoSpendGems (amount, reason, context, callback); };
 				MissingView.instance.Show (missingInfo);
 				return;
@@ -218,8 +218,7 @@ namespace DriftwoodIsland
 		}
 		void OnStory (string storyId)
 		{
-			Forage forage = null;
-			forage = Collection.GetObject<Forage> ("forage_tinker_garden");
+			Forage forage = Collection.GetObject<Forage> ("forage_tinker_garden");
 			StoryManager.CreateStory (storyId, forage);
 		}
 		void OnPackEvent ()
