@@ -69,8 +69,7 @@ namespace DriftwoodIsland.Tutorial
         private void UpdatePosition()
         {
 
-            var canvasRectTransform = Game.ExploreView.HandleView.AnimationTarget;
-            handTransform.position = canvasRectTransform.position + new UnityEngine.Vector3(30f, -20f, 0f);
+            handTransform.position = Game.ExploreView.HandleView.AnimationTarget.position + new Vector3(30f, -20f, 0f);
         }
     }
 }

@@ -69,8 +69,7 @@ namespace DriftwoodIsland.Tutorial
         private void UpdatePosition()
         {
 
-            var canvasRectTransform = Game.ForageView.HandleView.AnimationTarget;
-            handTransform.position = canvasRectTransform.position;
+            handTransform.position = Game.ForageView.HandleView.AnimationTarget.position;
         }
     }
 }

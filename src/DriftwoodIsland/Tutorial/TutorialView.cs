@@ -50,7 +50,7 @@ namespace DriftwoodIsland.Tutorial {
 
     public void Process() {
                        
-      if ( !DriftwoodIsland.Data.Collection.Tutorial.Enabled ) {
+      if ( !Collection.Tutorial.Enabled ) {
         if(permissionNotShown) {
           PermissionsView.instance.Check();
           permissionNotShown = false;
@@ -60,7 +60,7 @@ namespace DriftwoodIsland.Tutorial {
 
       // The checkpoint is looked up once the game is ready and is then cached.
       if ( Game.IsReady && checkpoint == null ) {
-        checkpoint = DriftwoodIsland.Data.Collection.GetObject<Explore>("explore_ridge");
+        checkpoint = Collection.GetObject<Explore>("explore_ridge");
       }
 
       if ( checkpoint != null && checkpoint.Discover.Amount.IsFull() ) {
@@ -68,18 +68,18 @@ namespace DriftwoodIsland.Tutorial {
         return;
       }
 
-      if ( DriftwoodIsland.Data.Collection.Tutorial.Index < 0 ) {
-        DriftwoodIsland.Data.Collection.Tutorial.Index = 0;
+      if ( Collection.Tutorial.Index < 0 ) {
+        Collection.Tutorial.Index = 0;
       }
 
-      if ( DriftwoodIsland.Data.Collection.Tutorial.Index >= list.Count ) {
+      if ( Collection.Tutorial.Index >= list.Count ) {
         EndTutorial();
         return;
       }
 
       // Runs one past the end so that passing every remaining step reaches the index == list.Count
       // branch and ends the tutorial.
-      for ( int index = DriftwoodIsland.Data.Collection.Tutorial.Index; index <= list.Count; index++ ) {
+      for ( int index = Collection.Tutorial.Index; index <= list.Count; index++ ) {
         
         if ( index == list.Count ) {
           EndTutorial();
@@ -118,7 +118,7 @@ namespace DriftwoodIsland.Tutorial {
         else {
           // For the first unmet step, the index is saved and the part is activated and begun only
           // once, so repeated Process calls don't restart it.
-          DriftwoodIsland.Data.Collection.Tutorial.Index = index;
+          Collection.Tutorial.Index = index;
           if ( !current.gameObject.activeSelf ) {
             current.gameObject.SetActive(true);
             current.Begin();
@@ -144,8 +144,8 @@ namespace DriftwoodIsland.Tutorial {
       }
       // The index is pushed past the list and Enabled is cleared, so later Process calls return at
       // the disabled check.
-      DriftwoodIsland.Data.Collection.Tutorial.Index = 1000;
-      DriftwoodIsland.Data.Collection.Tutorial.Enabled = false;
+      Collection.Tutorial.Index = 1000;
+      Collection.Tutorial.Enabled = false;
 
       if ( !Game.ExploreView.UseEmpty ) {
         Game.ExploreView.UseEmpty = true;
@@ -201,7 +201,7 @@ namespace DriftwoodIsland.Tutorial {
     /// </summary>
     public TutorialPart Current {
       get {
-        if ( !DriftwoodIsland.Data.Collection.Tutorial.Enabled ) return null;
+        if ( !Collection.Tutorial.Enabled ) return null;
         return current;
       }
     }
