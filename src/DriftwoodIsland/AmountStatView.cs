@@ -240,14 +240,13 @@ namespace DriftwoodIsland
 
         public IEnumerator StartPull(Image pullBar, float from, float to)
         {
-            float startValue = from;
             float fullSnapTime = 0.33f;
-            currentHintAmount = startValue;
+            currentHintAmount = from;
             float timerToSnap = fullSnapTime;
             while (timerToSnap > 0f)
             {
                 timerToSnap -= Time.deltaTime;
-                currentHintAmount = Mathf.Lerp(startValue, to, 1f - timerToSnap / fullSnapTime);
+                currentHintAmount = Mathf.Lerp(from, to, 1f - timerToSnap / fullSnapTime);
                 SetBarProgress(pullBar, currentHintAmount);
                 yield return null;
             }

@@ -76,8 +76,7 @@ namespace DriftwoodIsland
             this.buyButton.image.overrideSprite = hasDiscount ? this.buttonDiscountPrice : this.buttonFullPrice;
             
             
-            var title = $"<i><b><sprite name=popup_title_ornament_single></b></i><space=5>{BUNDLE_TEXT}<space=5><i><b><sprite name=popup_title_ornament_single></b></i>";
-            packNameText.text = title;
+            packNameText.text = $"<i><b><sprite name=popup_title_ornament_single></b></i><space=5>{BUNDLE_TEXT}<space=5><i><b><sprite name=popup_title_ornament_single></b></i>";
         }
         
         IEnumerator UpdateTime()
@@ -182,7 +181,7 @@ namespace DriftwoodIsland
             this.StopAllCoroutines();
             if (this.characterView != null)
             {
-                PathologicalGames.PoolManager.Pools["views"].Despawn(this.characterView.transform);
+                PoolManager.Pools["views"].Despawn(this.characterView.transform);
                 this.characterView.Clear();
                 this.characterView = null;
             }

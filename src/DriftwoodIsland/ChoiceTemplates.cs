@@ -16,15 +16,15 @@ namespace DriftwoodIsland{
 
 			foreach( ChoiceTemplate item in list ){
 
-				Dictionary<ChoiceType, ChoiceTemplate> temp = null;
+				Dictionary<ChoiceType, ChoiceTemplate> byType = null;
 
-				if (dict.TryGetValue( item.size, out temp ) == false){
-					temp = new Dictionary<ChoiceType, ChoiceTemplate>();
-					dict.Add(item.size, temp);
+				if (dict.TryGetValue( item.size, out byType ) == false){
+					byType = new Dictionary<ChoiceType, ChoiceTemplate>();
+					dict.Add(item.size, byType);
 				}
 
-				if(temp.ContainsKey(item.type) == false){
-					temp.Add(item.type, item);
+				if(byType.ContainsKey(item.type) == false){
+					byType.Add(item.type, item);
 				}
 			}
 
@@ -34,9 +34,9 @@ namespace DriftwoodIsland{
 
 			ChoiceTemplate template;
 
-			Dictionary<ChoiceType, ChoiceTemplate> temp = null;
+			Dictionary<ChoiceType, ChoiceTemplate> byType = null;
 
-			if (instance.dict.TryGetValue( size, out temp ) && temp.TryGetValue( type, out template )){
+			if (instance.dict.TryGetValue( size, out byType ) && byType.TryGetValue( type, out template )){
 				return template;
 			}
 

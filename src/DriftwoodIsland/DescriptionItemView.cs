@@ -29,10 +29,9 @@ namespace DriftwoodIsland
         public override void Refresh()
         {
             base.Refresh();
-            var subString = DisplayUtil.ReplaceWithIcons(text);
             // The TextMesh Pro colour tag is put in front of the whole string, so it tints all of
             // the text.
-            descriptionText.text = "<#50071DFF>" + subString;
+            descriptionText.text = "<#50071DFF>" + DisplayUtil.ReplaceWithIcons(text);
         }
     }
 }
