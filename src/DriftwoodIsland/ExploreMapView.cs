@@ -279,25 +279,25 @@ namespace DriftwoodIsland
 
 			foreach(FriendConnection friend in friendList) {
 				string exploreId = ExploreTemplates.GenerateId(friend);
-				FriendExplore fi = Collection.GetObject<FriendExplore>(exploreId);
+				FriendExplore friendExplore = Collection.GetObject<FriendExplore>(exploreId);
 
 				if(friend.connection == ConnectionType.FACEBOOK)
 				{
-					if(fi == null) {
+					if(friendExplore == null) {
 						ExploreTemplates.GenerateFriendExplore(friend);
 					}
 					else {
-						ExploreTemplates.UpdateFriendExplore(fi);
+						ExploreTemplates.UpdateFriendExplore(friendExplore);
 					}
 				}
 				else {
-					if(fi != null) {
+					if(friendExplore != null) {
 						ExploreView view = null;
-						if(modelToViewDictionary.TryGetValue(fi, out view) && view != null) {
+						if(modelToViewDictionary.TryGetValue(friendExplore, out view) && view != null) {
 							Remove(view);
 						}
 
-						Remove(fi);
+						Remove(friendExplore);
 					}
 				}
 			}
