@@ -65,9 +65,9 @@ namespace DriftwoodIsland {
 			if (characterView.Person != null) {
 				float refHeight = sizeReference.GetComponent<Image>().preferredHeight * 0.5f;
 				float charHeight = (characterView.transform as RectTransform).rect.height;
-				float target = refHeight / charHeight;
+				float scale = refHeight / charHeight;
 				characterContainer.localScale = Vector2.one;
-				characterContainer.localScale = new Vector2(target, target);
+				characterContainer.localScale = new Vector2(scale, scale);
 			}
 
 			if (Localization.Replacables.Contains(Localization.currentCode))

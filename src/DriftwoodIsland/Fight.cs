@@ -45,9 +45,9 @@ namespace DriftwoodIsland
 		static string Title(XmlNode telling, string name)
 		{
 			XmlNode node = telling.SelectSingleNode(name);
-			int i = 0;
-			if (node.Attributes["i18n"] != null) int.TryParse(node.Attributes["i18n"].Value, out i);
-			return i > 0 ? Localization.Get(i) : node.InnerText;
+			int i18n = 0;
+			if (node.Attributes["i18n"] != null) int.TryParse(node.Attributes["i18n"].Value, out i18n);
+			return i18n > 0 ? Localization.Get(i18n) : node.InnerText;
 		}
 		
 		public FightState Start ()
