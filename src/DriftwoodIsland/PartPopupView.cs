@@ -38,8 +38,7 @@ namespace DriftwoodIsland {
 							Game.Navigation.Back(gameObject);
 						}
 					}, () => {
-						int updatedDiff = Mathf.Abs(Mathf.FloorToInt(Logic.BaseExtension.Add(shopCostGain.CostItemModifier).current));
-						return updatedDiff;
+						return Mathf.Abs(Mathf.FloorToInt(Logic.BaseExtension.Add(shopCostGain.CostItemModifier).current));
 					});
 				} else {
 					// Just buy it immediately
@@ -78,9 +77,9 @@ namespace DriftwoodIsland {
 				title = part.DescriptionInfo.Title;
 				description = part.DescriptionInfo.Description;
 			} else if (target is Data.Resource) {
-				Data.Resource part = target as Data.Resource;
-				title = part.DescriptionInfo.Title;
-				description = part.DescriptionInfo.Description;
+				Data.Resource resource = target as Data.Resource;
+				title = resource.DescriptionInfo.Title;
+				description = resource.DescriptionInfo.Description;
 			}
 			titleText.text = title;
 			descriptionText.text = description;

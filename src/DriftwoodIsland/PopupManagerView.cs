@@ -12,9 +12,9 @@ namespace DriftwoodIsland {
 
 		protected override void OnShadeClick() {
 			// Close all content popups
-			List<PopupView> pooVal = dict.Values.ToList();
-			foreach (var v in pooVal) {
-				Game.Navigation.Back(v.gameObject);
+			List<PopupView> popups = dict.Values.ToList();
+			foreach (var popupView in popups) {
+				Game.Navigation.Back(popupView.gameObject);
 			}
 		}
 
@@ -29,11 +29,11 @@ namespace DriftwoodIsland {
 		}
 
 		public SteamEnginePopupView CreatePopupSteamEngine(TimeMashineView steamEngine) {
-			PopupView zView = null;
+			PopupView existing = null;
 			SteamEnginePopupView popup = null;
 
-			if (dict.TryGetValue(steamEngine.name, out zView))
-				popup = zView as SteamEnginePopupView;
+			if (dict.TryGetValue(steamEngine.name, out existing))
+				popup = existing as SteamEnginePopupView;
 
 			if (popup == null) {
 				popup = PathologicalGames.PoolManager.Pools["views"]
@@ -54,11 +54,11 @@ namespace DriftwoodIsland {
 		}
 
 		public BottlePopupView CreatePopupBottle(RewardBottle rewardBottle) {
-			PopupView zView = null;
+			PopupView existing = null;
 			BottlePopupView popup = null;
 
-			if (dict.TryGetValue(rewardBottle.name, out zView))
-				popup = zView as BottlePopupView;
+			if (dict.TryGetValue(rewardBottle.name, out existing))
+				popup = existing as BottlePopupView;
 
 			if (popup == null) {
 				popup = PathologicalGames.PoolManager.Pools["views"]
@@ -79,11 +79,11 @@ namespace DriftwoodIsland {
 		}
 
 		public PartPopupView CreatePartPopup(Data.Part part) {
-			PopupView zView = null;
+			PopupView existing = null;
 			PartPopupView popup = null;
 
-			if (dict.TryGetValue(part.Id, out zView))
-				popup = zView as PartPopupView;
+			if (dict.TryGetValue(part.Id, out existing))
+				popup = existing as PartPopupView;
 
 			if (popup == null) {
 				popup = PathologicalGames.PoolManager.Pools["views"]
