@@ -167,15 +167,15 @@ namespace DriftwoodIsland
 
         public static bool CanPay(ItemModifier modifier)
         {
-            var itemAmount = modifier.Item.Amount.Current + (modifier as Modifier).Current;
-            return itemAmount >= 0 || Mathf.Approximately((modifier as Modifier).Current, 0f);
+            var itemAmount = modifier.Item.Amount.Current + modifier.Current;
+            return itemAmount >= 0 || Mathf.Approximately(modifier.Current, 0f);
         }
 
         public static bool TryToPay(ItemModifier modifier)
         {
             if (CanPay(modifier))
             {
-                var change = modifier.Item.Change(modifier.Add(), ResourceChangeType.Cost);
+                modifier.Item.Change(modifier.Add(), ResourceChangeType.Cost);
                 return true;
             }
             return false;
@@ -209,7 +209,6 @@ namespace DriftwoodIsland
 
         public static ItemModifier RequiresToBuy(ItemModifier modifier)
         {
-            ItemModifier requireToBuyModifier = null;
             var resource = modifier.Item as Resource;
 
             if (resource is Resource && resource.Id == "resource_gem")
@@ -219,8 +218,7 @@ namespace DriftwoodIsland
 
             if (resource is Resource)
             {
-                requireToBuyModifier = CalculateCost(modifier);
-                return requireToBuyModifier;
+                return CalculateCost(modifier);
             }
 
             var part = modifier.Item as Part;
@@ -325,7 +323,7 @@ namespace DriftwoodIsland
                 return null;
             }
 
-            var gainAmount = Mathf.Abs((gainModifier as Modifier).Current);
+            var gainAmount = Mathf.Abs(gainModifier.Current);
 
 
             var i1 = 0;
