@@ -325,21 +325,21 @@ namespace DriftwoodIsland
 
         public override void Refresh()
         {
-            var str = string.Empty;
+            var format = string.Empty;
             switch (Localization.currentCode)
             {
                 default:
                     {
-                        str = "-{0}H";
+                        format = "-{0}H";
                     }
                     break;
                 case "zh":
                     {
-                        str = "-{0}小时";
+                        format = "-{0}小时";
                     }
                     break;
             }
-            watchAdText.text = string.Format(str, GlobalSettings.GetValue(GlobalSettings.Category.AD_HEAL_TIME) / 3600);
+            watchAdText.text = string.Format(format, GlobalSettings.GetValue(GlobalSettings.Category.AD_HEAL_TIME) / 3600);
 
             if (containerTransform.gameObject.activeSelf && modelGroup.Count == 0)
             {
@@ -378,9 +378,9 @@ namespace DriftwoodIsland
                 {
                     characterView = PoolManager.Pools["views"].Spawn("CharacterView", characterContainer.transform).GetComponent<CharacterView>();
                     characterView.transform.localScale = Vector2.one;
-                    var tr = (characterView.transform as RectTransform);
-                    tr.anchorMax = tr.anchorMin = new Vector2(0.5f, 0f);
-                    tr.anchoredPosition = Vector2.zero;
+                    var rect = characterView.transform as RectTransform;
+                    rect.anchorMax = rect.anchorMin = new Vector2(0.5f, 0f);
+                    rect.anchoredPosition = Vector2.zero;
                     characterView.Init();
                 }
 
