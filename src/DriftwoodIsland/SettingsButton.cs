@@ -66,9 +66,9 @@ namespace DriftwoodIsland{
             {
                 yield return _wait;
                 int numOfAchievements = 0;
-                foreach (Achievement a in AchievementManager.instance.achievements) {
+                foreach (Achievement achievement in AchievementManager.instance.achievements) {
                     bool displayConditionOk = true;
-                    Achievement displayCondition = a;
+                    Achievement displayCondition = achievement;
                     int deep = 4;
                     while (displayCondition != null && deep > 0) {
                         deep--;
@@ -82,7 +82,7 @@ namespace DriftwoodIsland{
                         }
                     }
 
-                    displayConditionOk &= !a.IsClaimed;
+                    displayConditionOk &= !achievement.IsClaimed;
 
                     if (displayConditionOk) {
                         numOfAchievements++;

@@ -84,8 +84,8 @@ namespace DriftwoodIsland{
         }
 
         public void ShowInfo() {
-            string tag = Game.Instance.PlayfabId;
-            textInfo.text = string.Format("Game version: {0}\nPlayer Id:\n<margin=20>{1}</margin>\nGame Id:\n<margin=20>{2}</margin>\nLocalization Id:\n<margin=20>{3}</margin>", Application.version, Game.Instance.userId, tag, string.Format("{0}.{1}.{2}", Localization.currentVersion, Localization.revision, Localization.currentCode));
+            string playfabId = Game.Instance.PlayfabId;
+            textInfo.text = string.Format("Game version: {0}\nPlayer Id:\n<margin=20>{1}</margin>\nGame Id:\n<margin=20>{2}</margin>\nLocalization Id:\n<margin=20>{3}</margin>", Application.version, Game.Instance.userId, playfabId, string.Format("{0}.{1}.{2}", Localization.currentVersion, Localization.revision, Localization.currentCode));
             textInfo.gameObject.SetActive(true);
         }
 
