@@ -139,8 +139,7 @@ namespace DriftwoodIsland
             {
                 if (this.characterView == null)
                 {
-                    GameObject obj = PathologicalGames.PoolManager.Pools["views"].Spawn("CharacterView").gameObject;
-                    this.characterView = obj.GetComponent<CharacterView>();
+                    this.characterView = PathologicalGames.PoolManager.Pools["views"].Spawn("CharacterView").GetComponent<CharacterView>();
                     this.characterView.transform.SetParent(this.characterContainer.transform, false);
                     this.characterView.Init();
                 }
@@ -148,10 +147,10 @@ namespace DriftwoodIsland
                 this.skillListView.Person = this.person;
 
                 characterView.transform.localScale = Vector3.one;
-                float scale = this.sizeReference.rect.height * 0.5f;
-                float viewScale = ((RectTransform)this.characterView.transform).rect.height;
-                float toScale = scale / viewScale;
-                this.characterContainer.localScale = new Vector2(toScale, toScale);
+                float desiredHeight = this.sizeReference.rect.height * 0.5f;
+                float currentHeight = ((RectTransform)this.characterView.transform).rect.height;
+                float scale = desiredHeight / currentHeight;
+                this.characterContainer.localScale = new Vector2(scale, scale);
 
                 this.personName.text = string.Format("{0}\\n<font=\"title_10\"><size=10><color=#7C1B34FF>{1}</color></size></font>", this.person.DescriptionInfo.Title, this.person.DescriptionInfo.Description);
             }
