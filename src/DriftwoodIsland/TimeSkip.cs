@@ -17,26 +17,26 @@ namespace DriftwoodIsland
 
         public void SkipDay()
         {
-            int value = (int)(24f * slider.value);
-            Data.Hourglass.AddOffset(new TimeSpan(0, value, 0, 0));
+            int hours = (int)(24f * slider.value);
+            Data.Hourglass.AddOffset(new TimeSpan(0, hours, 0, 0));
         }
 
         public void SkipHour()
         {
-            int value = (int)(60f * slider.value);
-            Data.Hourglass.AddOffset(new TimeSpan(0, value, 0));
+            int minutes = (int)(60f * slider.value);
+            Data.Hourglass.AddOffset(new TimeSpan(0, minutes, 0));
         }
 
         public void SkipMinute()
         {
-            int value = (int)(60 * slider.value);
-            Data.Hourglass.AddOffset(new TimeSpan(0, 0, value));
+            int seconds = (int)(60 * slider.value);
+            Data.Hourglass.AddOffset(new TimeSpan(0, 0, seconds));
         }
 
         public void SkipSecond()
         {
-            int value = (int)(1000 * slider.value);
-            Data.Hourglass.AddOffset(new TimeSpan(0, 0, 0, 0, value));
+            int milliseconds = (int)(1000 * slider.value);
+            Data.Hourglass.AddOffset(new TimeSpan(0, 0, 0, 0, milliseconds));
         }
 
         void Update()
