@@ -77,8 +77,7 @@ namespace DriftwoodIsland
             this.buyButton.image.overrideSprite = hasDiscount ? this.buttonDiscountPrice : this.buttonFullPrice;
             this.buyButtonOffText.gameObject.SetActive(hasDiscount);
             
-            var title = $"<i><b><sprite name=popup_title_ornament_single></b></i><space=5>{BUNDLE_TEXT}<space=5><i><b><sprite name=popup_title_ornament_single></b></i>";
-            packNameText.text = title;
+            packNameText.text = $"<i><b><sprite name=popup_title_ornament_single></b></i><space=5>{BUNDLE_TEXT}<space=5><i><b><sprite name=popup_title_ornament_single></b></i>";
         }
         
         IEnumerator UpdateTime()
