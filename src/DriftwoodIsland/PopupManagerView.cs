@@ -8,12 +8,12 @@ namespace DriftwoodIsland {
 		[SerializeField]
 		protected RectTransform container;
 
-		Dictionary<string, PopupView> dict = new Dictionary<string, PopupView>();
+		Dictionary<string, PopupView> popups = new Dictionary<string, PopupView>();
 
 		protected override void OnShadeClick() {
 			// Close all content popups
-			List<PopupView> popups = dict.Values.ToList();
-			foreach (var popupView in popups) {
+			List<PopupView> openPopups = popups.Values.ToList();
+			foreach (var popupView in openPopups) {
 				Game.Navigation.Back(popupView.gameObject);
 			}
 		}
@@ -32,7 +32,7 @@ namespace DriftwoodIsland {
 			PopupView existing = null;
 			SteamEnginePopupView popup = null;
 
-			if (dict.TryGetValue(steamEngine.name, out existing))
+			if (popups.TryGetValue(steamEngine.name, out existing))
 				popup = existing as SteamEnginePopupView;
 
 			if (popup == null) {
@@ -47,7 +47,7 @@ namespace DriftwoodIsland {
 				// Update references
 				popup.SteamEngine = steamEngine;
 
-				dict.Add(popup.name, popup);
+				popups.Add(popup.name, popup);
 			}
 			Show();
 			return popup;
@@ -57,7 +57,7 @@ namespace DriftwoodIsland {
 			PopupView existing = null;
 			BottlePopupView popup = null;
 
-			if (dict.TryGetValue(rewardBottle.name, out existing))
+			if (popups.TryGetValue(rewardBottle.name, out existing))
 				popup = existing as BottlePopupView;
 
 			if (popup == null) {
@@ -72,7 +72,7 @@ namespace DriftwoodIsland {
 				// Update references
 				popup.Bottle = rewardBottle;
 
-				dict.Add(popup.name, popup);
+				popups.Add(popup.name, popup);
 			}
 			Show();
 			return popup;
@@ -82,7 +82,7 @@ namespace DriftwoodIsland {
 			PopupView existing = null;
 			PartPopupView popup = null;
 
-			if (dict.TryGetValue(part.Id, out existing))
+			if (popups.TryGetValue(part.Id, out existing))
 				popup = existing as PartPopupView;
 
 			if (popup == null) {
@@ -98,18 +98,18 @@ namespace DriftwoodIsland {
 				// Update references
 				popup.Target = part;
 				
-				dict.Add(popup.name, popup);
+				popups.Add(popup.name, popup);
 			}
 			Show();
 			return popup;
 		}
 
 		public void DestroyPopup(PopupView popupView) {
-			dict.Remove(popupView.name);
+			popups.Remove(popupView.name);
 			popupView.Clear();
 			PathologicalGames.PoolManager.Pools["views"].Despawn(popupView.transform);
 
-			if (dict.Count == 0)
+			if (popups.Count == 0)
 				Hide();
 		}
 	}
