@@ -8,13 +8,13 @@ namespace DriftwoodIsland {
 		[SerializeField]
 		protected RectTransform container;
 
-		Dictionary<string, PopupView> dict = new Dictionary<string, PopupView>();
+		Dictionary<string, PopupView> popups = new Dictionary<string, PopupView>();
 
 		protected override void OnShadeClick() {
 			// Close all content popups
-			List<PopupView> pooVal = dict.Values.ToList();
-			foreach (var v in pooVal) {
-				Game.Navigation.Back(v.gameObject);
+			List<PopupView> openPopups = popups.Values.ToList();
+			foreach (var popupView in openPopups) {
+				Game.Navigation.Back(popupView.gameObject);
 			}
 		}
 
@@ -29,11 +29,11 @@ namespace DriftwoodIsland {
 		}
 
 		public SteamEnginePopupView CreatePopupSteamEngine(TimeMashineView steamEngine) {
-			PopupView zView = null;
+			PopupView existing = null;
 			SteamEnginePopupView popup = null;
 
-			if (dict.TryGetValue(steamEngine.name, out zView))
-				popup = zView as SteamEnginePopupView;
+			if (popups.TryGetValue(steamEngine.name, out existing))
+				popup = existing as SteamEnginePopupView;
 
 			if (popup == null) {
 				popup = PathologicalGames.PoolManager.Pools["views"]
@@ -47,18 +47,18 @@ namespace DriftwoodIsland {
 				// Update references
 				popup.SteamEngine = steamEngine;
 
-				dict.Add(popup.name, popup);
+				popups.Add(popup.name, popup);
 			}
 			Show();
 			return popup;
 		}
 
 		public BottlePopupView CreatePopupBottle(RewardBottle rewardBottle) {
-			PopupView zView = null;
+			PopupView existing = null;
 			BottlePopupView popup = null;
 
-			if (dict.TryGetValue(rewardBottle.name, out zView))
-				popup = zView as BottlePopupView;
+			if (popups.TryGetValue(rewardBottle.name, out existing))
+				popup = existing as BottlePopupView;
 
 			if (popup == null) {
 				popup = PathologicalGames.PoolManager.Pools["views"]
@@ -72,18 +72,18 @@ namespace DriftwoodIsland {
 				// Update references
 				popup.Bottle = rewardBottle;
 
-				dict.Add(popup.name, popup);
+				popups.Add(popup.name, popup);
 			}
 			Show();
 			return popup;
 		}
 
 		public PartPopupView CreatePartPopup(Data.Part part) {
-			PopupView zView = null;
+			PopupView existing = null;
 			PartPopupView popup = null;
 
-			if (dict.TryGetValue(part.Id, out zView))
-				popup = zView as PartPopupView;
+			if (popups.TryGetValue(part.Id, out existing))
+				popup = existing as PartPopupView;
 
 			if (popup == null) {
 				popup = PathologicalGames.PoolManager.Pools["views"]
@@ -98,18 +98,18 @@ namespace DriftwoodIsland {
 				// Update references
 				popup.Target = part;
 				
-				dict.Add(popup.name, popup);
+				popups.Add(popup.name, popup);
 			}
 			Show();
 			return popup;
 		}
 
 		public void DestroyPopup(PopupView popupView) {
-			dict.Remove(popupView.name);
+			popups.Remove(popupView.name);
 			popupView.Clear();
 			PathologicalGames.PoolManager.Pools["views"].Despawn(popupView.transform);
 
-			if (dict.Count == 0)
+			if (popups.Count == 0)
 				Hide();
 		}
 	}

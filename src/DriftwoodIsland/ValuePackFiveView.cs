@@ -77,20 +77,19 @@ namespace DriftwoodIsland
             this.buyButton.image.overrideSprite = hasDiscount ? this.buttonDiscountPrice : this.buttonFullPrice;
             this.buyButtonOffText.gameObject.SetActive(hasDiscount);
             
-            var title = $"<i><b><sprite name=popup_title_ornament_single></b></i><space=5>{BUNDLE_TEXT}<space=5><i><b><sprite name=popup_title_ornament_single></b></i>";
-            packNameText.text = title;
+            packNameText.text = $"<i><b><sprite name=popup_title_ornament_single></b></i><space=5>{BUNDLE_TEXT}<space=5><i><b><sprite name=popup_title_ornament_single></b></i>";
         }
         
         IEnumerator UpdateTime()
         {
-            TimeSpan timeLeft = TimeSpan.Zero;
-            while ((timeLeft = this.timeEnd - Hourglass.ProjectedNow) > TimeSpan.Zero)
+            TimeSpan diff = TimeSpan.Zero;
+            while ((diff = this.timeEnd - Hourglass.ProjectedNow) > TimeSpan.Zero)
             {
                 if (this.person == null || this.person.IsSealed())
                 {
-                    int hours = Mathf.FloorToInt((float)timeLeft.TotalHours);
-                    int minutes = Mathf.FloorToInt((float)timeLeft.TotalMinutes);
-                    int seconds = Mathf.FloorToInt((float)timeLeft.TotalSeconds);
+                    int hours = Mathf.FloorToInt((float)diff.TotalHours);
+                    int minutes = Mathf.FloorToInt((float)diff.TotalMinutes);
+                    int seconds = Mathf.FloorToInt((float)diff.TotalSeconds);
 
                     if (hours > 0)
                     {
