@@ -46,7 +46,7 @@ public class DamselTimer : MonoBehaviour
 			bar.gameObject.SetActive(false);
 			textDescription.gameObject.SetActive(true);
 			track.gameObject.SetActive(true);
-			textDescription.text = string.Format(Localization.Get(644), Localization.Get((Collection.GetObject<Explore>("explore_valley") as Location).DescriptionInfo.TitleId));
+			textDescription.text = string.Format(Localization.Get(644), Localization.Get(Collection.GetObject<Explore>("explore_valley").DescriptionInfo.TitleId));
 			if (DamselManager.instance.GetCurrentState() == DamselStateType.None && DamselManager.instance.HasStarted())
 			{
 				textDescription.text = Localization.Get(677);
@@ -73,9 +73,9 @@ public class DamselTimer : MonoBehaviour
 	{
 		if (state.Data.isCompleted)
 		{
-			if (base.gameObject.activeSelf)
+			if (gameObject.activeSelf)
 			{
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 			}
 			return;
 		}
@@ -87,9 +87,9 @@ public class DamselTimer : MonoBehaviour
 		{
 			if (DamselManager.instance.HasStarted())
 			{
-				if (!base.gameObject.activeSelf)
+				if (!gameObject.activeSelf)
 				{
-					base.gameObject.SetActive(true);
+					gameObject.SetActive(true);
 				}
 				if (bar.gameObject.activeSelf)
 				{
@@ -109,9 +109,9 @@ public class DamselTimer : MonoBehaviour
 		}
 		if (state.Type != DamselStateType.None)
 		{
-			if (!base.gameObject.activeSelf)
+			if (!gameObject.activeSelf)
 			{
-				base.gameObject.SetActive(true);
+				gameObject.SetActive(true);
 			}
 			if (!bar.gameObject.activeSelf)
 			{
@@ -128,21 +128,21 @@ public class DamselTimer : MonoBehaviour
 		}
 		if (state.Type == DamselStateType.Active)
 		{
-			TimeSpan lhs = DamselManager.instance.GetStart() + state.Settings.Visit.Duration - Hourglass.ProjectedNow;
+			TimeSpan remaining = DamselManager.instance.GetStart() + state.Settings.Visit.Duration - Hourglass.ProjectedNow;
 			TimeSpan duration = state.Settings.Visit.Duration;
-			fullBar.rectTransform.anchorMax = new Vector2(Mathf.Clamp01((float)((lhs.TotalSeconds) / duration.TotalSeconds)), fullBar.rectTransform.anchorMax.y);
-			textTime.text = DisplayUtil.ToString(lhs, true, true, true);
+			fullBar.rectTransform.anchorMax = new Vector2(Mathf.Clamp01((float)(remaining.TotalSeconds / duration.TotalSeconds)), fullBar.rectTransform.anchorMax.y);
+			textTime.text = DisplayUtil.ToString(remaining, true, true, true);
 			textDescription.text = Localization.Get(578);
 		}
 		else if (state.Type == DamselStateType.Waiting)
 		{
-			TimeSpan lhs2 = DamselManager.instance.GetStart() + state.Settings.Visit.Delay - Hourglass.ProjectedNow;
+			TimeSpan remaining = DamselManager.instance.GetStart() + state.Settings.Visit.Delay - Hourglass.ProjectedNow;
 			TimeSpan delay = state.Settings.Visit.Delay;
-			TimeSpan duration2 = state.Settings.Visit.Duration;
-			fullBar.rectTransform.anchorMax = new Vector2(Mathf.Clamp01((float)((lhs2.TotalSeconds) / (delay - duration2).TotalSeconds)), fullBar.rectTransform.anchorMax.y);
-			textTime.text = DisplayUtil.ToString(lhs2, true, true, true);
+			TimeSpan duration = state.Settings.Visit.Duration;
+			fullBar.rectTransform.anchorMax = new Vector2(Mathf.Clamp01((float)(remaining.TotalSeconds / (delay - duration).TotalSeconds)), fullBar.rectTransform.anchorMax.y);
+			textTime.text = DisplayUtil.ToString(remaining, true, true, true);
 			textDescription.text = Localization.Get(577);
 		}
-		base.transform.SetAsLastSibling();
+		transform.SetAsLastSibling();
 	}
 }
