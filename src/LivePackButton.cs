@@ -93,7 +93,7 @@ public class LivePackButton : MonoBehaviour
 
     private IEnumerator Start()
     {
-        yield return new WaitUntil(new Func<bool>(this.CheckWait));
+        yield return new WaitUntil(this.CheckWait);
         this.bubble.localScale = Vector3.zero;
         this.bubbleAnim = DOTween.Sequence();
         this.bubbleAnim.AppendInterval(5f);
@@ -118,19 +118,19 @@ public class LivePackButton : MonoBehaviour
     public void Hide()
     {
         this.isShowing = false;
-        RectTransform rectTransform = this.image.transform as RectTransform;
-        RectTransform rectTransform2 = this.time.transform as RectTransform;
-        rectTransform.DOKill(false);
-        rectTransform2.DOKill(false);
-        rectTransform.localScale = Vector3.one;
-        rectTransform2.localScale = Vector3.one;
-        rectTransform.DOScale(new Vector3(0f, 0f, 0f), 0.2f).SetEase(Ease.OutSine).SetDelay(0.3f);
-        rectTransform2.DOScale(new Vector3(0f, 1f, 1f), 0.2f).SetEase(Ease.OutSine).SetDelay(0.3f).OnComplete(new TweenCallback(this.OnHideEnd));
+        RectTransform imageTransform = this.image.transform as RectTransform;
+        RectTransform timeTransform = this.time.transform as RectTransform;
+        imageTransform.DOKill(false);
+        timeTransform.DOKill(false);
+        imageTransform.localScale = Vector3.one;
+        timeTransform.localScale = Vector3.one;
+        imageTransform.DOScale(new Vector3(0f, 0f, 0f), 0.2f).SetEase(Ease.OutSine).SetDelay(0.3f);
+        timeTransform.DOScale(new Vector3(0f, 1f, 1f), 0.2f).SetEase(Ease.OutSine).SetDelay(0.3f).OnComplete(this.OnHideEnd);
     }
 
     public void OnHideEnd()
     {
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
         this.image.transform.localScale = Vector3.one;
         this.time.transform.localScale = Vector3.one;
     }
@@ -138,15 +138,15 @@ public class LivePackButton : MonoBehaviour
     public void Show()
     {
         this.isShowing = true;
-        RectTransform rectTransform = this.image.transform as RectTransform;
-        RectTransform rectTransform2 = this.time.transform as RectTransform;
-        rectTransform.DOKill(false);
-        rectTransform2.DOKill(false);
-        base.gameObject.SetActive(true);
-        rectTransform.localScale = Vector3.zero;
-        rectTransform2.localScale = new Vector3(0f, 1f, 1f);
-        rectTransform.DOScale(new Vector3(1f, 1f, 1f), 1.2f).SetEase(Ease.OutElastic).SetDelay(0.3f);
-        rectTransform2.DOScale(new Vector3(1f, 1f, 1f), 1.2f).SetEase(Ease.OutElastic).SetDelay(0.3f).OnComplete(new TweenCallback(this.OnShowEnd));
+        RectTransform imageTransform = this.image.transform as RectTransform;
+        RectTransform timeTransform = this.time.transform as RectTransform;
+        imageTransform.DOKill(false);
+        timeTransform.DOKill(false);
+        gameObject.SetActive(true);
+        imageTransform.localScale = Vector3.zero;
+        timeTransform.localScale = new Vector3(0f, 1f, 1f);
+        imageTransform.DOScale(new Vector3(1f, 1f, 1f), 1.2f).SetEase(Ease.OutElastic).SetDelay(0.3f);
+        timeTransform.DOScale(new Vector3(1f, 1f, 1f), 1.2f).SetEase(Ease.OutElastic).SetDelay(0.3f).OnComplete(this.OnShowEnd);
     }
 
     private void OnShowEnd()

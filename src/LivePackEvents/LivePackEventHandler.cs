@@ -13,16 +13,12 @@ namespace LivePackEvents
     {
         public static void SendImpressionEvent(string bannerId, string buttonId)
         {
-            WriteClientPlayerEventRequest writeClientPlayerEventRequest = new WriteClientPlayerEventRequest();
-            writeClientPlayerEventRequest.EventName = "livepackImpression_" + bannerId + "_" + buttonId;
-            PlayFabClientAPI.WritePlayerEvent(writeClientPlayerEventRequest, null, null, null, null);
+            PlayFabClientAPI.WritePlayerEvent(new WriteClientPlayerEventRequest { EventName = "livepackImpression_" + bannerId + "_" + buttonId }, null, null, null, null);
         }
 
         public static void SendClickEvent(string bannerId, string buttonId)
         {
-            WriteClientPlayerEventRequest writeClientPlayerEventRequest = new WriteClientPlayerEventRequest();
-            writeClientPlayerEventRequest.EventName = "livepackClick_" + bannerId + "_" + buttonId;
-            PlayFabClientAPI.WritePlayerEvent(writeClientPlayerEventRequest, null, null, null, null);
+            PlayFabClientAPI.WritePlayerEvent(new WriteClientPlayerEventRequest { EventName = "livepackClick_" + bannerId + "_" + buttonId }, null, null, null, null);
         }
 
         private static void IncreasePlayerStatistic(string name, int value, GetPlayerStatisticsResult result, string typeOfValue)
@@ -33,16 +29,16 @@ namespace LivePackEvents
                 return;
             }
 
-            foreach (StatisticValue ii in result.Statistics)
+            foreach (StatisticValue statistic in result.Statistics)
             {
-                if (ii.StatisticName == name && typeOfValue == "increse")
+                if (statistic.StatisticName == name && typeOfValue == "increse")
                 {
-                    value += ii.Value;
+                    value += statistic.Value;
                 }
             }
 
-            UpdatePlayerStatisticsRequest updatePlayerStatisticsRequest = new UpdatePlayerStatisticsRequest();
-            updatePlayerStatisticsRequest.Statistics = new List<StatisticUpdate>
+            UpdatePlayerStatisticsRequest request = new UpdatePlayerStatisticsRequest();
+            request.Statistics = new List<StatisticUpdate>
                 {
                     new StatisticUpdate
                     {
@@ -50,7 +46,7 @@ namespace LivePackEvents
                         Value = value
                     }
                 };
-            PlayFabClientAPI.UpdatePlayerStatistics(updatePlayerStatisticsRequest, delegate (UpdatePlayerStatisticsResult res)
+            PlayFabClientAPI.UpdatePlayerStatistics(request, delegate (UpdatePlayerStatisticsResult res)
             {
                 SaveLocally(typeOfValue, value, name);
             }, null, null, null);
@@ -66,8 +62,7 @@ namespace LivePackEvents
 
         public static void ChangePlayerStatistic(string name, int value, string typeOfValue)
         {
-            GetPlayerStatisticsRequest getPlayerStatisticsRequest = new GetPlayerStatisticsRequest();
-            PlayFabClientAPI.GetPlayerStatistics(getPlayerStatisticsRequest, delegate(GetPlayerStatisticsResult result)
+            PlayFabClientAPI.GetPlayerStatistics(new GetPlayerStatisticsRequest(), delegate(GetPlayerStatisticsResult result)
             {
                 IncreasePlayerStatistic(name, value, result, typeOfValue);
             }, null, null, null);
@@ -115,7 +110,7 @@ namespace LivePackEvents
 
         public static void CheckUnlockedLocations()
         {
-            List<DriftwoodIsland.Data.Explore> group = Collection.GetGroup<Explore>("explore", true);
+            List<Explore> group = Collection.GetGroup<Explore>("explore", true);
             if (group == null)
             {
                 return;
