@@ -42,7 +42,7 @@ public class DailyRewardSet {
         if (id == null) {
             resource = BuffHelper.GetRandomResource();
             itemModifier.Item = resource;
-            itemModifier.Current = (itemModifier.Item).Amount.Max * item.Amount / 100f * ShopManager.instance.GetResourceWeight(resource);
+            itemModifier.Current = itemModifier.Item.Amount.Max * item.Amount / 100f * ShopManager.instance.GetResourceWeight(resource);
         } else {
             resource = Collection.GetObject<Resource>(id);
             itemModifier.Item = resource;
@@ -68,11 +68,11 @@ public class DailyRewardContent {
 
     public DailyRewardType GetReward(int rewardIndex) {
         rewardIndex = Mathf.Min(rewardIndex, Count - 1);
-        var test = 0;
-        if (!int.TryParse(Order[rewardIndex].ToString(), out test)) {
-            test = 0;
+        var rewardType = 0;
+        if (!int.TryParse(Order[rewardIndex].ToString(), out rewardType)) {
+            rewardType = 0;
         }
-        return (DailyRewardType)test;
+        return (DailyRewardType)rewardType;
     }
 
     public ItemModifier GainReward(DailyRewardType type) {

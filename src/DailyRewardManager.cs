@@ -55,8 +55,8 @@ public class DailyRewardManager : MonoBehaviour {
             LiveEventManager.instance.xmasLiveEvent.dailyCounter = count;
         }
 
-        string json = GlobalSettings.GetString("dailyRewardId", null);
-        int.TryParse(json, out dailyId);
+        string id = GlobalSettings.GetString("dailyRewardId", null);
+        int.TryParse(id, out dailyId);
     }
 
     private void Save() {
@@ -75,11 +75,7 @@ public class DailyRewardManager : MonoBehaviour {
         Collect(dailyId);
         Save();
 
-        ItemModifier result = null;
-
-        result = this.content.GainReward(type);
-
-        return result;
+        return this.content.GainReward(type);
     }
 
     private DailyRewardType Reward(int id, int offset) {
