@@ -98,8 +98,7 @@ public class ChristmasLiveEvent : LiveEventTrigger {
 	public bool DisplayCondition()
 	{
 		if (displayAfterLocation == null) displayAfterLocation = Collection.GetObject<Explore>("explore_jungle");
-		bool requirements = ( displayAfterLocation != null && displayAfterLocation.Discover.Amount.IsFull());
-		return requirements;
+		return displayAfterLocation != null && displayAfterLocation.Discover.Amount.IsFull();
 
 	}
 	
@@ -108,9 +107,7 @@ public class ChristmasLiveEvent : LiveEventTrigger {
 			conditionLocation = Collection.GetObject<Explore>("explore_swamp");
 		}
 		
-		bool out_val = conditionLocation != null && conditionLocation.Discover.Amount.IsFull();
-		
-		return out_val;
+		return conditionLocation != null && conditionLocation.Discover.Amount.IsFull();
 	}
 	
 	public string GetConditionsText() {

@@ -160,10 +160,10 @@ public class HalloweenLiveEvent : LiveEventTrigger {
 		base.OnEventEnded ();
 		
 		foreach (var item in locations) {
-			Explore eLoc = Collection.GetObject<Explore>(item);
-			if(eLoc != null) {
-				if(IsComplete() && eLoc.IsOccupied()) Work.Cancel(eLoc);
-				eLoc.Lock();
+			Explore explore = Collection.GetObject<Explore>(item);
+			if(explore != null) {
+				if(IsComplete() && explore.IsOccupied()) Work.Cancel(explore);
+				explore.Lock();
 			}
 		}
 	}
@@ -171,8 +171,8 @@ public class HalloweenLiveEvent : LiveEventTrigger {
 	#endregion
 	
 	public bool HaveUn() {
-		Person p = Collection.GetObject<Person>(personId);
-		return p != null && !p.IsSealed();
+		Person person = Collection.GetObject<Person>(personId);
+		return person != null && !person.IsSealed();
 	}
 	
 	#region required methods
