@@ -64,23 +64,23 @@ public class DialogNewCharacterUnlocked : MonoBehaviour
         {
             personName.text = string.Format("{0}\n<font=\"title_10\"><size=10><color=#7C1B34FF>{1}</color></size></font>", strTitle, strDescription);
         }
-        var e = person.Energy;
+        var energy = person.Energy;
         Change oldEnergy = new Change();
         oldEnergy.min = 0;
-        oldEnergy.max = e.Max;
+        oldEnergy.max = energy.Max;
         oldEnergy.current = 0; // to animate
         energyView.SetEnergy(person.Energy, true);
         energyView.SetOldEnergy(oldEnergy);
     }
 
-    public void Animate(Person p, RectTransform sourceContainer)
+    public void Animate(Person unlocked, RectTransform sourceContainer)
     {
-        if (p == null)
+        if (unlocked == null)
         {
             return;
         }
 
-        person = p;
+        person = unlocked;
 
         characterContainer.position = sourceContainer.position;
         characterContainer.localScale = sourceContainer.localScale;
@@ -129,15 +129,15 @@ public class DialogNewCharacterUnlocked : MonoBehaviour
 
     public void UpdateEnergyBar()
     {
-        var e = person.Energy;
+        var energy = person.Energy;
         Change oldEnergy = new Change();
         oldEnergy.min = 0;
-        oldEnergy.max = e.Max;
+        oldEnergy.max = energy.Max;
         oldEnergy.current = 0; // to animate
         Change futureEnergy = new Change();
-        futureEnergy.min = e.Min;
-        futureEnergy.max = e.Max;
-        futureEnergy.current = e.Max; // to animate
+        futureEnergy.min = energy.Min;
+        futureEnergy.max = energy.Max;
+        futureEnergy.current = energy.Max; // to animate
 
         energyView.Clear();
         energyView.SetEnergyTransition(oldEnergy, futureEnergy);

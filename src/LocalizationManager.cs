@@ -88,7 +88,7 @@ public class LocalizationManager : UIBehaviour
 		PlayerPrefs.Save();
 
 		var code = Localization.currentCode;
-		var rd = new RequestData {
+		var request = new RequestData {
 			command = "LOCALIZATION_UPDATE",
 			language_code = code,
 			version_data = Localization.versionData,
@@ -97,7 +97,7 @@ public class LocalizationManager : UIBehaviour
 
 		var form = new Dictionary<string, string>();
 		try {
-			form.Add("data", JsonUtility.ToJson(rd));
+			form.Add("data", JsonUtility.ToJson(request));
 		} catch(Exception e) {
 			Debug.LogException(e);
 			isUpdating = false;
@@ -143,7 +143,7 @@ public class LocalizationManager : UIBehaviour
 		var update = UnityEngine.Networking.UnityWebRequest.Get(response.url);
 		update.disposeDownloadHandlerOnDispose = true;
 		yield return update.SendWebRequest();
-		if(string.IsNullOrEmpty(update.error) == true)
+		if(string.IsNullOrEmpty(update.error))
 		{
 			if(update.downloadedBytes > 0)
 			{
