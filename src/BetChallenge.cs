@@ -239,10 +239,10 @@ public class BetChallenge
 		recipe.Content = Collection.Factory.CreateXmlString(recipeNode);
 		recipe.Id = "story_pirate_bet_start";
 
-		Base temp = Collection.Factory.Create(recipe);
-		if(temp != null)
+		Base created = Collection.Factory.Create(recipe);
+		if(created != null)
 		{
-			var story = temp as Story;
+			var story = created as Story;
 			story.Generated = "Bet";
 			story.Location = origin;
 			story.Progress = 0.50f;
@@ -285,10 +285,10 @@ public class BetChallenge
 		recipe.Content = Collection.Factory.CreateXmlString(recipeNode);
 		recipe.Id = "story_pirate_bet_outcome";
 
-		Base temp = Collection.Factory.Create(recipe);
-		if(temp != null)
+		Base created = Collection.Factory.Create(recipe);
+		if(created != null)
 		{
-			var story = temp as Story;
+			var story = created as Story;
 			story.Generated = "Bet";
 			story.Location = origin;
 			story.Progress = 1.0f;
@@ -303,18 +303,17 @@ public class BetChallenge
 	{
 		XmlDocument templateToLoad = LoadTemplate(template);
 
-		XmlNode recipeNode = null;
-		recipeNode = templateToLoad.SelectSingleNode("//ending/story");
+		XmlNode recipeNode = templateToLoad.SelectSingleNode("//ending/story");
 
 		Recipe recipe = new Recipe();
 		recipe.Group = "story";
 		recipe.Content = Collection.Factory.CreateXmlString(recipeNode);
 		recipe.Id = "story_pirate_bet_ending";
 
-		Base temp = Collection.Factory.Create(recipe);
-		if(temp != null)
+		Base created = Collection.Factory.Create(recipe);
+		if(created != null)
 		{
-			var story = temp as Story;
+			var story = created as Story;
 			story.Generated = "Bet";
 			story.Location = origin;
 			story.Progress = 2f;
