@@ -64,8 +64,8 @@ public class GrindStoryInterpreter
 
 		chunks = new List<List<XmlNode>>();
 
-		XmlNode selectedByTier = templateDoc.SelectSingleNode("//template");
-		foreach(XmlNode node in selectedByTier.SelectNodes("./depth"))
+		XmlNode templateNode = templateDoc.SelectSingleNode("//template");
+		foreach(XmlNode node in templateNode.SelectNodes("./depth"))
 		{
 			List<XmlNode> chunk = new List<XmlNode>();
 			foreach(XmlNode inner in node.SelectNodes("./child::node()"))

@@ -94,7 +94,7 @@ public class ImageAnimation : UIBehaviour {
       if ( fps == value ) return;
       // Kept within 1 to 60 and cached as a WaitForSeconds so each tick doesn't allocate.
       fps = Mathf.Clamp(value, 1, 60);
-      wait = new WaitForSeconds(1f / (float)fps);
+      wait = new WaitForSeconds(1f / fps);
     }
   }
      
