@@ -80,10 +80,10 @@ public class DailyRewardManager : MonoBehaviour {
 
     private DailyRewardType Reward(int id, int offset) {
         bool reset = CanReset(id);
-        int now = reset ? 0 : this.info.Collected.Count;
-        now += offset;
-        now = Mathf.Min(now, content.Count - 1);
-        return content.GetReward(now);
+        int index = reset ? 0 : this.info.Collected.Count;
+        index += offset;
+        index = Mathf.Min(index, content.Count - 1);
+        return content.GetReward(index);
     }
 
     public DailyRewardType CurrentReward(int id) {
