@@ -101,7 +101,7 @@ public class LivePackButton : MonoBehaviour
         this.bubbleAnim.AppendInterval(4f);
         this.bubbleAnim.Append(this.bubble.DOScale(Vector3.zero, 0.4f).SetEase(Ease.InBack));
         this.bubbleAnim.SetLoops(-1);
-        this.bubbleAnim.Play<Sequence>();
+        this.bubbleAnim.Play();
         yield break;
     }
 
