@@ -55,8 +55,8 @@ public class DailyRewardManager : MonoBehaviour {
             LiveEventManager.instance.xmasLiveEvent.dailyCounter = count;
         }
 
-        string json = GlobalSettings.GetString("dailyRewardId", null);
-        int.TryParse(json, out dailyId);
+        string id = GlobalSettings.GetString("dailyRewardId", null);
+        int.TryParse(id, out dailyId);
     }
 
     private void Save() {
@@ -75,19 +75,15 @@ public class DailyRewardManager : MonoBehaviour {
         Collect(dailyId);
         Save();
 
-        ItemModifier result = null;
-
-        result = this.content.GainReward(type);
-
-        return result;
+        return this.content.GainReward(type);
     }
 
     private DailyRewardType Reward(int id, int offset) {
         bool reset = CanReset(id);
-        int now = reset ? 0 : this.info.Collected.Count;
-        now += offset;
-        now = Mathf.Min(now, content.Count - 1);
-        return content.GetReward(now);
+        int index = reset ? 0 : this.info.Collected.Count;
+        index += offset;
+        index = Mathf.Min(index, content.Count - 1);
+        return content.GetReward(index);
     }
 
     public DailyRewardType CurrentReward(int id) {
