@@ -124,7 +124,7 @@ public class PlayfabConnection : BaseConnection
 	}
 
 	#region Kong Methods
-	public void LinkWithKongregate(string PLAYER_ID, string AUTH_TOKEN)
+	public void LinkWithKongregate(string playerId, string authToken)
 	{
 		if (!this.IsConnected) return;
 	}
@@ -599,31 +599,31 @@ public class PlayfabConnection : BaseConnection
 							Collection.SaveGardenData("garden", garden.ToJson());
 						break;
 						case "addMemory":
-							string mId;
-							string text;
-							action.TryGetValue<string>("target", out text);
-							if (!string.IsNullOrEmpty(text))
+							string memoryId;
+							string targetId;
+							action.TryGetValue<string>("target", out targetId);
+							if (!string.IsNullOrEmpty(targetId))
 							{
-								action.TryGetValue<string>("id", out mId);
-								if (!string.IsNullOrEmpty(mId))
+								action.TryGetValue<string>("id", out memoryId);
+								if (!string.IsNullOrEmpty(memoryId))
 								{
-									Base targetb = Collection.GetObject(text);
-									if (targetb.Memory == null)
+									Base target = Collection.GetObject(targetId);
+									if (target.Memory == null)
 									{
-										targetb.Memory = new List<string>();
+										target.Memory = new List<string>();
 									}
-									targetb.Memory.Add(mId);
+									target.Memory.Add(memoryId);
 								}
 							}
 						break;
 						case "potions":
 							try
 							{
-								int num;
-								string num2;
-								if (action.TryGetValue<string>("num", out num2) && int.TryParse(num2, out num))
+								int count;
+								string countText;
+								if (action.TryGetValue<string>("num", out countText) && int.TryParse(countText, out count))
 								{
-									BuffHelper.GeneratePotions(num);
+									BuffHelper.GeneratePotions(count);
 									Game.ForageView.Refresh();
 								}
 							}
@@ -634,11 +634,11 @@ public class PlayfabConnection : BaseConnection
 						case "pearls":
 							try
 							{
-								int num2;
-								string num4;
-								if (action.TryGetValue<string>("num", out num4) && int.TryParse(num4, out num2))
+								int count;
+								string countText;
+								if (action.TryGetValue<string>("num", out countText) && int.TryParse(countText, out count))
 								{
-									BuffHelper.GeneratePearls(num2);
+									BuffHelper.GeneratePearls(count);
 									Game.ForageView.Refresh();
 								}
 							}
@@ -655,18 +655,18 @@ public class PlayfabConnection : BaseConnection
 									return;
 								}
 								string levelText;
-								int num;
-								if (action.TryGetValue<string>("level", out levelText) && int.TryParse(levelText, out num))
+								int level;
+								if (action.TryGetValue<string>("level", out levelText) && int.TryParse(levelText, out level))
 								{
-									state.Data.Level = num;
+									state.Data.Level = level;
 								}
-								string text2;
-								Dictionary<string, object> dictionary;
-								string text3;
-								int num5;
-								if (action.TryGetValue<Dictionary<string, object>>("monster", out dictionary) && dictionary.TryGetValue<string>("id", out text2) && dictionary.TryGetValue<string>("amount", out text3) && int.TryParse(text3, out num5))
+								string monsterId;
+								Dictionary<string, object> monster;
+								string killsText;
+								int kills;
+								if (action.TryGetValue<Dictionary<string, object>>("monster", out monster) && monster.TryGetValue<string>("id", out monsterId) && monster.TryGetValue<string>("amount", out killsText) && int.TryParse(killsText, out kills))
 								{
-									HuntManager.AddMonsterKills(text2, num5);
+									HuntManager.AddMonsterKills(monsterId, kills);
 								}
 							}
 							catch
@@ -846,7 +846,7 @@ public class PlayfabConnection : BaseConnection
 		}
 	}
 
-	public void SaveGame(string DATA)
+	public void SaveGame(string data)
 	{
 		if (this._isSwitching)
 		{
@@ -881,15 +881,14 @@ public class PlayfabConnection : BaseConnection
 		{
 			for (int i = MAX_NUM_OF_SAVE_GAMES; i < currentInfo.used; i++)
 			{
-				string saveKeyTemp = saveKey + i;
-				savesToRemove.Add(saveKeyTemp);
+				savesToRemove.Add(saveKey + i);
 			}
 		}
 		currentInfo.used = Mathf.Min(currentInfo.used + 1, MAX_NUM_OF_SAVE_GAMES);
 		currentInfo.forceRecovery = false;
 		currentInfo.increment = DriftwoodIsland.Data.Collection.SaveLoad.Increment;
 
-		GameDataInfo gameDataInfo = GameDataInfo.Deserialize(DATA);
+		GameDataInfo gameDataInfo = GameDataInfo.Deserialize(data);
 		if (gameDataInfo.gameData.Length > 285000)
 		{
 			Debug.LogWarningFormat("Over the limit. Will not save : {0}", gameDataInfo.gameData.Length);
@@ -974,8 +973,8 @@ public class PlayfabConnection : BaseConnection
 			{
 				if (record.Key == CurrentSaveKey())
 				{
-					GameDataInfo gaveData = GameDataInfo.Deserialize(record.Value.Value);
-					onLoad.Invoke(gaveData);
+					GameDataInfo gameDataInfo = GameDataInfo.Deserialize(record.Value.Value);
+					onLoad.Invoke(gameDataInfo);
 				}
 			}
 		}, (error) =>
@@ -1057,12 +1056,12 @@ public class PlayfabConnection : BaseConnection
 				_checkSaveGame = false;
 				if (_connectededWithFB)
 				{
-					RecoveryView.instance.descriptionId = 333;
+					RecoveryView.instance.descriptionId = RecoveryView.FOUND_FB_GAME;
 
 				}
 				else
 				{
-					RecoveryView.instance.descriptionId = 334;
+					RecoveryView.instance.descriptionId = RecoveryView.FOUND_DEVICE_GAME;
 				}
 
 				RecoveryView.instance.Show();
@@ -1096,9 +1095,9 @@ public class PlayfabConnection : BaseConnection
 			{
 				if (record.Key == recoverKey)
 				{
-					GameDataInfo gaveData = GameDataInfo.Deserialize(record.Value.Value);
+					GameDataInfo gameDataInfo = GameDataInfo.Deserialize(record.Value.Value);
 
-					onForceRecovery.Invoke(gaveData);
+					onForceRecovery.Invoke(gameDataInfo);
 				}
 			}
 		}, (error) =>
