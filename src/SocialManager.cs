@@ -157,17 +157,17 @@ public class SocialManager : MonoBehaviour {
         });
     }
 
-    public FriendConnection GetFriend(ConnectionType CONNECTION, string ID) {
+    public FriendConnection GetFriend(ConnectionType type, string id) {
         foreach(var f in friends) {
-            if(f.connection == CONNECTION && f.connectionId == ID) {
+            if(f.connection == type && f.connectionId == id) {
                 return f;
             }
         }
         return null;
     }
 
-    public void AddFriend(FriendConnection FRIEND) {
-        friends.Add(FRIEND);
+    public void AddFriend(FriendConnection friend) {
+        friends.Add(friend);
     }
 
     public void SaveProgress() {
@@ -223,16 +223,16 @@ public class SocialManager : MonoBehaviour {
         var rd = new RequestData();
         rd.command = "SAVE";
         if(me.facebookId != null) {
-            rd.players.Add(new PlayerData { connection = 1, connectionId = me.facebookId, locations = lst.ToArray() });
+            rd.players.Add(new PlayerData { connection = (int) ConnectionType.FACEBOOK, connectionId = me.facebookId, locations = lst.ToArray() });
         }
         if(me.gamecenterId != null) {
-            rd.players.Add(new PlayerData { connection = 2, connectionId = me.gamecenterId, locations = lst.ToArray() });
+            rd.players.Add(new PlayerData { connection = (int) ConnectionType.GAMECENTER, connectionId = me.gamecenterId, locations = lst.ToArray() });
         }
         if(me.googleplayId != null) {
-            rd.players.Add(new PlayerData { connection = 3, connectionId = me.googleplayId, locations = lst.ToArray() });
+            rd.players.Add(new PlayerData { connection = (int) ConnectionType.GOOGLEPLAY, connectionId = me.googleplayId, locations = lst.ToArray() });
         }
         if(me.kongregateId != null) {
-            rd.players.Add(new PlayerData { connection = 4, connectionId = me.kongregateId, locations = lst.ToArray() });
+            rd.players.Add(new PlayerData { connection = (int) ConnectionType.KONGREGATE, connectionId = me.kongregateId, locations = lst.ToArray() });
         }
 
         var form = new Dictionary<string, string>();
