@@ -14,10 +14,10 @@ public class RewardItem : UIBehaviour {
         }
     }
 
-    public void SetAmount(Sprite ICON, int AMOUNT) {
-        icon.sprite = ICON;
-        icon.rectTransform.sizeDelta = new Vector2(ICON.rect.width, ICON.rect.height);
-        text.text = AMOUNT.ToString();
+    public void SetAmount(Sprite sprite, int amount) {
+        icon.sprite = sprite;
+        icon.rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
+        text.text = amount.ToString();
     }
 
     public void Remove() {
