@@ -10,8 +10,7 @@ public class ResourceChallenge : IChallenge
 	{
 		get
 		{
-			List<string> tmp = new List<string>() { "resource_food", "resource_wood", "resource_rope", "resource_stone", "resource_metal", "resource_coal" };
-			return tmp;
+			return new List<string>() { "resource_food", "resource_wood", "resource_rope", "resource_stone", "resource_metal", "resource_coal" };
 		}
 	}
 
@@ -19,8 +18,7 @@ public class ResourceChallenge : IChallenge
 	{
 		get
 		{
-			List<string> tmp = AllResources.FindAll(x => !prevResources.Contains(x));
-			return tmp;
+			return AllResources.FindAll(x => !prevResources.Contains(x));
 		}
 		
 	}

@@ -100,8 +100,7 @@ public class ValentinesLiveEvent : LiveEventTrigger {
 	public bool DisplayCondition()
 	{
 		if (displayAfterLocation == null) displayAfterLocation = Collection.GetObject<Explore>("explore_palms");
-		bool requirements = ( displayAfterLocation != null && displayAfterLocation.Discover.Amount.IsFull());
-		return requirements;
+		return displayAfterLocation != null && displayAfterLocation.Discover.Amount.IsFull();
 
 	}
 	
@@ -110,9 +109,7 @@ public class ValentinesLiveEvent : LiveEventTrigger {
 			conditionLocation = Collection.GetObject<Explore>("explore_cavern");
 		}
 		
-		bool out_val = conditionLocation != null && conditionLocation.Discover.Amount.IsFull();
-		
-		return out_val;
+		return conditionLocation != null && conditionLocation.Discover.Amount.IsFull();
 	}
 	
 	public string GetConditionsText() {

@@ -180,9 +180,7 @@ public class WinterLiveEvent : LiveEventTrigger
 
     public List<WinterReward> GetRewards()
     {
-        var t = new List<WinterReward>();
-
-        return t;
+        return new List<WinterReward>();
     }
 
     public override void Reward(string id, Base origin)

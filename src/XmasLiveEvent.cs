@@ -126,18 +126,14 @@ public class XmasLiveEvent : LiveEventTrigger
     {
         if (displayAfterLocation == null)
             displayAfterLocation = Collection.GetObject<Explore>(displayLocationId);
-        var isWaterFallUnlocked = displayAfterLocation != null && displayAfterLocation.Discover.Amount.IsFull();
-
-        return isWaterFallUnlocked;
+        return displayAfterLocation != null && displayAfterLocation.Discover.Amount.IsFull();
     }
 
     public override bool HasConditions()
     {
         if (conditionLocation == null)
             conditionLocation = Collection.GetObject<Explore>(unlockLocationId);
-        var isJungleUnlocked = conditionLocation != null && conditionLocation.Discover.Amount.IsFull();
-
-        return isJungleUnlocked;
+        return conditionLocation != null && conditionLocation.Discover.Amount.IsFull();
     }
 
     public string GetConditionsText()
