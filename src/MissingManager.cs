@@ -234,8 +234,7 @@ public class MissingManager : MonoBehaviour
 
         foreach (var item in totalCost)
         {
-            ItemModifier missingInfo = item.Value.Missing();
-            info.prices.Add(missingInfo);
+            info.prices.Add(item.Value.Missing());
         }
 
         totalCost.Clear();

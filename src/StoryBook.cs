@@ -185,7 +185,7 @@ public class StoryBook
         object val = null;
 
         var dict = choice.content as Dictionary<string, object>;
-        if (dict != null && dict.TryGetValue("next", out val)) { nextNode = val as XmlNode; }
+        if (dict != null && dict.TryGetValue(ChoiceHandler.NEXT, out val)) { nextNode = val as XmlNode; }
         RehabilitateEmpty();
 
         // remove story
@@ -210,7 +210,7 @@ public class StoryBook
             return;
         }
 
-        if (choice.HasFlag(ChoiceType.Shortcut) && dict != null) { if (dict.TryGetValue("shortcut", out val)) { reader.shortcuts.TryGetValue(val as string, out nextNode); } }
+        if (choice.HasFlag(ChoiceType.Shortcut) && dict != null) { if (dict.TryGetValue(ChoiceHandler.SHORTCUT, out val)) { reader.shortcuts.TryGetValue(val as string, out nextNode); } }
         if (nextNode != null) { reader.Save(nextNode); }
         reader.telling = nextNode;
         reader.Read(reader.telling);

@@ -22,17 +22,16 @@ public class WantManager : MonoBehaviour {
     }
 
     public void TriggerWants(string id, Base origin = null) {
-        Base owner = origin;
         List<Want> wants = Collection.GetWantsFromTrigger(id);
         List<TriggeredWant> bag = new List<TriggeredWant>();
         if (wants != null) {
             for (int i = 0; i < wants.Count; i++) {
-                CheckInfo canTrigger = TriggerWant(wants[i], origin);
-                if (canTrigger.canTrigger) {
+                CheckInfo info = TriggerWant(wants[i], origin);
+                if (info.canTrigger) {
                     bag.Add(new TriggeredWant {
                         want = wants[i],
-                        checkInfo = canTrigger,
-                        origin = owner
+                        checkInfo = info,
+                        origin = origin
                     });
                 } 
             }
