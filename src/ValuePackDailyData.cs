@@ -317,8 +317,8 @@ public class ValuePackDailyData : ValuePackData
 		int total = selectedGemValue;
 
         Debug.LogFormat("total gems: {0}", total);
-        int change1Cost = (int)Mathf.FloorToInt(Mathf.Abs(ShopManager.instance.CalculateCost(change1.Item.Amount.Max/2f, change1.Item as Resource).Current));
-        int change2Cost = (int)Mathf.FloorToInt(Mathf.Abs(ShopManager.instance.CalculateCost(change2.Item.Amount.Max/2f, change2.Item as Resource).Current));
+        int change1Cost = Mathf.FloorToInt(Mathf.Abs(ShopManager.instance.CalculateCost(change1.Item.Amount.Max/2f, change1.Item as Resource).Current));
+        int change2Cost = Mathf.FloorToInt(Mathf.Abs(ShopManager.instance.CalculateCost(change2.Item.Amount.Max/2f, change2.Item as Resource).Current));
 
         Debug.LogFormat("estimated gem cost to fill resource1 {0}", change1Cost);
         Debug.LogFormat("estimated gem cost to fill resource2 {0}", change2Cost);
