@@ -34,8 +34,8 @@ public class RehabManager : LocationManager<Rehab>
         Collection.World.RehabEffect.DeathCounter++;
         rehab.DeathCounter = Collection.World.RehabEffect.DeathCounter;
 
-        TimeSpan zeroTime = Collection.World.RehabEffect.Duration.Countdown();
-        double rehabTime = zeroTime.TotalMilliseconds;
+        TimeSpan timePerDeath = Collection.World.RehabEffect.Duration.Countdown();
+        double rehabTime = timePerDeath.TotalMilliseconds;
         rehabTime *= rehab.DeathCounter;
         rehabTime = Math.Min(rehabTime, MAX_REHAB_TIME);
 
