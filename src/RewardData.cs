@@ -103,11 +103,11 @@ public class RewardData
 			var state = "no ads from supersonic";
 			if (AdsManager.instance.IsVideoAvailable)
 			{
-				var h = (int)Time.Add(TimeSpan.FromSeconds(_wait)).Subtract(Hourglass.ProjectedNow).TotalSeconds;
-				var sh = h < 0 ? "timer did reset!" : string.Format("timer reset:{0} sec", h);
-				var i = (int) Time.Add(TimeSpan.FromSeconds(Delay)).Subtract(Hourglass.ProjectedNow).TotalSeconds;
-				var si = i < 0 ? "ad ready" : string.Format("next ad:{0} sec", i);
-				state = string.Format("{0}\n{1}", sh, si);
+				var resetSeconds = (int)Time.Add(TimeSpan.FromSeconds(_wait)).Subtract(Hourglass.ProjectedNow).TotalSeconds;
+				var resetText = resetSeconds < 0 ? "timer did reset!" : string.Format("timer reset:{0} sec", resetSeconds);
+				var adSeconds = (int) Time.Add(TimeSpan.FromSeconds(Delay)).Subtract(Hourglass.ProjectedNow).TotalSeconds;
+				var adText = adSeconds < 0 ? "ad ready" : string.Format("next ad:{0} sec", adSeconds);
+				state = string.Format("{0}\n{1}", resetText, adText);
 			}
 			return state;
 		}
