@@ -143,9 +143,8 @@ public class WinterLiveEvent : LiveEventTrigger
         if (displayAfterLocation == null)
             displayAfterLocation = Collection.GetObject<Explore>(displayLocationId);
 
-        var text = string.Format(Localization.Get("LOCATION_DIRECTION"),
+        return string.Format(Localization.Get("LOCATION_DIRECTION"),
             displayAfterLocation.DescriptionInfo.Title);
-        return text;
     }
 
     public bool HaveYeti()

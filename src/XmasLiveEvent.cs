@@ -141,9 +141,8 @@ public class XmasLiveEvent : LiveEventTrigger
         if (displayAfterLocation == null)
             displayAfterLocation = Collection.GetObject<Explore>(displayLocationId);
 
-        var text = string.Format(Localization.Get("LOCATION_DIRECTION"),
+        return string.Format(Localization.Get("LOCATION_DIRECTION"),
             displayAfterLocation.DescriptionInfo.Title);
-        return text;
     }
 
 
