@@ -41,7 +41,7 @@ namespace TinkerIsland.Game.Garden
             }
 
             layoutGroup.padding = new RectOffset(300, -300, 0, 5);
-            showTween = DOTween.To(() => layoutGroup.padding, R => layoutGroup.padding = R, new RectOffset(0, 0, 0, 5), 0.6f)
+            showTween = DOTween.To(() => layoutGroup.padding, padding => layoutGroup.padding = padding, new RectOffset(0, 0, 0, 5), 0.6f)
                 .SetEase(Ease.OutBack)
                 .SetDelay(0.7f)
                 .OnComplete(() => { showTween = null; })
@@ -74,7 +74,7 @@ namespace TinkerIsland.Game.Garden
             }
 
             layoutGroup.padding = new RectOffset(300, -300, 0, 5);
-            showTween = DOTween.To(() => layoutGroup.padding, R => layoutGroup.padding = R, new RectOffset(0, 0, 0, 5), 0.6f)
+            showTween = DOTween.To(() => layoutGroup.padding, padding => layoutGroup.padding = padding, new RectOffset(0, 0, 0, 5), 0.6f)
                 .SetEase(Ease.OutBack)
                 .SetDelay(0.5f)
                 .OnComplete(() => { showTween = null; })
