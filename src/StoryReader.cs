@@ -65,15 +65,15 @@ public class StoryChoice
         if (dict != null)
         {
             object val = null;
-            Dictionary<string, object> d = null;
-            if (dict.TryGetValue("meta", out val)) { d = val as Dictionary<string, object>; }
+            Dictionary<string, object> meta = null;
+            if (dict.TryGetValue("meta", out val)) { meta = val as Dictionary<string, object>; }
             else
             {
-                d = new Dictionary<string, object>();
-                dict.Add("meta", d);
+                meta = new Dictionary<string, object>();
+                dict.Add("meta", meta);
             }
 
-            d.Add(key, obj);
+            meta.Add(key, obj);
         }
         else { throw new System.Exception("Content is not Dictionary<string, object>"); }
     }
@@ -86,9 +86,9 @@ public class StoryChoice
             object val = null;
             if (dict.TryGetValue("meta", out val))
             {
-                Dictionary<string, object> d = val as Dictionary<string, object>;
+                Dictionary<string, object> meta = val as Dictionary<string, object>;
                 object ret = null;
-                if (d.TryGetValue(key, out ret)) { return ret; }
+                if (meta.TryGetValue(key, out ret)) { return ret; }
                 return null;
             }
             else { throw new System.Exception("Meta doesn't exist"); }
