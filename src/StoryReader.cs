@@ -66,11 +66,11 @@ public class StoryChoice
         {
             object val = null;
             Dictionary<string, object> meta = null;
-            if (dict.TryGetValue("meta", out val)) { meta = val as Dictionary<string, object>; }
+            if (dict.TryGetValue(ChoiceHandler.META, out val)) { meta = val as Dictionary<string, object>; }
             else
             {
                 meta = new Dictionary<string, object>();
-                dict.Add("meta", meta);
+                dict.Add(ChoiceHandler.META, meta);
             }
 
             meta.Add(key, obj);
@@ -84,7 +84,7 @@ public class StoryChoice
         if (dict != null)
         {
             object val = null;
-            if (dict.TryGetValue("meta", out val))
+            if (dict.TryGetValue(ChoiceHandler.META, out val))
             {
                 Dictionary<string, object> meta = val as Dictionary<string, object>;
                 object ret = null;
