@@ -178,8 +178,7 @@ public class ValuePackGemData : ValuePackData
 		{
 			var packItemDatas = new List<PackItemData>();
 
-			var items = GemItems;
-			foreach (var item in items)
+			foreach (var item in GemItems)
 			{
                 var shopItem = DriftwoodIsland.Logic.ShopManager.instance.GetBySku(item.sku);
                 var cost = DriftwoodIsland.Logic.ShopManager.instance.Get(shopItem);
