@@ -216,7 +216,7 @@ namespace DriftwoodIsland.Data
 
 			// how much is the resource type per second
 			// multiply by total time to get gain amount
-			float current = ((Modifier)object_labor.ItemModifier).Current * (assignSeconds / 3600);
+			float current = object_labor.ItemModifier.Current * (assignSeconds / 3600);
 
 			Change change = new Change();
 			change.current = current;
@@ -378,7 +378,7 @@ namespace DriftwoodIsland.Data
 				}
 			}
 			// if not gaining points but the bar is full, then transfer fuel to main resource
-			else if(((Location)location).Amount.IsFull())
+			else if(location.Amount.IsFull())
 			{
 				Change newChange = new Change();
 				newChange.current = location.ItemAmount.ToParticle().Inverse.current;

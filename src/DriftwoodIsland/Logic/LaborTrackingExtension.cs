@@ -29,16 +29,16 @@ namespace DriftwoodIsland.Logic
 
 				// how much is the resource type per second
 				// multiply by total time to get gain amount
-				float gain = ((Modifier)labor.ItemModifier).Current * (totalTime / 3600);
+				float gain = labor.ItemModifier.Current * (totalTime / 3600);
 
 				// check if tracking contains the resource already
 				// cycle labor till it matches the resource type
 				ItemAmount exist = null;
-				for(int srt = 0; srt < laborTracking.Gains.Count; srt++)
+				for(int k = 0; k < laborTracking.Gains.Count; k++)
 				{
-					if(laborTracking.Gains[srt].Item == labor.ItemModifier.Item)
+					if(laborTracking.Gains[k].Item == labor.ItemModifier.Item)
 					{
-						exist = laborTracking.Gains[srt];
+						exist = laborTracking.Gains[k];
 						break;
 					}
 				}
