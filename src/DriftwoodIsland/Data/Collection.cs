@@ -289,19 +289,19 @@ namespace DriftwoodIsland.Data
 
         #region "GARDEN"
         public static string LoadGardenData(string gardenId){
-            string clipIdForSeed = null;
+            string gardenData = null;
 
             if(string.IsNullOrEmpty(gardenId)){
-                return clipIdForSeed;
+                return gardenData;
             }
 
             if (GameData.Garden == null) {
-                return clipIdForSeed;
+                return gardenData;
             }
 
-            GameData.Garden.TryGetValue (gardenId, out clipIdForSeed);
+            GameData.Garden.TryGetValue (gardenId, out gardenData);
 
-            return clipIdForSeed;
+            return gardenData;
         }
 
         public static void SaveGardenData(string gardenId, string gardenData){
@@ -501,15 +501,15 @@ namespace DriftwoodIsland.Data
                 var modifiers = Gain.FindSkillModifiers (want.Content);
                 if (modifiers != null && modifiers.Count > 0) {
                     foreach (var modifier in modifiers) {
-                        SkillModifier SkillModifier = null;
-                        if(!result.TryGetValue (modifier.Type, out SkillModifier)){
-                            SkillModifier = new SkillModifier ();
-                            SkillModifier.Type = modifier.Type;
-                            result.Add (modifier.Type, SkillModifier);
+                        SkillModifier upgrade = null;
+                        if(!result.TryGetValue (modifier.Type, out upgrade)){
+                            upgrade = new SkillModifier ();
+                            upgrade.Type = modifier.Type;
+                            result.Add (modifier.Type, upgrade);
                         }
 
-                        SkillModifier.Current += modifier.Current;
-                        SkillModifier.Max += modifier.Max;
+                        upgrade.Current += modifier.Current;
+                        upgrade.Max += modifier.Max;
                     }
                 }
             }
@@ -644,8 +644,7 @@ namespace DriftwoodIsland.Data
                 amount.Sequence = wantOriginalAmount.Sequence;
             }
 
-            var wantId1 = GetWantId (want);
-            AddTriggers (wantId1);
+            AddTriggers (GetWantId (want));
         }
 
         public static Amount GetOriginalWantAmount(string id)
