@@ -120,8 +120,7 @@ namespace DriftwoodIsland.Data
 							check = check && CheckSocial(readerStr);
 							break;
 						case "loggedOut":
-							bool result = !CheckSocial(readerStr);
-							check = check && result;
+							check = check && !CheckSocial(readerStr);
 							break;
 						case "hasMemory":
 							check = check && CheckMemory(readerStr, true);

@@ -250,16 +250,16 @@ namespace DriftwoodIsland.Data
             string from = reader.GetAttribute("from");
             string to = reader.GetAttribute("to");
 
-            Location loc0 = Collection.GetObject<Location>(from);
-            Location loc1 = Collection.GetObject<Location>(to);
+            Location fromLocation = Collection.GetObject<Location>(from);
+            Location toLocation = Collection.GetObject<Location>(to);
 
-            Commands.Upgrade(loc0, loc1);
+            Commands.Upgrade(fromLocation, toLocation);
 
             if (IsNew)
             {
                 List<Base> list = new List<Base>();
-                list.Add(loc0);
-                list.Add(loc1);
+                list.Add(fromLocation);
+                list.Add(toLocation);
                 foreach (BasicView v in Game.GetGroupsToBeRefreshed(list))
                 {
                     AnimationSequence.Add(v.RefreshDelay(0.1f));
