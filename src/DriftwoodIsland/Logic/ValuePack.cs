@@ -48,12 +48,12 @@ namespace DriftwoodIsland.Logic {
             var product = BillingManager.instance.GetProductWithSku(sku);
             var price = Localization.Get(206);
             if (product != null && product.product != null) {
-                var p = product.product.metadata.localizedPrice;
-                var c = product.product.metadata.isoCurrencyCode;
-                if (c == "RUB") {
-                    c = "₽";
+                var localizedPrice = product.product.metadata.localizedPrice;
+                var currency = product.product.metadata.isoCurrencyCode;
+                if (currency == "RUB") {
+                    currency = "₽";
                 }
-                price = String.Format("{0} {1}", p, c).ToUpper();
+                price = String.Format("{0} {1}", localizedPrice, currency).ToUpper();
             }
             return price;
         }
@@ -206,7 +206,7 @@ namespace DriftwoodIsland.Logic {
 
         private ValuePackData _currentStandard;
         private ValuePackDailyData _currentDaily;
-        private ValuePackGemData _currenGems;
+        private ValuePackGemData _currentGems;
         private DailyReward _currentReward = new DailyReward();
         
         private void Awake() {
@@ -342,8 +342,8 @@ namespace DriftwoodIsland.Logic {
 
         #region Views
         public void ShowOfferView() {
-            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currenGems);
-            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currenGems, true);
+            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currentGems);
+            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currentGems, true);
             offerView.Show();
         }
         public void View(ValuePackData valuePackData) {
@@ -368,24 +368,24 @@ namespace DriftwoodIsland.Logic {
                 return null;
             }
             GameObject newObj = Instantiate(prefab.gameObject);
-            ValuePackShopItem instance = newObj.GetComponent<ValuePackShopItem>();
+            ValuePackShopItem shopItem = newObj.GetComponent<ValuePackShopItem>();
 
-            instance.transform.SetParent(shopContainer, false);
+            shopItem.transform.SetParent(shopContainer, false);
 
             if (shopContainer.childCount > 0) {
                 shopContainer.gameObject.SetActive(true);
             }
 
-            return instance;
+            return shopItem;
         }
-        public void RemoveShopItem(ValuePackShopItem instance) {
-            if (instance == null) {
+        public void RemoveShopItem(ValuePackShopItem shopItem) {
+            if (shopItem == null) {
                 return;
             }
 
-            instance.onBuy.RemoveAllListeners();
-            instance.onMore.RemoveAllListeners();
-            DestroyImmediate(instance.gameObject);
+            shopItem.onBuy.RemoveAllListeners();
+            shopItem.onMore.RemoveAllListeners();
+            DestroyImmediate(shopItem.gameObject);
 
             if (shopContainer.childCount == 0) {
                 shopContainer.gameObject.SetActive(false);
@@ -505,10 +505,10 @@ namespace DriftwoodIsland.Logic {
             }
 
             if (standard != null && standard.IsBought == false) {
-                string lastWork = null;
-                Collection.TryGetString("btn_seen_standard_value", out lastWork);
+                string lastSeenPack = null;
+                Collection.TryGetString("btn_seen_standard_value", out lastSeenPack);
                 Collection.TryGetInt("btn_seen_standard_count", out seenStandard);
-                if (lastWork != standard.BundleName && seenStandard == 0) {
+                if (lastSeenPack != standard.BundleName && seenStandard == 0) {
                     Collection.TrySetString("btn_seen_standard_value", standard.BundleName);
                     seenStandard = 1;
                 }
@@ -579,7 +579,7 @@ namespace DriftwoodIsland.Logic {
             var nextTickIn = TimeSpan.FromHours(3);
             _currentStandard = null;
             _currentDaily = null;
-            _currenGems = null;
+            _currentGems = null;
 
             for (int i = 0; i < standardList.Count; i++) {
                 var data = standardList[i];
@@ -604,10 +604,10 @@ namespace DriftwoodIsland.Logic {
             Load();
             
             _currentDaily = valuePackDaily.IsBought && valuePackDaily.IsEndless == false ? null : valuePackDaily;
-            _currenGems = valuePackGems.IsBought && valuePackGems.IsEndless == false ? null : valuePackGems;
+            _currentGems = valuePackGems.IsBought && valuePackGems.IsEndless == false ? null : valuePackGems;
 
-            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currenGems);
-            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currenGems, false);
+            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currentGems);
+            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currentGems, false);
 
             return nextTickIn;
         }
