@@ -238,7 +238,6 @@ namespace DriftwoodIsland.Data
 
 
 
-			bool test = true;
 			float val = 0f;
 
 
@@ -262,10 +261,7 @@ namespace DriftwoodIsland.Data
 				}
 			}
 
-			test = CheckLME(val, xml);
-
-
-			return test;
+			return CheckLME(val, xml);
 		}
 
 		static bool CheckItemAmount(string xml)
@@ -295,10 +291,8 @@ namespace DriftwoodIsland.Data
 
 		static bool CheckChance(string xml)
 		{
-			bool test = true;
 			float chanceRoll = UnityEngine.Random.value;
-			test = CheckLME(chanceRoll, xml);
-			return test;
+			return CheckLME(chanceRoll, xml);
 		}
 
 
