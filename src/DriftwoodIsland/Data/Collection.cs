@@ -334,8 +334,7 @@ namespace DriftwoodIsland.Data
 
                 var results = new List<Person> ();
                 
-                var people = new List<Person> ();
-                people = Collection.GetGroup<Person> ("person", true).ToList ();
+                var people = Collection.GetGroup<Person> ("person", true).ToList ();
                 foreach (var person in people) {
                     if (person.IsSealed ()) {
                         continue;
@@ -692,9 +691,7 @@ namespace DriftwoodIsland.Data
         }
 
         public static Want GetWant (string id) {
-            List<Want> lstWant = new List<Want>();
-            lstWant = CookBook.Wants.Values.ToList();
-            return lstWant.Find(x => !string.IsNullOrEmpty(x.Id) && x.Id == id);
+            return CookBook.Wants.Values.ToList().Find(x => !string.IsNullOrEmpty(x.Id) && x.Id == id);
         }
 
         public static Want GetWant (int wantId) {
@@ -827,10 +824,7 @@ namespace DriftwoodIsland.Data
         }
 
         public static List<ShopItem> GetShopItems () {
-            List<ShopItem> result = null;
-            result = CookBook.ShopItems.Values.ToList();
-
-            return result;
+            return CookBook.ShopItems.Values.ToList();
         }
 
         #endregion
@@ -1040,11 +1034,7 @@ namespace DriftwoodIsland.Data
 
         public static List<LiveEvent> GetLiveEvents()
         {
-            List<LiveEvent> results = new List<LiveEvent>();
-
-            results = GameData.LiveEvents.Values.ToList();
-
-            return results;
+            return GameData.LiveEvents.Values.ToList();
         }
 
         public static void TryAddLiveEvent(string key, LiveEvent value)
