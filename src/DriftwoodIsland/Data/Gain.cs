@@ -460,14 +460,14 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            SkillModifier replace = Collection.Factory.CreateSkillModifier(reader.ReadSubtree());
+            SkillModifier modifier = Collection.Factory.CreateSkillModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i] is Person)
                 {
                     Person person = list[i] as Person;
-                    person.Add(replace);
+                    person.Add(modifier);
                 }
             }
             if (IsNew)
@@ -484,14 +484,14 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            EnergyModifier replace = Collection.Factory.CreateEnergyModifier(reader.ReadSubtree());
+            EnergyModifier modifier = Collection.Factory.CreateEnergyModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i] is Person)
                 {
                     Person person = list[i] as Person;
-                    person.Add(replace);
+                    person.Add(modifier);
                 }
             }
             if (IsNew)
@@ -510,7 +510,7 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            ItemAmountModifier replace = Collection.Factory.CreateItemAmountModifier(reader.ReadSubtree());
+            ItemAmountModifier modifier = Collection.Factory.CreateItemAmountModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
@@ -521,7 +521,7 @@ namespace DriftwoodIsland.Data
                     {
                         for (int k = 0; k < build.Cost.Count; k++)
                         {
-                            build.Cost[k].Change(replace);
+                            build.Cost[k].Change(modifier);
                         }
                     }
                 }
@@ -540,7 +540,7 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            DurationModifier replace = Collection.Factory.CreateDurationModifier(reader.ReadSubtree());
+            DurationModifier modifier = Collection.Factory.CreateDurationModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
@@ -549,7 +549,7 @@ namespace DriftwoodIsland.Data
                     Location location = list[i] as Location;
                     if (location.Duration != null)
                     {
-                        TimeSpan dur = new TimeSpan((long)(DurationExtension.Duration(location).Ticks * (1f + replace.PercentMax)));
+                        TimeSpan dur = new TimeSpan((long)(DurationExtension.Duration(location).Ticks * (1f + modifier.PercentMax)));
                         location.Duration.Countdown(dur);
                     }
                 }
