@@ -618,8 +618,7 @@ namespace DriftwoodIsland.Logic {
             }
 
             valuePack.settings.isDiscounted = true;
-            var durationToEnd = TimeSpan.Zero;
-            durationToEnd = valuePack.settings.end - Hourglass.ProjectedNow;
+            var durationToEnd = valuePack.settings.end - Hourglass.ProjectedNow;
 
             var durationFromStart = Hourglass.ProjectedNow - valuePack.settings.start;
             valuePack.settings.isDiscounted &= !valuePack.settings.isBought;
