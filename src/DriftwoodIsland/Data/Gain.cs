@@ -291,13 +291,13 @@ namespace DriftwoodIsland.Data
 
                     if (origin == null || location == null) continue;
 
-                    RectTransform animationPosition0 = null;
-                    RectTransform animationPosition1 = null;
+                    RectTransform fromPosition = null;
+                    RectTransform toPosition = null;
 
 					// highlight new and select
 					if (origin is Explore)
 					{
-						animationPosition0 = Game.ExploreView.HandleView.AnimationTarget;
+						fromPosition = Game.ExploreView.HandleView.AnimationTarget;
 						AnimationSequence.Add(Game.ExploreView.SelectDelay(origin as Explore));
 						AnimationSequence.Add(Game.ExploreView.FocusDelay(origin as Explore));
 						AnimationSequence.Add(Game.ExploreView.HandleView.RefreshDelay(0f, 0.2f));
@@ -309,14 +309,14 @@ namespace DriftwoodIsland.Data
                     }
 					else if (origin is Build)
 					{
-						animationPosition0 = Game.BuildView.HandleView.AnimationTarget;
+						fromPosition = Game.BuildView.HandleView.AnimationTarget;
 						AnimationSequence.Add(Game.BuildView.SelectDelay(origin as Build));
 						AnimationSequence.Add(Game.BuildView.FocusDelay(origin as Build));
 						AnimationSequence.Add(Game.BuildView.HandleView.RefreshDelay(0f, 0.2f));
 					}
 					else if (origin is Labor)
 					{
-						animationPosition0 = Game.LaborView.HandleView.AnimationTarget;
+						fromPosition = Game.LaborView.HandleView.AnimationTarget;
 						AnimationSequence.Add(Game.LaborView.SelectDelay(origin as Labor));
 						AnimationSequence.Add(Game.LaborView.FocusDelay(origin as Labor));
 						AnimationSequence.Add(Game.LaborView.HandleView.RefreshDelay(0f, 0.2f));
@@ -332,20 +332,20 @@ namespace DriftwoodIsland.Data
 					}
 					if (location is Forage)
 					{
-						animationPosition1 = Game.ForageView.HandleView.AnimationTarget;
+						toPosition = Game.ForageView.HandleView.AnimationTarget;
 					}
 					else if (location is Build)
 					{
-						animationPosition1 = Game.BuildView.HandleView.AnimationTarget;
+						toPosition = Game.BuildView.HandleView.AnimationTarget;
 					}
 					else if (location is Labor)
 					{
-						animationPosition1 = Game.LaborView.HandleView.AnimationTarget;
+						toPosition = Game.LaborView.HandleView.AnimationTarget;
 					}
 
 					// play particles to fly in new stuff, but not for old things
                     if (location.IsNew)
-                        AnimationSequence.AnimateIcon(location, animationPosition0, animationPosition1);
+                        AnimationSequence.AnimateIcon(location, fromPosition, toPosition);
                 }
             }
 
