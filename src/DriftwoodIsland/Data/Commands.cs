@@ -207,29 +207,29 @@ namespace DriftwoodIsland.Data
 
 		private static void WorkLabor(Assignment assignment)
 		{
-			Labor object_labor = assignment.Location as Labor;
+			Labor labor = assignment.Location as Labor;
 			
-			object_labor.Calculate();
+			labor.Calculate();
 
 			// how much time has past
 			float assignSeconds = (float)(assignment.End - assignment.Start).TotalSeconds;
 
 			// how much is the resource type per second
 			// multiply by total time to get gain amount
-			float current = object_labor.ItemModifier.Current * (assignSeconds / 3600);
+			float current = labor.ItemModifier.Current * (assignSeconds / 3600);
 
 			Change change = new Change();
 			change.current = current;
 
-			object_labor.ItemModifier.Item.Change(change, ResourceChangeType.Gain);
+			labor.ItemModifier.Item.Change(change, ResourceChangeType.Gain);
 
-			if(object_labor.ItemModifier.Item.IsLocked() && !object_labor.ItemModifier.Item.Amount.IsEmpty())
+			if(labor.ItemModifier.Item.IsLocked() && !labor.ItemModifier.Item.Amount.IsEmpty())
 			{
-				object_labor.ItemModifier.Item.Unlock();
+				labor.ItemModifier.Item.Unlock();
 			}
 			
 			// Refresh resource view
-			Game.ResourcesView.Refresh(object_labor.ItemModifier.Item as Resource);
+			Game.ResourcesView.Refresh(labor.ItemModifier.Item as Resource);
 		}
 
 		private static void WorkRehab(Rehab location, List<Person> people)
