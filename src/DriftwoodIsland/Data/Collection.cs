@@ -289,19 +289,19 @@ namespace DriftwoodIsland.Data
 
         #region "GARDEN"
         public static string LoadGardenData(string gardenId){
-            string clipIdForSeed = null;
+            string gardenData = null;
 
             if(string.IsNullOrEmpty(gardenId)){
-                return clipIdForSeed;
+                return gardenData;
             }
 
             if (GameData.Garden == null) {
-                return clipIdForSeed;
+                return gardenData;
             }
 
-            GameData.Garden.TryGetValue (gardenId, out clipIdForSeed);
+            GameData.Garden.TryGetValue (gardenId, out gardenData);
 
-            return clipIdForSeed;
+            return gardenData;
         }
 
         public static void SaveGardenData(string gardenId, string gardenData){
@@ -334,8 +334,7 @@ namespace DriftwoodIsland.Data
 
                 var results = new List<Person> ();
                 
-                var people = new List<Person> ();
-                people = Collection.GetGroup<Person> ("person", true).ToList ();
+                var people = Collection.GetGroup<Person> ("person", true).ToList ();
                 foreach (var person in people) {
                     if (person.IsSealed ()) {
                         continue;
@@ -501,15 +500,15 @@ namespace DriftwoodIsland.Data
                 var modifiers = Gain.FindSkillModifiers (want.Content);
                 if (modifiers != null && modifiers.Count > 0) {
                     foreach (var modifier in modifiers) {
-                        SkillModifier SkillModifier = null;
-                        if(!result.TryGetValue (modifier.Type, out SkillModifier)){
-                            SkillModifier = new SkillModifier ();
-                            SkillModifier.Type = modifier.Type;
-                            result.Add (modifier.Type, SkillModifier);
+                        SkillModifier upgrade = null;
+                        if(!result.TryGetValue (modifier.Type, out upgrade)){
+                            upgrade = new SkillModifier ();
+                            upgrade.Type = modifier.Type;
+                            result.Add (modifier.Type, upgrade);
                         }
 
-                        SkillModifier.Current += modifier.Current;
-                        SkillModifier.Max += modifier.Max;
+                        upgrade.Current += modifier.Current;
+                        upgrade.Max += modifier.Max;
                     }
                 }
             }
@@ -644,8 +643,7 @@ namespace DriftwoodIsland.Data
                 amount.Sequence = wantOriginalAmount.Sequence;
             }
 
-            var wantId1 = GetWantId (want);
-            AddTriggers (wantId1);
+            AddTriggers (GetWantId (want));
         }
 
         public static Amount GetOriginalWantAmount(string id)
@@ -693,9 +691,7 @@ namespace DriftwoodIsland.Data
         }
 
         public static Want GetWant (string id) {
-            List<Want> lstWant = new List<Want>();
-            lstWant = CookBook.Wants.Values.ToList();
-            return lstWant.Find(x => !string.IsNullOrEmpty(x.Id) && x.Id == id);
+            return CookBook.Wants.Values.ToList().Find(x => !string.IsNullOrEmpty(x.Id) && x.Id == id);
         }
 
         public static Want GetWant (int wantId) {
@@ -828,10 +824,7 @@ namespace DriftwoodIsland.Data
         }
 
         public static List<ShopItem> GetShopItems () {
-            List<ShopItem> result = null;
-            result = CookBook.ShopItems.Values.ToList();
-
-            return result;
+            return CookBook.ShopItems.Values.ToList();
         }
 
         #endregion
@@ -1041,11 +1034,7 @@ namespace DriftwoodIsland.Data
 
         public static List<LiveEvent> GetLiveEvents()
         {
-            List<LiveEvent> results = new List<LiveEvent>();
-
-            results = GameData.LiveEvents.Values.ToList();
-
-            return results;
+            return GameData.LiveEvents.Values.ToList();
         }
 
         public static void TryAddLiveEvent(string key, LiveEvent value)

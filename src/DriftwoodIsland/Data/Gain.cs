@@ -250,16 +250,16 @@ namespace DriftwoodIsland.Data
             string from = reader.GetAttribute("from");
             string to = reader.GetAttribute("to");
 
-            Location loc0 = Collection.GetObject<Location>(from);
-            Location loc1 = Collection.GetObject<Location>(to);
+            Location fromLocation = Collection.GetObject<Location>(from);
+            Location toLocation = Collection.GetObject<Location>(to);
 
-            Commands.Upgrade(loc0, loc1);
+            Commands.Upgrade(fromLocation, toLocation);
 
             if (IsNew)
             {
                 List<Base> list = new List<Base>();
-                list.Add(loc0);
-                list.Add(loc1);
+                list.Add(fromLocation);
+                list.Add(toLocation);
                 foreach (BasicView v in Game.GetGroupsToBeRefreshed(list))
                 {
                     AnimationSequence.Add(v.RefreshDelay(0.1f));
@@ -291,13 +291,13 @@ namespace DriftwoodIsland.Data
 
                     if (origin == null || location == null) continue;
 
-                    RectTransform animationPosition0 = null;
-                    RectTransform animationPosition1 = null;
+                    RectTransform fromPosition = null;
+                    RectTransform toPosition = null;
 
 					// highlight new and select
 					if (origin is Explore)
 					{
-						animationPosition0 = Game.ExploreView.HandleView.AnimationTarget;
+						fromPosition = Game.ExploreView.HandleView.AnimationTarget;
 						AnimationSequence.Add(Game.ExploreView.SelectDelay(origin as Explore));
 						AnimationSequence.Add(Game.ExploreView.FocusDelay(origin as Explore));
 						AnimationSequence.Add(Game.ExploreView.HandleView.RefreshDelay(0f, 0.2f));
@@ -309,14 +309,14 @@ namespace DriftwoodIsland.Data
                     }
 					else if (origin is Build)
 					{
-						animationPosition0 = Game.BuildView.HandleView.AnimationTarget;
+						fromPosition = Game.BuildView.HandleView.AnimationTarget;
 						AnimationSequence.Add(Game.BuildView.SelectDelay(origin as Build));
 						AnimationSequence.Add(Game.BuildView.FocusDelay(origin as Build));
 						AnimationSequence.Add(Game.BuildView.HandleView.RefreshDelay(0f, 0.2f));
 					}
 					else if (origin is Labor)
 					{
-						animationPosition0 = Game.LaborView.HandleView.AnimationTarget;
+						fromPosition = Game.LaborView.HandleView.AnimationTarget;
 						AnimationSequence.Add(Game.LaborView.SelectDelay(origin as Labor));
 						AnimationSequence.Add(Game.LaborView.FocusDelay(origin as Labor));
 						AnimationSequence.Add(Game.LaborView.HandleView.RefreshDelay(0f, 0.2f));
@@ -332,20 +332,20 @@ namespace DriftwoodIsland.Data
 					}
 					if (location is Forage)
 					{
-						animationPosition1 = Game.ForageView.HandleView.AnimationTarget;
+						toPosition = Game.ForageView.HandleView.AnimationTarget;
 					}
 					else if (location is Build)
 					{
-						animationPosition1 = Game.BuildView.HandleView.AnimationTarget;
+						toPosition = Game.BuildView.HandleView.AnimationTarget;
 					}
 					else if (location is Labor)
 					{
-						animationPosition1 = Game.LaborView.HandleView.AnimationTarget;
+						toPosition = Game.LaborView.HandleView.AnimationTarget;
 					}
 
 					// play particles to fly in new stuff, but not for old things
                     if (location.IsNew)
-                        AnimationSequence.AnimateIcon(location, animationPosition0, animationPosition1);
+                        AnimationSequence.AnimateIcon(location, fromPosition, toPosition);
                 }
             }
 
@@ -460,14 +460,14 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            SkillModifier replace = Collection.Factory.CreateSkillModifier(reader.ReadSubtree());
+            SkillModifier modifier = Collection.Factory.CreateSkillModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i] is Person)
                 {
                     Person person = list[i] as Person;
-                    person.Add(replace);
+                    person.Add(modifier);
                 }
             }
             if (IsNew)
@@ -484,14 +484,14 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            EnergyModifier replace = Collection.Factory.CreateEnergyModifier(reader.ReadSubtree());
+            EnergyModifier modifier = Collection.Factory.CreateEnergyModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i] is Person)
                 {
                     Person person = list[i] as Person;
-                    person.Add(replace);
+                    person.Add(modifier);
                 }
             }
             if (IsNew)
@@ -510,7 +510,7 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            ItemAmountModifier replace = Collection.Factory.CreateItemAmountModifier(reader.ReadSubtree());
+            ItemAmountModifier modifier = Collection.Factory.CreateItemAmountModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
@@ -521,7 +521,7 @@ namespace DriftwoodIsland.Data
                     {
                         for (int k = 0; k < build.Cost.Count; k++)
                         {
-                            build.Cost[k].Change(replace);
+                            build.Cost[k].Change(modifier);
                         }
                     }
                 }
@@ -540,7 +540,7 @@ namespace DriftwoodIsland.Data
             XmlReader reader = Collection.Factory.CreateXMLReader(xml);
             reader.Read();
 
-            DurationModifier replace = Collection.Factory.CreateDurationModifier(reader.ReadSubtree());
+            DurationModifier modifier = Collection.Factory.CreateDurationModifier(reader.ReadSubtree());
             List<Base> list = Collection.Filter.Parse(xml, Commands.Origin);
             for (int i = 0; i < list.Count; i++)
             {
@@ -549,7 +549,7 @@ namespace DriftwoodIsland.Data
                     Location location = list[i] as Location;
                     if (location.Duration != null)
                     {
-                        TimeSpan dur = new TimeSpan((long)(DurationExtension.Duration(location).Ticks * (1f + replace.PercentMax)));
+                        TimeSpan dur = new TimeSpan((long)(DurationExtension.Duration(location).Ticks * (1f + modifier.PercentMax)));
                         location.Duration.Countdown(dur);
                     }
                 }
