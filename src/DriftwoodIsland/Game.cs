@@ -1125,7 +1125,7 @@ namespace DriftwoodIsland
         private IEnumerator UpdateSeconds()
         {
 
-            WaitUntil _waitUntil = new WaitUntil(CheckIsReady);
+            WaitUntil waitUntilReady = new WaitUntil(CheckIsReady);
 
             // This coroutine won't execute till bound to Game data, so these labour tasks won't particiate in full tick at beginning of game
             // I'm running them here
@@ -1133,7 +1133,7 @@ namespace DriftwoodIsland
 
             while (true)
             {
-                yield return _waitUntil;
+                yield return waitUntilReady;
 
                 Tick();
 
@@ -1236,13 +1236,13 @@ namespace DriftwoodIsland
                 }
             }
 
-            List<BasicView> _groupResults = new List<BasicView>(groups.Count);
+            List<BasicView> groupResults = new List<BasicView>(groups.Count);
             foreach (BasicView group in groups)
             {
-                _groupResults.Add(group);
+                groupResults.Add(group);
             }
 
-            return _groupResults.Distinct().ToList();
+            return groupResults.Distinct().ToList();
         }
         #endregion
 
