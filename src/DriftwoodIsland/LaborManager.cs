@@ -275,8 +275,8 @@ namespace DriftwoodIsland
 				return;	
 			}
 			
-			ItemModifier gain = location.Production(assignment.Start, assignment.End);
-			location.ItemModifier.Item.Change(gain.Add(), ResourceChangeType.Gain, null, null);
+			ItemModifier production = location.Production(assignment.Start, assignment.End);
+			location.ItemModifier.Item.Change(production.Add(), ResourceChangeType.Gain, null, null);
 			
 			if(location.ItemModifier.Item.IsLocked() && !location.ItemModifier.Item.Amount.IsEmpty){
 				location.ItemModifier.Item.Unlock();
