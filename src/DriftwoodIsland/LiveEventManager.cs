@@ -107,10 +107,10 @@ namespace DriftwoodIsland
         /// </summary>
         public void ForceLiveEventUpdate()
         {
-            var pc = SocialManager.GetConnection<PlayfabConnection>();
-            if (pc != null)
+            var connection = SocialManager.GetConnection<PlayfabConnection>();
+            if (connection != null)
             {
-                pc.UpdateTitleData();
+                connection.UpdateTitleData();
             }
         }
 
@@ -179,14 +179,13 @@ namespace DriftwoodIsland
 
         private bool CheckStart()
         {
-            var res = Game.Instance != null
+            return Game.Instance != null
                       && Game.IsReady
                       && !Game.IsSaving
                       && Loader.Instance != null
                       && Collection.IsGameDataLoaded
                       && Collection.DoUpgrade == false
                       && Hourglass.IsChecked;
-            return res;
         }
 
         private void OnUpdateTrigger()
@@ -211,8 +210,8 @@ namespace DriftwoodIsland
                 UpdateTriggers();
 
                 Game.Instance.Refresh();
-                var pc = SocialManager.GetConnection<PlayfabConnection>();
-                if (pc != null)
+                var connection = SocialManager.GetConnection<PlayfabConnection>();
+                if (connection != null)
                 {
                     /// Set initial timer to override
                     var delay = 86400f;
@@ -221,7 +220,7 @@ namespace DriftwoodIsland
                     foreach (var trigger in triggers)
                     {
                         var liveEvent = trigger.Value;
-                        var evelEvent = liveEvent.LiveEvent;
+                        var eventData = liveEvent.LiveEvent;
                         var state = liveEvent.GetState();
 
                         var end = TimeSpan.Zero;
@@ -233,10 +232,10 @@ namespace DriftwoodIsland
                             case LiveEventState.None:
                                 break;
                             case LiveEventState.Waiting:
-                                end = evelEvent.Start - Hourglass.ProjectedNow;
+                                end = eventData.Start - Hourglass.ProjectedNow;
                                 break;
                             case LiveEventState.Active:
-                                end = evelEvent.End - Hourglass.ProjectedNow;
+                                end = eventData.End - Hourglass.ProjectedNow;
                                 break;
                             case LiveEventState.Ended:
                                 break;
@@ -261,7 +260,7 @@ namespace DriftwoodIsland
                     yield return new WaitForSeconds(delay);
 
                     /// Last give the player an updates source to work with
-                    pc.UpdateTitleData();
+                    connection.UpdateTitleData();
                 }
                 else
                 {
