@@ -51,9 +51,9 @@ namespace DriftwoodIsland
         /// HasContent reads the count.
         /// </summary>
         private List<Transform> items = new List<Transform>();
-        public void SetContent(Dictionary<string, Dictionary<int, LivePackSpriteData>> _data)
+        public void SetContent(Dictionary<string, Dictionary<int, LivePackSpriteData>> data)
         {
-            spriteData = _data;
+            spriteData = data;
         }
         public void OnBuyClick()
         {
@@ -65,8 +65,8 @@ namespace DriftwoodIsland
         public RectTransform AddPrefab(string prefab, string id, int imageCount)
         {
             Transform item = PoolManager.Pools["livePackPool"].Spawn(prefab, livePackBanner.transform);
-            var gi = item.GetComponent<GeneralImage>();
-            SetSprite(id, imageCount, gi);
+            var image = item.GetComponent<GeneralImage>();
+            SetSprite(id, imageCount, image);
             items.Add(item);
             return (RectTransform)item;
         }
@@ -82,7 +82,7 @@ namespace DriftwoodIsland
         /// 0, 1, 2 and so on, because a click reads payloads[buttonCount]. The lambda captures its
         /// own buttonCount; with three buttons, clicking the second calls Clicked(1, payloads[1]).
         /// </summary>
-        public RectTransform AddPrefab(string prefab, string id, int buttonCount, LivePackType lpType, List<string> payload, LivePackManager lpb, BannerTextData btd = default(BannerTextData))
+        public RectTransform AddPrefab(string prefab, string id, int buttonCount, LivePackType lpType, List<string> payload, LivePackManager manager, BannerTextData buttonText = default(BannerTextData))
         {
             if (buttonCount == 0)
             {
@@ -93,13 +93,13 @@ namespace DriftwoodIsland
             Button button = item.GetComponent<Button>();
             button.onClick.AddListener(() =>
             {
-                lpb.Clicked(buttonCount, livePackBanner.payloads[buttonCount]);
+                manager.Clicked(buttonCount, livePackBanner.payloads[buttonCount]);
             });
             // Price text needs both English text and an IAP type, and payload[0] is taken as the
             // SKU.
-            if (!(string.IsNullOrEmpty(btd.en)) && lpType == LivePackType.IAP)
+            if (!(string.IsNullOrEmpty(buttonText.en)) && lpType == LivePackType.IAP)
             {
-                AssignButtonText(btd, button.GetComponentInChildren<TextMeshProUGUI>(), payload[0]);
+                AssignButtonText(buttonText, button.GetComponentInChildren<TextMeshProUGUI>(), payload[0]);
             }
             livePackBanner.buttons.Add(button);
             items.Add(item);
@@ -117,22 +117,22 @@ namespace DriftwoodIsland
         /// When the id or its image index is absent, the image keeps whatever sprite and height it
         /// already has.
         /// </summary>
-        private void SetSprite(string id, int imageCount, GeneralImage im)
+        private void SetSprite(string id, int imageCount, GeneralImage image)
         {
-            Dictionary<int, LivePackSpriteData> di;
-            spriteData.TryGetValue(id, out di);
-            if (di != null)
+            Dictionary<int, LivePackSpriteData> bannerSprites;
+            spriteData.TryGetValue(id, out bannerSprites);
+            if (bannerSprites != null)
             {
                 Debug.Log("assign image");
                 Debug.Log(imageCount);
-                LivePackSpriteData lpsd;
-                if (!di.TryGetValue(imageCount, out lpsd))
+                LivePackSpriteData spriteInfo;
+                if (!bannerSprites.TryGetValue(imageCount, out spriteInfo))
                     return;
-                Debug.Log(lpsd.sprite);
-                im.images[0].sprite = lpsd.sprite;
+                Debug.Log(spriteInfo.sprite);
+                image.images[0].sprite = spriteInfo.sprite;
                 // Keeps the sprite's aspect ratio at a fixed width of 188; a 400×200 sprite gets
                 // 200/400 × 188 = 94.
-                im.layoutElement.preferredHeight = (((float)lpsd.height) / ((float)lpsd.width)) * 188;
+                image.layoutElement.preferredHeight = (((float)spriteInfo.height) / ((float)spriteInfo.width)) * 188;
 
 
             }
@@ -146,16 +146,16 @@ namespace DriftwoodIsland
         /// </summary>
         private void AssignButtonText(BannerTextData buttonText, TextMeshProUGUI tmpText, string sku)
         {
-            string tx = GetLocalization(buttonText);
-            if (tx.Contains("{0}"))
+            string text = GetLocalization(buttonText);
+            if (text.Contains("{0}"))
             {
                 SetTexts(buttonText, tmpText);
-                var prod = BillingManager.instance.GetProductWithSku(sku);
-                if (prod != null && prod.product != null)
+                var product = BillingManager.instance.GetProductWithSku(sku);
+                if (product != null && product.product != null)
                 {
-                    decimal price = prod.product.metadata.localizedPrice;
-                    string cur = prod.product.metadata.isoCurrencyCode;
-                    string priceString = string.Format("{0} {1}", price, cur).ToUpper();
+                    decimal price = product.product.metadata.localizedPrice;
+                    string currency = product.product.metadata.isoCurrencyCode;
+                    string priceString = string.Format("{0} {1}", price, currency).ToUpper();
                     tmpText.text = string.Format(tmpText.text, priceString);
                 }
             }
@@ -167,7 +167,7 @@ namespace DriftwoodIsland
         /// </summary>
         private void SetTexts(BannerTextData bannerText, TextMeshProUGUI tmpText)
         {
-            var tx = GetLocalization(bannerText);
+            var text = GetLocalization(bannerText);
             if (!(string.IsNullOrEmpty(bannerText.info.fontType)))
             {
                 SetFont(tmpText, bannerText.info.fontType);
@@ -182,9 +182,9 @@ namespace DriftwoodIsland
             }
             if (!(string.IsNullOrEmpty(bannerText.info.fontCase)))
             {
-                tx = SetCase(tx, bannerText.info.fontCase);
+                text = SetCase(text, bannerText.info.fontCase);
             }
-            tmpText.text = tx;
+            tmpText.text = text;
 
 
         }
@@ -331,17 +331,17 @@ namespace DriftwoodIsland
         /// <summary>
         /// Only "upper" changes the text; every other value returns it unchanged.
         /// </summary>
-        private string SetCase(string tx, string _case)
+        private string SetCase(string text, string fontCase)
         {
-            Debug.Log(_case);
+            Debug.Log(fontCase);
             string output;
-            switch (_case)
+            switch (fontCase)
             {
                 case ("upper"):
-                    output = tx.ToUpper();
+                    output = text.ToUpper();
                     break;
                 default:
-                    output = tx;
+                    output = text;
                     break;
             }
             return output;
