@@ -487,27 +487,27 @@ namespace DriftwoodIsland
                     }
                     else
                     {
-                        ValuePackData vpd = DriftwoodIsland.Logic.ValuePackManager.instance.GetValuePackBySku(member.payload[0]);
-                        if (vpd == null)
+                        ValuePackData valuePack = DriftwoodIsland.Logic.ValuePackManager.instance.GetValuePackBySku(member.payload[0]);
+                        if (valuePack == null)
                         {
-                            DriftwoodIsland.Data.ShopItem potential_iap = DriftwoodIsland.Logic.ShopManager.instance.GetBySku(member.payload[0]);
-                            if(potential_iap == null)
+                            DriftwoodIsland.Data.ShopItem shopItem = DriftwoodIsland.Logic.ShopManager.instance.GetBySku(member.payload[0]);
+                            if(shopItem == null)
                             {
                                 continue; //wasn't a real iap at all, so bad settings
                             }
                         }
-                        else if (vpd.IsBought)
+                        else if (valuePack.IsBought)
                         {
                             continue; //wasa a valid IAP, but they bought it so don't show it (even if it was day 10 or whatever)
                         }
                     }
                 }
 
-                int tmpPriority;
-                if (!int.TryParse(member.priority, out tmpPriority))
-                    tmpPriority = 0;
+                int priority;
+                if (!int.TryParse(member.priority, out priority))
+                    priority = 0;
 
-                priorities[member.id] = tmpPriority;
+                priorities[member.id] = priority;
 
             }
 
@@ -528,11 +528,11 @@ namespace DriftwoodIsland
                         continue;
                 }
 
-                int tmpPriority;
-                if (!int.TryParse(member.priority, out tmpPriority))
-                    tmpPriority = 0;
+                int priority;
+                if (!int.TryParse(member.priority, out priority))
+                    priority = 0;
 
-                priorities[member.id] = tmpPriority;
+                priorities[member.id] = priority;
 
             }
             lp.button = GetButton(FilterMembers(priorities));
@@ -557,12 +557,12 @@ namespace DriftwoodIsland
         {
             int images = 0;
             int texts = 0;
-            Dictionary<string, int> prefababs;
+            Dictionary<string, int> elementCounts;
             foreach (string member in banner.elements)
             {
                 try
                 {
-                    if (prefabMetaData.TryGetValue(member, out prefababs))
+                    if (prefabMetaData.TryGetValue(member, out elementCounts))
                     {
                         images += prefabMetaData[member]["images"];
                         texts += prefabMetaData[member]["texts"];
@@ -637,8 +637,8 @@ namespace DriftwoodIsland
                         {
                             s = null;
                             s = banner.payload[1];
-                            float tmpFloat;
-                            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out tmpFloat))
+                            float amount;
+                            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out amount))
                             {
                                 valid = false;
                             }
@@ -813,7 +813,7 @@ namespace DriftwoodIsland
 
             int helperIndex = 0;
             bool createNew = true;
-            bool createNew2 = true;
+            bool createNewButton = true;
             Dictionary<int, LivePackSpriteData> spriteDataHelper;
 
             #region Button data
@@ -828,7 +828,7 @@ namespace DriftwoodIsland
                 }
                 else
                 {
-                    createNew2 = false;
+                    createNewButton = false;
                 }
             }
             else
@@ -839,11 +839,11 @@ namespace DriftwoodIsland
             Debug.Log("Getting " + lp.button.spriteName);
             if (PlayerPrefs.GetString(lp.button.spriteName, "-1") == lp.button.spriteVersion)
             {
-                if (createNew2)
+                if (createNewButton)
                 {
                     try
                     {
-                        LoadImage(lp.button.spriteName, 0, helperIndex, createNew2);
+                        LoadImage(lp.button.spriteName, 0, helperIndex, createNewButton);
                         CheckIfDownloadsDone(0, 0, "button");
                     }
                     catch (Exception e)
@@ -852,14 +852,14 @@ namespace DriftwoodIsland
                         PlayerPrefs.SetString(lp.button.spriteName, "-1");
                         PlayerPrefs.Save();
                         Debug.Log(string.Format("Tried loading image {0} from cache. Something went wrong, try downloading.", lp.button.spriteName));
-                        StartCoroutine(GetImage(url, lp.button.spriteName, 0, lp.button.spriteVersion, helperIndex, createNew2, 0, "button"));
+                        StartCoroutine(GetImage(url, lp.button.spriteName, 0, lp.button.spriteVersion, helperIndex, createNewButton, 0, "button"));
                     }
                 }
             }
             else
             {
                 Debug.Log(string.Format("Download image {0}", lp.button.spriteName));
-                StartCoroutine(GetImage(url, lp.button.spriteName, 0, lp.button.spriteVersion, helperIndex, createNew2, 0, "button"));
+                StartCoroutine(GetImage(url, lp.button.spriteName, 0, lp.button.spriteVersion, helperIndex, createNewButton, 0, "button"));
             }
             #endregion
 
@@ -963,28 +963,28 @@ namespace DriftwoodIsland
         private void LoadImage(string name, int id, int currentIndex, bool isNew)
         {
             Debug.Log(string.Format("Load image {0} from cache.", name));
-            Sprite tmpSprite = new Sprite();
-            Texture2D tmpTexture = LoadTexture(name);
-            tmpTexture.anisoLevel = 0;
-            tmpTexture.filterMode = FilterMode.Point;
-            tmpSprite = Sprite.Create(tmpTexture,
-                new Rect(0, 0, tmpTexture.width, tmpTexture.height),
+            Sprite sprite = new Sprite();
+            Texture2D texture = LoadTexture(name);
+            texture.anisoLevel = 0;
+            texture.filterMode = FilterMode.Point;
+            sprite = Sprite.Create(texture,
+                new Rect(0, 0, texture.width, texture.height),
                 new Vector2(0f, 0f), 1f);
 
-            spriteListHelper[currentIndex].Add(id, new LivePackSpriteData(tmpSprite, tmpTexture.width, tmpTexture.height));
+            spriteListHelper[currentIndex].Add(id, new LivePackSpriteData(sprite, texture.width, texture.height));
         }
 
         public Texture2D LoadTexture(string name)
         {
-            Texture2D tmpTexture;
-            byte[] tmpBytes;
+            Texture2D texture;
+            byte[] bytes;
 
             string path = Application.temporaryCachePath + Path.DirectorySeparatorChar + "img" + Path.DirectorySeparatorChar;
-            tmpBytes = File.ReadAllBytes(GetCacheFilePath(path, name));
-            tmpTexture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+            bytes = File.ReadAllBytes(GetCacheFilePath(path, name));
+            texture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
 
-            if (tmpTexture.LoadImage(tmpBytes))
-                return tmpTexture;
+            if (texture.LoadImage(bytes))
+                return texture;
 
             return null;
         }
