@@ -45,8 +45,8 @@ namespace DriftwoodIsland
 				return;
 			}
 			
-			XmlNode mostLeafedLink = this.telling.SelectSingleNode("//garden/iconInfo");
-			this.IconInfo = Collection.Factory.CreateIconInfo( Collection.Factory.CreateXMLReader( Collection.Factory.CreateXmlString( mostLeafedLink ) ) );
+			XmlNode iconInfoNode = this.telling.SelectSingleNode("//garden/iconInfo");
+			this.IconInfo = Collection.Factory.CreateIconInfo( Collection.Factory.CreateXMLReader( Collection.Factory.CreateXmlString( iconInfoNode ) ) );
 			
 			XmlNode type = this.telling.SelectSingleNode("//garden/levels/@type");
 			this.Type = (GardenType)Enum.Parse( typeof(GardenType), type.Value, true);
@@ -64,13 +64,13 @@ namespace DriftwoodIsland
 			this.win = this.telling.SelectSingleNode("//garden/win/story");
 			this.lose = this.telling.SelectSingleNode("//garden/lose/story");
 			
-			XmlNode startNode = this.telling.SelectSingleNode("//garden/save");
+			XmlNode saveNode = this.telling.SelectSingleNode("//garden/save");
 			
 			try
 			{
-				if( startNode != null)
+				if( saveNode != null)
 				{
-					XmlCDataSection cData = (XmlCDataSection)startNode.ChildNodes[0];
+					XmlCDataSection cData = (XmlCDataSection)saveNode.ChildNodes[0];
 					this.data = cData.Data;
 				}
 			}
