@@ -16,9 +16,9 @@ namespace DriftwoodIsland
             Debug.Log($"getting data from {url}");
 
 
-            var load = new DriftwoodIsland.LoaderFromWeb();
-            var x = load.LoadSprite(url, "iOS_pterodactyle_EN.png");
-            Debug.Log(x);
+            var loader = new DriftwoodIsland.LoaderFromWeb();
+            var sprite = loader.LoadSprite(url, "iOS_pterodactyle_EN.png");
+            Debug.Log(sprite);
         }
     }
 }
