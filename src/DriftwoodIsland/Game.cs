@@ -1186,42 +1186,42 @@ namespace DriftwoodIsland
         public static List<BasicView> GetGroupsToBeRefreshed(List<Base> targets)
         {
             HashSet<BasicView> groups = new HashSet<BasicView>();
-            foreach (Base component in targets)
+            foreach (Base target in targets)
             {
-                if (component is Location)
+                if (target is Location)
                 {
-                    if (component is Explore)
+                    if (target is Explore)
                     {
                         groups.Add(ExploreView);
                     }
-                    else if (component is Forage)
+                    else if (target is Forage)
                     {
                         groups.Add(ForageView);
                     }
-                    else if (component is Build)
+                    else if (target is Build)
                     {
                         groups.Add(BuildView);
                     }
-                    else if(component is Labor)
+                    else if(target is Labor)
                     {
                         groups.Add(LaborView);
                     }
                 }
-                else if (component is Person)
+                else if (target is Person)
                 {
                     groups.Add(PeopleView);
                     groups.Add(RehabView);
                     groups.Add(ShopView);
                 }
-                else if (component is Item)
+                else if (target is Item)
                 {
                     groups.Add(BuildView);
                     groups.Add(ExploreView);
-                    if (component is Resource)
+                    if (target is Resource)
                     {
                         groups.Add(ResourcesView);
                     }
-                    else if (component is Part)
+                    else if (target is Part)
                     {
                         groups.Add(PartsView);
                     }
@@ -1230,7 +1230,7 @@ namespace DriftwoodIsland
                         groups.Add(ForageView);
                     }
                 }
-                else if (component is ShopItem)
+                else if (target is ShopItem)
                 {
                     groups.Add(ShopView);
                 }
