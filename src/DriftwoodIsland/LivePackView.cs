@@ -277,40 +277,40 @@ namespace DriftwoodIsland
         /// Chooses the field for the current language code and falls back to English only for codes
         /// it does not list. An empty translation for a listed language is returned as it is.
         /// </summary>
-        public static string GetLocalization(BannerTextData tx)
+        public static string GetLocalization(BannerTextData bannerText)
         {
-            string ds;
+            string text;
             switch (Localization.currentCode)
             {
                 case "en":
-                    ds = tx.en;
+                    text = bannerText.en;
                     break;
                 case "es":
-                    ds = tx.es;
+                    text = bannerText.es;
                     break;
                 case "de":
-                    ds = tx.de;
+                    text = bannerText.de;
                     break;
                 case "fr":
-                    ds = tx.fr;
+                    text = bannerText.fr;
                     break;
                 case "it":
-                    ds = tx.it;
+                    text = bannerText.it;
                     break;
                 case "pt":
-                    ds = tx.pt;
+                    text = bannerText.pt;
                     break;
                 case "ru":
-                    ds = tx.ru;
+                    text = bannerText.ru;
                     break;
                 case "tr":
-                    ds = tx.tr;
+                    text = bannerText.tr;
                     break;
                 default:
-                    ds = tx.en;
+                    text = bannerText.en;
                     break;
             }
-            return ds;
+            return text;
         }
         private void SetFont(TextMeshProUGUI tmpro, string font)
         {
