@@ -116,13 +116,13 @@ namespace DriftwoodIsland
 						continue;
 					}
 					
-					Resource res = labor.ItemModifier.Item as Resource;
-					ItemModifier item = null;
-					if(!production.TryGetValue(res, out item)){
-						item = new ItemModifier{ Item = res};
-						production.Add(res, item);
+					Resource resource = labor.ItemModifier.Item as Resource;
+					ItemModifier total = null;
+					if(!production.TryGetValue(resource, out total)){
+						total = new ItemModifier{ Item = resource};
+						production.Add(resource, total);
 					}
-					item.Current += labor.Production(gain.Start, gain.End).Current;
+					total.Current += labor.Production(gain.Start, gain.End).Current;
 				}
 				
 				gain.Production = production;
