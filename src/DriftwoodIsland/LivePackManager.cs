@@ -911,13 +911,13 @@ namespace DriftwoodIsland
             #endregion
         }
 
-        void AddNewHelperDict(int count, string id)
+        void AddNewHelperDict(int index, string id)
         {
             spriteListHelper.Add(new Dictionary<int, LivePackSpriteData>());
-            spriteData.Add(id, spriteListHelper[count]);
+            spriteData.Add(id, spriteListHelper[index]);
         }
 
-        public IEnumerator GetImage(string url, string name, int id, string version, int currentIndex, bool isNew, int maxIndex, string typeOfSprite)
+        public IEnumerator GetImage(string url, string name, int imageIndex, string version, int currentIndex, bool isNew, int maxIndex, string typeOfSprite)
         {
             WWW www = new WWW("http://" + url + name);
             string path = Application.temporaryCachePath + Path.DirectorySeparatorChar + "img" + Path.DirectorySeparatorChar;
@@ -938,7 +938,7 @@ namespace DriftwoodIsland
 
                         File.WriteAllBytes(GetCacheFilePath(path, name), www.bytes);
 
-                        LoadImage(name, id, currentIndex, isNew);
+                        LoadImage(name, imageIndex, currentIndex, isNew);
 
                         PlayerPrefs.SetString(name, version);
 
@@ -960,7 +960,7 @@ namespace DriftwoodIsland
             yield return null;
         }
 
-        private void LoadImage(string name, int id, int currentIndex, bool isNew)
+        private void LoadImage(string name, int imageIndex, int currentIndex, bool isNew)
         {
             Debug.Log(string.Format("Load image {0} from cache.", name));
             Sprite sprite = new Sprite();
@@ -971,7 +971,7 @@ namespace DriftwoodIsland
                 new Rect(0, 0, texture.width, texture.height),
                 new Vector2(0f, 0f), 1f);
 
-            spriteListHelper[currentIndex].Add(id, new LivePackSpriteData(sprite, texture.width, texture.height));
+            spriteListHelper[currentIndex].Add(imageIndex, new LivePackSpriteData(sprite, texture.width, texture.height));
         }
 
         public Texture2D LoadTexture(string name)
