@@ -219,9 +219,9 @@ namespace DriftwoodIsland
                     /// Cycle trough each event to find the closest to go next
                     foreach (var trigger in triggers)
                     {
-                        var liveEvent = trigger.Value;
-                        var eventData = liveEvent.LiveEvent;
-                        var state = liveEvent.GetState();
+                        var eventTrigger = trigger.Value;
+                        var eventData = eventTrigger.LiveEvent;
+                        var state = eventTrigger.GetState();
 
                         var end = TimeSpan.Zero;
                         var rest = 86400f;
