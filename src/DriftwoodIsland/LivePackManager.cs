@@ -487,16 +487,16 @@ namespace DriftwoodIsland
                     }
                     else
                     {
-                        ValuePackData valuePack = DriftwoodIsland.Logic.ValuePackManager.instance.GetValuePackBySku(member.payload[0]);
-                        if (valuePack == null)
+                        ValuePackData vpd = DriftwoodIsland.Logic.ValuePackManager.instance.GetValuePackBySku(member.payload[0]);
+                        if (vpd == null)
                         {
-                            DriftwoodIsland.Data.ShopItem shopItem = DriftwoodIsland.Logic.ShopManager.instance.GetBySku(member.payload[0]);
-                            if(shopItem == null)
+                            DriftwoodIsland.Data.ShopItem potential_iap = DriftwoodIsland.Logic.ShopManager.instance.GetBySku(member.payload[0]);
+                            if(potential_iap == null)
                             {
                                 continue; //wasn't a real iap at all, so bad settings
                             }
                         }
-                        else if (valuePack.IsBought)
+                        else if (vpd.IsBought)
                         {
                             continue; //wasa a valid IAP, but they bought it so don't show it (even if it was day 10 or whatever)
                         }

@@ -82,14 +82,14 @@ namespace DriftwoodIsland
         
         IEnumerator UpdateTime()
         {
-            TimeSpan diff = TimeSpan.Zero;
-            while ((diff = this.timeEnd - Hourglass.ProjectedNow) > TimeSpan.Zero)
+            TimeSpan timeLeft = TimeSpan.Zero;
+            while ((timeLeft = this.timeEnd - Hourglass.ProjectedNow) > TimeSpan.Zero)
             {
                 if (this.person == null || this.person.IsSealed())
                 {
-                    int hours = Mathf.FloorToInt((float)diff.TotalHours);
-                    int minutes = Mathf.FloorToInt((float)diff.TotalMinutes);
-                    int seconds = Mathf.FloorToInt((float)diff.TotalSeconds);
+                    int hours = Mathf.FloorToInt((float)timeLeft.TotalHours);
+                    int minutes = Mathf.FloorToInt((float)timeLeft.TotalMinutes);
+                    int seconds = Mathf.FloorToInt((float)timeLeft.TotalSeconds);
 
                     if (hours > 0)
                     {

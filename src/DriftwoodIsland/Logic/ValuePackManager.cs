@@ -206,7 +206,7 @@ namespace DriftwoodIsland.Logic {
 
         private ValuePackData _currentStandard;
         private ValuePackDailyData _currentDaily;
-        private ValuePackGemData _currentGems;
+        private ValuePackGemData _currenGems;
         private DailyReward _currentReward = new DailyReward();
         
         private void Awake() {
@@ -342,8 +342,8 @@ namespace DriftwoodIsland.Logic {
 
         #region Views
         public void ShowOfferView() {
-            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currentGems);
-            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currentGems, true);
+            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currenGems);
+            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currenGems, true);
             offerView.Show();
         }
         public void View(ValuePackData valuePackData) {
@@ -579,7 +579,7 @@ namespace DriftwoodIsland.Logic {
             var nextTickIn = TimeSpan.FromHours(3);
             _currentStandard = null;
             _currentDaily = null;
-            _currentGems = null;
+            _currenGems = null;
 
             for (int i = 0; i < standardList.Count; i++) {
                 var data = standardList[i];
@@ -604,10 +604,10 @@ namespace DriftwoodIsland.Logic {
             Load();
             
             _currentDaily = valuePackDaily.IsBought && valuePackDaily.IsEndless == false ? null : valuePackDaily;
-            _currentGems = valuePackGems.IsBought && valuePackGems.IsEndless == false ? null : valuePackGems;
+            _currenGems = valuePackGems.IsBought && valuePackGems.IsEndless == false ? null : valuePackGems;
 
-            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currentGems);
-            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currentGems, false);
+            offerView.UpdateContent(_currentStandard, _currentDaily, _currentReward, _currenGems);
+            UpdateButton(_currentStandard, _currentDaily, _currentReward, _currenGems, false);
 
             return nextTickIn;
         }
@@ -618,7 +618,8 @@ namespace DriftwoodIsland.Logic {
             }
 
             valuePack.settings.isDiscounted = true;
-            var durationToEnd = valuePack.settings.end - Hourglass.ProjectedNow;
+            var durationToEnd = TimeSpan.Zero;
+            durationToEnd = valuePack.settings.end - Hourglass.ProjectedNow;
 
             var durationFromStart = Hourglass.ProjectedNow - valuePack.settings.start;
             valuePack.settings.isDiscounted &= !valuePack.settings.isBought;
