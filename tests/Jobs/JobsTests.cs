@@ -38,9 +38,11 @@ namespace DriftwoodIsland.Tests.Jobs
             Assert.Same (model, dial.CurrentModel);
         }
 
-        // Drags every free card the same way (the work starts once the stack is empty).
+        // Drags every free card the same way (the work starts once the stack is empty); cards
+        // that come back from work show once the people view has refreshed.
         private static Person[] SendAll (Vector3 offset, Location location)
         {
+            WaitFor (() => Game.PeopleView.Group.Count > 0);
             Person[] people = Game.PeopleView.Group.VisibleModels.ToArray ();
             foreach (Person person in people) {
                 GameHarness.Drag (offset);
